@@ -1,0 +1,15 @@
+namespace PeltaVex.Infrastructure.Enums
+{
+	/// <summary>
+	/// Kept apart from Error because it is a separate outcome.
+	/// </summary>
+	public enum SyncResult
+	{
+		Success,
+		NoInternetConnection,
+		NoNewData,
+		UnauthorizedError,
+		Error,
+		NoSyncRequired
+	}
+}

@@ -1,0 +1,25 @@
+using PeltaVex.Core.ViewModels.CareDocumentation.Management.ProgressPages;
+using PeltaVex.Pages.CareDocumentation.Management;
+
+namespace PeltaVex.Pages.CareDocumentation.Management.Progress;
+
+public partial class ModalProgressPage : Base.TallevioContentPage
+{
+    public ModalProgressPage(ModalProgressViewModel modalProgressViewModel)
+    {
+        InitializeComponent();
+        // Shows the page without a transition animation.
+        Shell.SetPresentationMode(this, PresentationMode.NotAnimated);
+        Shell.SetTabBarIsVisible(this, false);
+        ViewModel = modalProgressViewModel;
+    }
+
+    /// <summary>
+    /// Returning true consumes the hardware back press, so the user cannot leave this page while
+    /// the task runs.
+    /// </summary>
+    protected override bool OnBackButtonPressed()
+    {
+        return true;
+    }
+}

@@ -1,0 +1,6 @@
+using PeltaVex.Pages.Base;
+
+namespace PeltaVex.Pages;
+
+public partial class ClientOverviewPage : TallevioContentPage {
+}

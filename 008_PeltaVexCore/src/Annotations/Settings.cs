@@ -1,0 +1,42 @@
+using System;
+
+namespace PeltaVex.Core.Annotations
+{
+    /// <summary>
+    /// Bit flags: values must stay powers of two so they can be combined.
+    /// </summary>
+    [Flags]
+    public enum ImplicitUseKindFlags
+    {
+        /// <summary>
+        /// Combines Access, Assign and InstantiatedWithFixedConstructorSignature, giving 1 | 2 | 4
+        /// = 7.
+        /// </summary>
+        Default = Access | Assign | InstantiatedWithFixedConstructorSignature,
+        // <summary>Only entity marked with attribute considered used.</summary>
+        Access = 1,
+        // <summary>Indicates implicit assignment to a member.</summary>
+        Assign = 2,
+        // <summary>
+        // Indicates implicit instantiation of a type with fixed constructor signature.
+        // That means any unused constructor parameters won't be reported as such.
+        // </summary>
+        InstantiatedWithFixedConstructorSignature = 4,
+        // <summary> Indicates implicit instantiation of a type. </summary>
+        InstantiatedNoFixedConstructorSignature = 8,
+    }
+    /// <summary>
+    /// Bit flags: WithMembers is the union of Itself and Members, 1 | 2 = 3.
+    /// </summary>
+    [Flags]
+    public enum ImplicitUseTargetFlags
+    {
+        Default = Itself,
+        // <summary>Itself.</summary>
+        Itself = 1,
+        // <summary>Members of entity marked with attribute are considered used.</summary>
+        Members = 2,
+        // <summary>Entity marked with attribute and all its members considered used.</summary>
+        WithMembers = Itself | Members
+    }
+}

@@ -1,0 +1,12 @@
+using System.Runtime.CompilerServices;
+using MvvmCross.ViewModels;
+using PeltaVex.Core.Enums;
+
+namespace PeltaVex.Core.Navigation.Data {
+    /// <summary>
+    /// AddedSuccessfully stays false unless the producer sets it.
+    /// </summary>
+    public class AddProgressResult {
+        public bool AddedSuccessfully { get; set; }
+    }
+}
