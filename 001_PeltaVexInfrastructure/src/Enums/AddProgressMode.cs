@@ -6,6 +6,7 @@ namespace PeltaVex.Infrastructure.Enums
 	public enum AddProgressMode
 	{
 		New,
-		NewForWounddocu
+		NewForWounddocu,
+		Wounddocu
 	}
 }

@@ -6,6 +6,7 @@ namespace PeltaVex.Infrastructure.Enums
 	public enum ProgressPhotosViewMode
 	{
 		Preview,
-		Edit
+		Edit,
+		ViewEdit
 	}
 }

@@ -7,6 +7,9 @@ namespace PeltaVex.Infrastructure.Enums
 	{
 		AddPicture,
 		AddPhoto,
-		AddFile
+		AddFile,
+		Photo,
+		Camera,
+		FileBrowser
 	}
 }

@@ -10,6 +10,9 @@ namespace PeltaVex.Infrastructure.Enums
 		NoNewData,
 		UnauthorizedError,
 		Error,
-		NoSyncRequired
+		NoSyncRequired,
+		// The data layer returns Ok where the view models test for Success: one value.
+		Ok = Success,
+		NoOperation
 	}
 }

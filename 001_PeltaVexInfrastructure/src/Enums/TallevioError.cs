@@ -10,6 +10,11 @@ namespace PeltaVex.Infrastructure.Enums
 		HttpRequestException,
 		TaskCanceledException,
 		UnauthorizedException,
-		AccessTokenExpired
+		AccessTokenExpired,
+		Exception,
+		TaskCancelled,
+		Unauthorized,
+		Timeout,
+		DataError
 	}
 }

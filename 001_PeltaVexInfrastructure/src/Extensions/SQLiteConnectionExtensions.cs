@@ -70,7 +70,7 @@ namespace PeltaVex.Infrastructure.Extensions
 			if (existingCols.Count == 0)
 			{
 				// Create it
-				var searchFlags = (createFlags & CreateFlags.FtsAnyMask) != 0;
+				var searchFlags = (createFlags & (CreateFlags.FullTextSearch3 | CreateFlags.FullTextSearch4)) != 0;
 				// FullTextSearch3 is checked first, so it wins if both FTS flags are set.
 				var isFts3 = (createFlags & CreateFlags.FullTextSearch3) != 0;
 				var isFts4 = (createFlags & CreateFlags.FullTextSearch4) != 0;

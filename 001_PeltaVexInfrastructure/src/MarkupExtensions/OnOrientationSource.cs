@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.Messaging;
 using Microsoft.Maui.Devices;
 using System.ComponentModel;
 

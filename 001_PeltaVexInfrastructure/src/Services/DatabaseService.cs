@@ -43,7 +43,7 @@ public class DatabaseService :
         // the new path and flags; a different file needs DisposeAsync first. DateTime values are
         // stored as ticks.
         if (CurrentDatabaseConnection == null)
-            CurrentDatabaseConnection = new SQLiteAsyncConnection(databasePath, flags: flags, storeDateTimeAsTicks: true);
+            CurrentDatabaseConnection = new SQLiteAsyncConnection(databasePath, openFlags: flags, storeDateTimeAsTicks: true);
     }
 
     /// <summary>

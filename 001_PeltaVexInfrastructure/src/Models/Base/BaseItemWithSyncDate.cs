@@ -1,8 +1,8 @@
 using System;
-using Newtonsoft.Json;
+using PeltaVex.Infrastructure.Interfaces;
 
-namespace PeltaVex.Core.Models {
-    public class CarePlanningItemWithSyncDate : ICarePlanningWithSyncDate {
+namespace PeltaVex.Infrastructure.Models.Base {
+    public class BaseItemWithSyncDate : IBaseItemWithSyncDate {
         public DateTime? SyncDate { get; set; }
 
         public bool EntryHasBeenRead { get; set; } = false;
@@ -11,7 +11,7 @@ namespace PeltaVex.Core.Models {
         /// Any exception, including a failed parse of codeTrans, is swallowed. EntryHasBeenRead
         /// then keeps its current value and oldValue is not copied.
         /// </summary>
-        public void SetEntryHasBeenRead(CarePlanningItemWithSyncDate oldValue, bool isInitialSync, string codeTrans) {
+        public void SetEntryHasBeenRead(BaseItemWithSyncDate oldValue, bool isInitialSync, string codeTrans) {
             try {
                 var codeTransValue = int.Parse(codeTrans);
                 SetEntryHasBeenRead(oldValue, isInitialSync, codeTransValue);
@@ -23,7 +23,7 @@ namespace PeltaVex.Core.Models {
         /// processed, and let the initial sync override both. Example: old flag read with code 3
         /// stays read, with code 1 becomes unread, and on the initial sync is always read.
         /// </summary>
-        public void SetEntryHasBeenRead(CarePlanningItemWithSyncDate oldValue, bool isInitialSync, int codeTrans) {
+        public void SetEntryHasBeenRead(BaseItemWithSyncDate oldValue, bool isInitialSync, int codeTrans) {
             // With no old value, the current flag is kept as the starting point.
             if (oldValue != null) {
                 EntryHasBeenRead = oldValue.EntryHasBeenRead;

@@ -1,0 +1,14 @@
+using PeltaVex.Infrastructure.Enums;
+
+namespace PeltaVex.Infrastructure.Models.Popup;
+
+/// <summary>
+/// The gallery hands the same options back when it closes; URLs missing from AttachmentUrls then
+/// were removed by the user.
+/// </summary>
+public class AttachmentsGalleryPopupOptions
+{
+    public ProgressPhotosViewMode Mode { get; set; }
+    public List<string> AttachmentUrls { get; set; } = new();
+    public int PatientId { get; set; }
+}

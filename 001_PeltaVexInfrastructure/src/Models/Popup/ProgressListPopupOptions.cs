@@ -1,0 +1,8 @@
+namespace PeltaVex.Infrastructure.Models.Popup;
+
+/// <summary>
+/// Input of the progress list popup.
+/// </summary>
+public class ProgressListPopupOptions
+{
+}
