@@ -1,6 +1,8 @@
 using PeltaVex.Core.Models.DataBase;
 using PeltaVex.Infrastructure.Enums;
 using PeltaVex.Infrastructure.Models;
+using PeltaVex.Infrastructure.Helpers;
+using PeltaVex.Infrastructure.Interfaces;
 
 namespace PeltaVex.Core.Helpers
 {
@@ -118,6 +120,16 @@ namespace PeltaVex.Core.Helpers
         /// Returns a new list on every call, so callers may change it freely without affecting
         /// later calls.
         /// </summary>
+        /// <summary>
+        /// Opens the database file under the app data folder and creates or completes the table of
+        /// every model type. The program's start calls it once.
+        /// </summary>
+        public static async Task OpenDatabase(IDatabaseService databaseService)
+        {
+            databaseService.InitializeDatabase(TallevioConstants.DatabasePath, BaseConstants.SQLITE_FLAGS);
+            await databaseService.ValidateDataBase(GetAllModelTypes());
+        }
+
         public static List<Type> GetAllModelTypes()
         {
             // This list holds every model type the local database uses; a new model type has to be

@@ -21,6 +21,7 @@ namespace PeltaVex.Core.Helpers
 
             TaskScheduler.UnobservedTaskException += (sender, args) => UnhandledException?.Invoke(sender, new UnhandledExceptionEventArgs(args.Exception, false));
 
+#if ANDROID
             Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser += (sender, args) =>
             {
                 // Marking the exception handled stops the Android runtime from crashing the app,
@@ -32,6 +33,7 @@ namespace PeltaVex.Core.Helpers
             // This replaces any Java default handler that was set before, so one installed earlier
             // stops being called.
             Java.Lang.Thread.DefaultUncaughtExceptionHandler = new CustomUncaughtExceptionHandler(e => UnhandledException?.Invoke(null, new UnhandledExceptionEventArgs(e, true)));
+#endif
         }
     }
 }

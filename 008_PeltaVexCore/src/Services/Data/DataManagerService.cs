@@ -8,6 +8,7 @@ using PeltaVex.Infrastructure.Exceptions;
 using PeltaVex.Infrastructure.Extensions;
 using PeltaVex.Infrastructure.Helpers;
 using PeltaVex.Infrastructure.Interfaces;
+using PeltaVex.Infrastructure.Models.Base;
 
 namespace PeltaVex.Core.Services.Data;
 
@@ -28,7 +29,7 @@ public class DataManagerService(
 		// 2025-07-29: If codeTrans = 3 delete the entry, else insert or replace with id, designation, codeTrans and type
 		if (!string.IsNullOrEmpty(codeTrans) && codeTrans.Equals("3"))
 		{
-			await DeleteItemByKeyAsync<SpinnerModel>(id);
+			await DeleteItemByKeyAsync<SpinnerModel>(SpinnerModel.CreateKey(spinnerTableType, id));
 		}
 		else if (int.TryParse(codeTrans, out var type))
 		{
@@ -728,7 +729,9 @@ public class DataManagerService(
 						delete from PushMessage
 							where IsViewed = 1 and substr(Date,7,4)||substr(Date,4,2)||substr(Date,1,2) < strftime('%Y%m%d',datetime('now', '-180 days'));
 						";
-		await ExecuteNonQueryAsync(query);
+		// sqlite-net runs one statement per call, so each DELETE is run on its own.
+		foreach (var statement in query.Split(';').Where(s => !string.IsNullOrWhiteSpace(s)))
+			await ExecuteNonQueryAsync(statement);
 	}
 
 	public async Task UpdateServiceTable()

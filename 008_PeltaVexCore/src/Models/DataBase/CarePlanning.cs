@@ -1,12 +1,9 @@
 using System;
+using PeltaVex.Infrastructure.Models.Base;
 using SQLite;
 
-namespace PeltaVex.Core.Models {
-    public class CarePlanning : CarePlanningItemWithSyncDate {
-        [PrimaryKey]
-        [AutoIncrement]
-        public int Id { get; set; }
-
+namespace PeltaVex.Core.Models.DataBase {
+    public class CarePlanning : BaseItem {
         public int PatientId { get; set; }
 
         public string CaseId { get; set; }
@@ -64,6 +61,7 @@ namespace PeltaVex.Core.Models {
         /// Two-digit day and month and a four-digit year, separated by dots. The time part is
         /// dropped.
         /// </summary>
+        [Ignore]
         public string DateOnly => Date.ToString("dd.MM.yyyy");
         
 

@@ -1,11 +1,7 @@
-using SQLite;
+using PeltaVex.Infrastructure.Models.Base;
 
-namespace PeltaVex.Core.Models {
-    public class Catchphrase {
-        [PrimaryKey]
-        [AutoIncrement]
-        public int Id { get; set; }
-
+namespace PeltaVex.Core.Models.DataBase {
+    public class Catchphrase : BaseItem {
         /// <summary>
         /// The parameterless constructor leaves all text fields empty rather than null. The other
         /// constructor can still store null.

@@ -1,15 +1,13 @@
 using Newtonsoft.Json;
+using PeltaVex.Infrastructure.Models.Base;
 using SQLite;
 using SQLiteNetExtensions.Attributes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace PeltaVex.Core.Models {
-    public class Client {
-        [PrimaryKey, AutoIncrement]
-        public int Id { get; set; }
-
+namespace PeltaVex.Core.Models.DataBase {
+    public class Client : BaseItem {
         /// <summary>
         /// JSON uses the German field names, while the C# properties use English ones.
         /// </summary>
@@ -69,8 +67,10 @@ namespace PeltaVex.Core.Models {
         /// <summary>
         /// A null name part concatenates as empty, so a missing first name yields "Lastname, ".
         /// </summary>
+        [Ignore]
         public string FullnameWithComma => Lastname + ", " + Firstname;
 
+        [Ignore]
         public string CleanFirstname {
             get {
                 if (string.IsNullOrEmpty(Firstname)) {
@@ -94,9 +94,17 @@ namespace PeltaVex.Core.Models {
         /// <summary>
         /// A missing part leaves a stray leading or trailing space.
         /// </summary>
+        [Ignore]
         public string Fullname => Firstname + " " +  Lastname;
         
+        [Ignore]
         public string ZipcodeAndCity => Zipcode + " " + City;
+
+        /// <summary>
+        /// The patient number as text, for display.
+        /// </summary>
+        [Ignore]
+        public string IdString => PatientId.ToString();
 
         public Client() {
         }

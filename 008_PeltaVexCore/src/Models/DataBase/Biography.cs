@@ -1,12 +1,9 @@
 using System;
+using PeltaVex.Infrastructure.Models.Base;
 using SQLite;
 
-namespace PeltaVex.Core.Models {
-    public class Biography : CarePlanningItemWithSyncDate {
-        [PrimaryKey]
-        [AutoIncrement]
-        public int Id { get; set; }
-
+namespace PeltaVex.Core.Models.DataBase {
+    public class Biography : BaseItem {
         public int PatientId { get; set; }
 
         public string Father { get; set; }

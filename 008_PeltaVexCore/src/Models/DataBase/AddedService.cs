@@ -1,12 +1,8 @@
 using System;
-using SQLite;
+using PeltaVex.Infrastructure.Models.Base;
 
-namespace PeltaVex.Core.Models {
-    public class AddedService : ServiceWithChildren {
-        [PrimaryKey]
-        [AutoIncrement]
-        public int Id { get; set; }
-
+namespace PeltaVex.Core.Models.DataBase {
+    public class AddedService : BaseItem {
         public int PlanId { get; set; }
 
         public int RefId { get; set; }
@@ -43,6 +39,14 @@ namespace PeltaVex.Core.Models {
         public string LoggingShownDuration { get; set; }
         
         public string LoggingCalculatedDuration { get; set; }
+
+        public string Ext1 { get; set; }
+
+        public string Ext2 { get; set; }
+
+        public string Ext3 { get; set; }
+
+        public string Ext4 { get; set; }
 
         /// <summary>
         /// Parameterless constructor for SQLite-net materialization. NewPlanning stays false unless

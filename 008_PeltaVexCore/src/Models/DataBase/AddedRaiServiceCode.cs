@@ -1,11 +1,7 @@
-using SQLite;
+using PeltaVex.Infrastructure.Models.Base;
 
-namespace PeltaVex.Core.Models {
-    public class AddedRaiServiceCode : ServiceWithChildren {
-        [PrimaryKey]
-        [AutoIncrement]
-        public int Id { get; set; }
-
+namespace PeltaVex.Core.Models.DataBase {
+    public class AddedRaiServiceCode : BaseItem {
         public int RefServiceId { get; set; }
 
         public int RefRaiId { get; set; }

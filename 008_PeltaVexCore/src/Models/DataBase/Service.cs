@@ -1,0 +1,100 @@
+using Microsoft.Maui.Graphics;
+using PeltaVex.Infrastructure.Models.Base;
+using SQLite;
+
+namespace PeltaVex.Core.Models.DataBase;
+
+/// <summary>
+/// A catalogue service (standard_leistung). The data providers also build Service objects as
+/// projection rows of a planning joined with its client, which is what the name and address
+/// members are for.
+/// </summary>
+public class Service : BaseItem
+{
+    /// <summary>
+    /// 0 for catalogue rows.
+    /// </summary>
+    public int PatientId { get; set; }
+
+    public string Name { get; set; }
+
+    public int KkPos { get; set; }
+
+    /// <summary>
+    /// The billing basis of the service (grundlage).
+    /// </summary>
+    public string Basis { get; set; }
+
+    public string MaterialUnit { get; set; }
+
+    /// <summary>
+    /// The price as the server sends it (preis).
+    /// </summary>
+    public string Price { get; set; }
+
+    public bool Billable { get; set; }
+
+    public int TimePickerType { get; set; }
+
+    public bool HasChildren { get; set; }
+
+    public bool Done { get; set; }
+
+    public bool IsNew { get; set; }
+
+    public string Comment { get; set; }
+
+    /// <summary>
+    /// Kept as text, like AddedService.Count.
+    /// </summary>
+    public string Count { get; set; }
+
+    public DateTime Date { get; set; }
+
+    public DateTime StartTime { get; set; }
+
+    public DateTime EndTime { get; set; }
+
+    public int PlanId { get; set; }
+
+    public int ServiceType { get; set; }
+
+    public string LoggingShownDuration { get; set; }
+
+    public string LoggingCalculatedDuration { get; set; }
+
+    public string Firstname { get; set; }
+
+    public string Lastname { get; set; }
+
+    public string Street { get; set; }
+
+    public string Zipcode { get; set; }
+
+    public string City { get; set; }
+
+    public string Ext1 { get; set; }
+
+    public string Ext2 { get; set; }
+
+    public string Ext3 { get; set; }
+
+    public string Ext4 { get; set; }
+
+    /// <summary>
+    /// "Lastname, Firstname". Rows without a last name, such as services without a patient whose
+    /// Firstname holds the service name, show Firstname alone.
+    /// </summary>
+    [Ignore]
+    public string FullnameWithComma => string.IsNullOrEmpty(Lastname) ? Firstname : $"{Lastname}, {Firstname}";
+
+    [Ignore]
+    public string CommentText => Comment;
+
+    /// <summary>
+    /// Colour of the comment icon: gray when there is a comment, transparent (icon hidden) when
+    /// there is none.
+    /// </summary>
+    [Ignore]
+    public Color CommentColor => string.IsNullOrWhiteSpace(Comment) ? Colors.Transparent : Colors.Gray;
+}
