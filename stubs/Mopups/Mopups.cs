@@ -7,10 +7,59 @@ using Mopups.Pages;
 namespace Mopups.Pages
 {
     /// <summary>
-    /// A page shown above the current page.
+    /// A page shown above the current page. Its BackgroundColor is the overlay around its content;
+    /// a click there (SendBackgroundClick, raised by whoever plays the device) closes the page when
+    /// CloseWhenBackgroundIsClicked is true. The back button goes to OnBackButtonPressed, which a
+    /// popup overrides to keep itself open; by default it closes the popup.
     /// </summary>
     public class PopupPage : ContentPage
     {
+        public static readonly BindableProperty CloseWhenBackgroundIsClickedProperty = BindableProperty.Create(
+            nameof(CloseWhenBackgroundIsClicked), typeof(bool), typeof(PopupPage), true);
+
+        public PopupPage()
+        {
+            Shell.SetNavBarIsVisible(this, false);
+            Shell.SetPresentationMode(this, PresentationMode.ModalNotAnimated);
+        }
+
+        public bool CloseWhenBackgroundIsClicked
+        {
+            get => (bool)GetValue(CloseWhenBackgroundIsClickedProperty);
+            set => SetValue(CloseWhenBackgroundIsClickedProperty, value);
+        }
+
+        /// <summary>
+        /// Raised on a click on the background around the content.
+        /// </summary>
+        public event EventHandler BackgroundClicked;
+
+        /// <summary>
+        /// A click on the background: raises BackgroundClicked, then closes the page when
+        /// CloseWhenBackgroundIsClicked is true and OnBackgroundClicked does not keep it.
+        /// </summary>
+        public async Task SendBackgroundClick()
+        {
+            BackgroundClicked?.Invoke(this, EventArgs.Empty);
+            if (OnBackgroundClicked())
+            {
+                await Services.MopupService.Instance.RemovePageAsync(this);
+            }
+        }
+
+        /// <summary>
+        /// Whether a background click closes the page (CloseWhenBackgroundIsClicked by default).
+        /// </summary>
+        protected virtual bool OnBackgroundClicked() => CloseWhenBackgroundIsClicked;
+
+        /// <summary>
+        /// The back button: closes the popup unless an override returns true.
+        /// </summary>
+        protected override bool OnBackButtonPressed()
+        {
+            _ = Services.MopupService.Instance.RemovePageAsync(this);
+            return true;
+        }
     }
 }
 

@@ -2,6 +2,7 @@ using PeltaVex.Core.Models.DataBase;
 using PeltaVex.Infrastructure.Enums;
 using PeltaVex.Infrastructure.Interfaces;
 using PeltaVex.Infrastructure.Models.Base;
+using PeltaVex.Infrastructure.Models.Popup;
 
 namespace PeltaVex.Core.Interfaces;
 /// <summary>
@@ -60,4 +61,24 @@ public interface IDataManagerService : IBaseMobileDataService
     Task DeselectPlanningChildren(int planningId);
     Task UpdatePlanningChildrenListByPlanningId(int planningId, List<AddedRaiServiceCode> addedRaiService);
     Task<SyncResult> UpdateBiography(Biography biography, Staff currentStaff);
+
+    /// <summary>
+    /// Writes one pick-list entry: codeTrans "3" deletes it, any other numeric code inserts or
+    /// replaces it (the code is kept as its Type), a missing or non-numeric code changes nothing.
+    /// </summary>
+    Task CreateSpinnerTable(string codeTrans, int id, string designation, SpinnerTableType spinnerTableType);
+
+    /// <summary>
+    /// Imports a download of the server (sync or sync&amp;full) into the tables: rows with codtr "3"
+    /// are deleted, other rows are inserted or, when a row with the same ServerId exists, updated in
+    /// place. isInitialSync marks every written row as read. Runs UpdateServiceTable,
+    /// UpdateAdditionalServiceTable and DeleteOldRecords afterwards.
+    /// </summary>
+    Task WriteServerData(Models.Api.Import.ServerData data, bool isInitialSync);
+
+    /// <summary>
+    /// As WriteServerData(data, isInitialSync); reports one step per table group to progress
+    /// (Value of MaxValue, with the group's name as Message).
+    /// </summary>
+    Task WriteServerData(Models.Api.Import.ServerData data, bool isInitialSync, IProgress<ProgressPopupInfo> progress);
 }

@@ -1,10 +1,12 @@
 namespace PeltaVex.Infrastructure.Models.Popup;
 
 /// <summary>
-/// Input of the operations timespan popup.
+/// Input of the operations timespan popup: the times it opens with.
 /// </summary>
 public class OperationsTimespanPopupOptions
 {
+    public TimeSpan StartTime { get; set; }
+    public TimeSpan EndTime { get; set; }
 }
 
 /// <summary>
@@ -13,4 +15,10 @@ public class OperationsTimespanPopupOptions
 /// </summary>
 public class OperationsTimespanPopupResult
 {
+    /// <summary>
+    /// False when the popup was cancelled; the times are then those it opened with.
+    /// </summary>
+    public bool IsSuccess { get; set; }
+    public TimeSpan StartTime { get; set; }
+    public TimeSpan EndTime { get; set; }
 }

@@ -1,10 +1,16 @@
 namespace PeltaVex.Infrastructure.Models.Popup;
 
 /// <summary>
-/// Input of the change-password popup.
+/// Input of the change-password popup: its texts, and what the new password is checked against
+/// (the current password and the user's names).
 /// </summary>
 public class ResetPasswordPopupOptions
 {
+    public string Title { get; set; }
+    public string Message { get; set; }
+    public string LastPassword { get; set; }
+    public string Firstname { get; set; }
+    public string Lastname { get; set; }
 }
 
 /// <summary>
@@ -13,4 +19,9 @@ public class ResetPasswordPopupOptions
 /// </summary>
 public class ResetPasswordPopupResult
 {
+    /// <summary>
+    /// False when the popup was cancelled.
+    /// </summary>
+    public bool IsSuccess { get; set; }
+    public string NewPassword { get; set; }
 }

@@ -20,6 +20,12 @@ public class Staff : BaseItem
     /// </summary>
     public int Function { get; set; }
 
+    /// <summary>
+    /// barmanid: the staff member's permission string (one digit per permission slot), which the
+    /// login stores for the current user with ISettingsService.SetPermissions.
+    /// </summary>
+    public string BarmanId { get; set; }
+
     public DateTime? LastMessageDate { get; set; }
 
     public int NewMessagesCount { get; set; }

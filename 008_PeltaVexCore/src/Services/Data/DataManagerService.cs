@@ -12,7 +12,7 @@ using PeltaVex.Infrastructure.Models.Base;
 
 namespace PeltaVex.Core.Services.Data;
 
-public class DataManagerService(
+public partial class DataManagerService(
 	IExportDataService exportDataService,
 	ISettingsService settingsService,
 	IDatabaseService databaseService,
@@ -24,7 +24,7 @@ public class DataManagerService(
 	/// A codeTrans of "3" removes the spinner entry. Any other numeric code is stored as the
 	/// entry's type with insert-or-replace by id. A null or non-numeric code changes nothing.
 	/// </summary>
-	async Task CreateSpinnerTable(string codeTrans, int id, string designation, SpinnerTableType spinnerTableType)
+	public async Task CreateSpinnerTable(string codeTrans, int id, string designation, SpinnerTableType spinnerTableType)
 	{
 		// 2025-07-29: If codeTrans = 3 delete the entry, else insert or replace with id, designation, codeTrans and type
 		if (!string.IsNullOrEmpty(codeTrans) && codeTrans.Equals("3"))
@@ -752,6 +752,7 @@ public class DataManagerService(
 			if (children != null && children.Any())
 			{
 				serviceWithChildren.HasChildren = true;
+				serviceWithChildren.DeepConvertToUtc(TimeZoneInfo.Utc); // the row was read as stored (UTC); marked so, UpdateAsync does not shift its times a second time
 				await UpdateAsync(serviceWithChildren);
 
 				foreach (var child in children)
