@@ -370,6 +370,15 @@ public sealed partial class BackendStore
 
         var row = (JObject)item.DeepClone();
         foreach (var p in row.Properties().Where(p => p.Name.StartsWith('_') || p.Value.Type == JTokenType.Null).ToList()) p.Remove();
+        // The app's VitalValuesExport has non-nullable numbers, so a value not measured arrives as
+        // 0: it is kept as not measured (pulse and blood pressure null, the others "").
+        if (table == "vitalwerte")
+        {
+            foreach (var f in new[] { "puls", "blutdruck_sys", "blutdruck_dia" })
+                if (row[f] is JValue { Type: JTokenType.Integer or JTokenType.Float } z && Convert.ToDecimal(z.Value, CultureInfo.InvariantCulture) == 0) row.Remove(f);
+            foreach (var f in NumbersToStrings[table])
+                if (row[f] is JValue { Type: JTokenType.Integer or JTokenType.Float } z && Convert.ToDecimal(z.Value, CultureInfo.InvariantCulture) == 0) row[f] = "";
+        }
         if (NumbersToStrings.TryGetValue(table, out var fields))
             foreach (var f in fields)
                 if (row[f] is JValue v && v.Type is JTokenType.Integer or JTokenType.Float)
@@ -400,10 +409,18 @@ public sealed partial class BackendStore
         return id;
     }
 
+    /// <summary>
+    /// The app sends a done planned service as prest with id = the planung id, leistungsid = its
+    /// lcode and patientnummer = its pat_id; a service added on the device carries the device's own
+    /// id, which these three together do not match.
+    /// </summary>
     void MarkPlanungDone(JObject prest)
     {
-        var candidates = new[] { Int(prest["id"]), Int(prest["leistungsid"]) }.Where(i => i != 0).ToHashSet();
-        foreach (var row in _tables["planung"].Where(r => candidates.Contains(Int(r["id"]))))
+        int id = Int(prest["id"]), lcode = Int(prest["leistungsid"]), patient = Int(prest["patientnummer"]);
+        if (id == 0) return;
+        foreach (var row in _tables["planung"].Where(r => Int(r["id"]) == id
+                     && (lcode == 0 || Int(r["lcode"]) == lcode)
+                     && (prest["patientnummer"] == null || Int(r["pat_id"]) == patient)))
         {
             row["durchgef"] = 1;
             row["_ver"] = ++_version;
@@ -463,8 +480,11 @@ public sealed partial class BackendStore
 
     /// <summary>
     /// Keeps an uploaded attachment. Its name verlauf_{yyyyMMddHHmm}_{progressId}_{imageId}_{patientId}_{staffId}.ext
-    /// gives the client, and the progress id is turned into the server id of the verlauf row this
-    /// staff member uploaded with that id (or last uploaded for that client); else it stays as sent.
+    /// gives the client and the note: the app names a note the server has not sent back yet by
+    /// the device's id it was uploaded with (the verlauf row's "id", codtr "1"), and a note the
+    /// server sent by its server id. So the progress id is the server id of the verlauf row this
+    /// staff member uploaded with that id, else a verlauf row of that client with that server id,
+    /// else the row last uploaded for that client, else it stays as sent.
     /// </summary>
     public StoredFile AddAttachment(Session session, string fileName, byte[] bytes)
     {
@@ -478,9 +498,7 @@ public sealed partial class BackendStore
             {
                 int sentProgress = int.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture);
                 clientId = int.Parse(m.Groups[4].Value, CultureInfo.InvariantCulture);
-                progressId = _verlaufIds.TryGetValue((staffId, sentProgress), out var sid) ? sid
-                    : _lastVerlauf.TryGetValue((staffId, clientId), out var last) ? last
-                    : sentProgress;
+                progressId = ResolveProgress(staffId, sentProgress, clientId);
             }
             var file = new StoredFile
             {
@@ -497,6 +515,16 @@ public sealed partial class BackendStore
             _pictures.Add(file);
             return file;
         }
+    }
+
+    int ResolveProgress(int staffId, int sentProgress, int clientId)
+    {
+        bool IsVerlaufOfClient(int id) => _tables["verlauf"].Any(r => Int(r["id"]) == id
+            && !((bool?)r["_deleted"] ?? false) && (clientId == 0 || Int(r["patientnummer"]) == clientId));
+        if (_verlaufIds.TryGetValue((staffId, sentProgress), out var mapped) && IsVerlaufOfClient(mapped)) return mapped;
+        if (IsVerlaufOfClient(sentProgress)) return sentProgress;
+        if (_lastVerlauf.TryGetValue((staffId, clientId), out var last)) return last;
+        return sentProgress;
     }
 
     /// <summary>A file whose href ends the request path (the app doubles the path).</summary>

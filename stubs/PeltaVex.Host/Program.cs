@@ -5,8 +5,6 @@
 using Microsoft.Maui.Hosting;
 using PeltaVex.Host;
 
-// TODO: enable the ProjectReference in PeltaVex.Host.csproj, then make this line
-//     Func<MauiApp> createApp = PeltaVex.MauiProgram.CreateMauiApp;
-Func<MauiApp> createApp = null;
+Func<MauiApp> createApp = PeltaVex.MauiProgram.CreateMauiApp;
 
 return await HostConsole.RunAsync(args, createApp);

@@ -11,7 +11,7 @@ public class TallevioTimePickerField : TimePickerField
 
 internal class TallevioTimePicker : TimePickerView, ITimePicker
 {
-	TimeSpan ITimePicker.Time
+	TimeSpan? ITimePicker.Time
 	{
 		get => Time;
 		set

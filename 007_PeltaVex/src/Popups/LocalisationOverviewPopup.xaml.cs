@@ -145,15 +145,14 @@ public partial class LocalisationOverviewPopup : PopupPage
                     fillPaint);
             }
 
+			using var font = new SKFont { Size = textSelected ? 24 : 22 };
 			using var paint = new SKPaint
 			{
-				TextSize = textSelected ? 24 : 22,
 				IsAntialias = true,
-				Color = textSelected ? SKColors.White : SKColors.Black,
-				TextAlign = SKTextAlign.Center
+				Color = textSelected ? SKColors.White : SKColors.Black
 			};
             
-			canvas.DrawText(label.Label.ToString(), imageX + (label.XPos * scaleFactor), imageY + (label.YPos * scaleFactor), paint);
+			canvas.DrawText(label.Label.ToString(), imageX + (label.XPos * scaleFactor), imageY + (label.YPos * scaleFactor), SKTextAlign.Center, font, paint);
 		}
     }
 

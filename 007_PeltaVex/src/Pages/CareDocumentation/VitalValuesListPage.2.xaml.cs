@@ -8,6 +8,10 @@ namespace PeltaVex.Pages.CareDocumentation;
 
 partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentPage
 {
+	// The named views of the page; InitializeComponent builds them.
+	private Sharpnado.Tabs.DelayedView DelayedContentView;
+	private CollectionView CurrentCollectionView;
+
 	/// <summary>
 	/// Builds the page in code: a title view with name, ID and add button, then a header row above
 	/// the list, with a busy overlay drawn over the list row.

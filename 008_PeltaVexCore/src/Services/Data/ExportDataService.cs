@@ -294,8 +294,9 @@ public class ExportDataService(
         }
         catch (Exception)
         {
-            // No platform connectivity service: treated as offline.
-            return false;
+            // No platform connectivity service (plain .NET without the device's): the request
+            // itself tells whether the server is reachable.
+            return true;
         }
     }
 
@@ -372,8 +373,9 @@ public class ExportDataService(
         dto.ServerId = knownToServer ? row.ServerId.Value : row.Id;
     }
 
+    /// <summary>DateTime.MinValue and MaxValue mean "no date" (e.g. no stop date) and go as "".</summary>
     private static string Date(DateTime value) =>
-        value == DateTime.MinValue ? "" : value.ToString(ServerDateTimeFormat, CultureInfo.InvariantCulture);
+        value == DateTime.MinValue || value == DateTime.MaxValue ? "" : value.ToString(ServerDateTimeFormat, CultureInfo.InvariantCulture);
 
     private static string Date(DateTime? value) => value.HasValue ? Date(value.Value) : null;
 
@@ -541,9 +543,10 @@ public class ExportDataService(
     {
         var dto = new Schmerzprotokoll
         {
-            // Date is the day, Time the moment of the assessment; both as full date and time.
-            Datum = Date(p.Date),
-            Uhrzeit = Date(p.Time),
+            // Date is the day, Time the moment of the assessment: the day as date, the time of day
+            // as HH:mm:ss (the import puts them together again).
+            Datum = Date(p.Date.Date),
+            Uhrzeit = p.Time == DateTime.MinValue ? "" : p.Time.ToString("HH:mm:ss", CultureInfo.InvariantCulture),
             Patientnummer = p.PatientId,
             Item1 = p.Item1,
             Item2 = p.Item2,

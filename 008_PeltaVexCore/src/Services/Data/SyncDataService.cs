@@ -17,7 +17,7 @@ namespace PeltaVex.Core.Services.Data;
 /// 3. import it into the database (IDataManagerService.WriteServerData);
 /// 4. confirm the download with its token (ConfirmSyncViaToken), so the next incremental sync
 ///    starts after it;
-/// 5. refresh the client documents list (IDocumentService.DownloadDocumentListToDatabase);
+/// 5. refresh the client documents and progress pictures lists (IDocumentService, IProgressImagesService);
 /// 6. remember the sync (SetLastSyncDate, SetInitialized) and the user's permissions.
 /// Every step is reported as a ProgressPopupInfo on a scale of 0 to 100 through
 /// TallevioMessagingService, for the progress popup. One sync runs at a time; a second caller waits
@@ -33,6 +33,7 @@ public class SyncDataService : BaseService, ISyncDataService
     readonly IDataManagerService _dataManagerService;
     readonly IExportDataService _exportDataService;
     readonly IDocumentService _documentService;
+    readonly IProgressImagesService _progressImagesService;
     readonly ISettingsService _settingsService;
     readonly SemaphoreSlim _gate = new(1, 1);
 
@@ -41,6 +42,7 @@ public class SyncDataService : BaseService, ISyncDataService
         IDataManagerService dataManagerService,
         IExportDataService exportDataService,
         IDocumentService documentService,
+        IProgressImagesService progressImagesService,
         ISettingsService settingsService,
         ITallevioCrashlyticsService tallevioCrashlyticsService) : base(tallevioCrashlyticsService)
     {
@@ -48,6 +50,7 @@ public class SyncDataService : BaseService, ISyncDataService
         _dataManagerService = dataManagerService;
         _exportDataService = exportDataService;
         _documentService = documentService;
+        _progressImagesService = progressImagesService;
         _settingsService = settingsService;
     }
 
@@ -112,11 +115,12 @@ public class SyncDataService : BaseService, ISyncDataService
                 Log?.LogMessage($"SyncDataService: confirming the download failed (code {confirm?.ErrorCode})");
         }
 
-        // 5. The client documents list; the documents themselves are downloaded when opened.
+        // 5. The client documents and progress pictures lists; the files are downloaded when opened.
         Report(ImportTo + 8, "Loading client documents…");
         try
         {
             await _documentService.DownloadDocumentListToDatabase();
+            await _progressImagesService.DownloadProgressImagesListToDatabase();
         }
         catch (Exception e) when (e is not (UnauthorizedException or UnauthorizedAccessException))
         {

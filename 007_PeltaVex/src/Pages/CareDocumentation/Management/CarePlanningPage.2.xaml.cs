@@ -20,6 +20,11 @@ using Core.ViewModels.CareDocumentation.Management;
 public partial class CarePlanningPage : TallevioContentPage
 {
     /// <summary>
+    /// The delayed view that holds the form; InitializeComponent builds it.
+    /// </summary>
+    private Sharpnado.Tabs.DelayedView CurrentDelayedContentView;
+
+    /// <summary>
     /// Builds the whole page in code. CurrentDelayedContentView must be assigned before returning,
     /// as MemberNotNull promises callers it is non-null afterwards.
     /// </summary>

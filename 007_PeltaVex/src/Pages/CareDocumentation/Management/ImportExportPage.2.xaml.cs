@@ -20,6 +20,11 @@ namespace PeltaVex.Pages.CareDocumentation.Management;
 public partial class ImportExportPage : TallevioContentPage
 {
     /// <summary>
+    /// The delayed view that holds the form; InitializeComponent builds it.
+    /// </summary>
+    private Sharpnado.Tabs.DelayedView CurrentDelayedContentView;
+
+    /// <summary>
     /// Builds the page in code. CurrentDelayedContentView is assigned before returning, which is
     /// what MemberNotNull promises. The scrolling form sits inside the delayed view as its View.
     /// </summary>

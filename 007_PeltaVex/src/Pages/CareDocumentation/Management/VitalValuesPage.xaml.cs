@@ -1,7 +1,6 @@
 using PeltaVex.Core.ViewModels.Base;
 using PeltaVex.Core.ViewModels.CareDocumentation;
 using PeltaVex.Core.ViewModels.CareDocumentation.Management;
-using PeltaVex.Core.Service;
 using PeltaVex.Core.ViewModels.CareDocumentation.DynamicDocuments;
 using PeltaVex.Core.ViewModels.CareDocumentation.DynamicDocuments.Elements;
 

@@ -20,6 +20,11 @@ public partial class ProgressPage : TallevioContentPage
     }
 
     /// <summary>
+    /// The page under the name its templates bind through; InitializeComponent sets it.
+    /// </summary>
+    private ProgressPage _newProgressPage;
+
+    /// <summary>
     /// Builds the page in code: portrait stacks input over the text editor, landscape puts them
     /// side by side in two columns.
     /// </summary>

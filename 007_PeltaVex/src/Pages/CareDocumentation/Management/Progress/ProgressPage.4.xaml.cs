@@ -7,7 +7,10 @@ namespace PeltaVex.Pages.CareDocumentation.Management.Progress;
 
 public partial class ProgressPage : TallevioContentPage
 {
-    public ProgressPage() { InitializeComponent();}
+    /// <summary>
+    /// The brick template that InitializeComponent (ProgressPage.2) gives the bricks list.
+    /// </summary>
+    private object LoadProgressBrickTemplate() => CreateProgressBrickItem();
 
     /// <summary>
     /// Each card built from this template gets its own border, gesture and icon, because the
@@ -78,11 +81,4 @@ public partial class ProgressPage : TallevioContentPage
         border.Content = grid;
         return border;
     }
-
-    /// <summary>
-    /// The page's own resources come first, then the application's. The application indexer is used
-    /// instead of TryGetValue, so a key missing from both may throw rather than return null.
-    /// </summary>
-    private object Resource(string key) =>
-        Resources.TryGetValue(key, out var value) ? value : Application.Current?.Resources[key];
 }
