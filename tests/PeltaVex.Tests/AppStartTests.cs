@@ -71,23 +71,16 @@ public sealed class AppStartTests : IAsyncLifetime
         }
     }
 
-    [Theory]
-    [InlineData("CollectionEmptyViewTemplate")]
-    [InlineData("ClientItemTemplate")]
-    [InlineData("MessengerStaffItemTemplate")]
-    [InlineData("AdminServiceItemTemplate")]
-    [InlineData("AddAdditionalServiceItemTemplate")]
-    [InlineData("MyMessageDataTemplate")]
-    [InlineData("TheirMessageDataTemplate")]
-    public void The_app_data_templates_build_their_views(string key)
+    [Fact]
+    public void The_app_data_templates_build_their_views()
     {
-        var view = HostConsole.Dispatcher.Invoke(() =>
-        {
-            Assert.True(_host.Application.Resources.TryGetValue(key, out var template));
-            return ((DataTemplate)template).CreateContent();
-        });
+        var keys = new[] { "CollectionEmptyViewTemplate", "ClientItemTemplate", "MessengerStaffItemTemplate",
+            "AdminServiceItemTemplate", "AddAdditionalServiceItemTemplate", "MyMessageDataTemplate", "TheirMessageDataTemplate" };
 
-        Assert.IsAssignableFrom<View>(view);
+        var views = HostConsole.Dispatcher.Invoke(() => keys.Select(key =>
+            _host.Application.Resources.TryGetValue(key, out var template) ? ((DataTemplate)template).CreateContent() : null).ToList());
+
+        Assert.All(views, view => Assert.IsAssignableFrom<View>(view));
     }
 
     [Fact]

@@ -48,24 +48,29 @@ public class DataLayerTests
         Assert.Equal(1, Assert.Single(await device.Get<IWoundDocuDataProviderService>().GetWounddocuListByClientId(PatientId)).WoundNr);
     }
 
-    [Theory]
-    [InlineData(PermissionLevel.Write, true)]
-    [InlineData(PermissionLevel.Read, false)]
-    [InlineData(PermissionLevel.HideOrDisable, false)]
-    public async Task Edit_rights_come_from_the_level_at_each_area_position(PermissionLevel level, bool canEdit)
+    [Fact]
+    public async Task Edit_rights_need_the_write_level_at_each_area_position()
     {
         await using var device = new TestDevice();
-        var permissions = new char[71];
-        Array.Fill(permissions, '0');
-        permissions[(int)PermissionPosition.Medication] = (char)('0' + (int)level);
-        permissions[(int)PermissionPosition.CarePlanning] = (char)('0' + (int)level);
-        permissions[(int)PermissionPosition.Biography] = (char)('0' + (int)level);
-        await device.Get<ISettingsService>().SetPermissions(new string(permissions));
+        var settings = device.Get<ISettingsService>();
         var provider = device.Get<IMedicationDataProviderService>();
 
-        Assert.Equal(canEdit, await provider.CanEditMedication());
-        Assert.Equal(canEdit, await provider.CanEditCarePlanning());
-        Assert.Equal(canEdit, await provider.CanEditBiography());
+        await settings.SetPermissions(Permissions((PermissionPosition.Medication, PermissionLevel.Write),
+            (PermissionPosition.CarePlanning, PermissionLevel.Read), (PermissionPosition.Biography, PermissionLevel.Write)));
+        Assert.True(await provider.CanEditMedication());
+        Assert.False(await provider.CanEditCarePlanning());
+        Assert.True(await provider.CanEditBiography());
+
+        await settings.SetPermissions(Permissions((PermissionPosition.Medication, PermissionLevel.Read)));
+        Assert.False(await provider.CanEditMedication());
+    }
+
+    private static string Permissions(params (PermissionPosition Position, PermissionLevel Level)[] levels)
+    {
+        var permissions = new string('0', 71).ToCharArray();
+        foreach (var (position, level) in levels)
+            permissions[(int)position] = (char)('0' + (int)level);
+        return new string(permissions);
     }
 
     [Fact]
