@@ -1,3 +1,4 @@
+using Firebase.Messaging;
 using banditoth.MAUI.DeviceId.Interfaces;
 using CommunityToolkit.Maui;
 using Maui.Tabs;
@@ -60,6 +61,7 @@ public static class MauiProgram
         services.AddSingleton<INetworkDataService, NetworkDataService>();
         services.AddSingleton<IInfoBackendApiService, InfoBackendApiService>();
         services.AddSingleton<IDocumentService, DocumentService>();
+        services.AddSingleton<IExportDataBaseService, ExportDataBaseService>();
         services.AddSingleton<ExportDataService>();
         services.AddSingleton<IExportDataService>(sp => sp.GetRequiredService<ExportDataService>());
         services.AddSingleton<IUploadAttachmentsService>(sp => sp.GetRequiredService<ExportDataService>());
@@ -90,7 +92,7 @@ public static class MauiProgram
         services.AddSingleton<ITallevioDialogService, TallevioDialogService>();
 
         // The push service; the device hands it the messages and tokens.
-        services.AddSingleton<TallevioFirebaseMessagingService>();
+        services.AddSingleton<FirebaseMessagingService, TallevioFirebaseMessagingService>();
     }
 
     /// <summary>

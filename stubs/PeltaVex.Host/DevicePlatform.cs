@@ -28,6 +28,9 @@ namespace PeltaVex.Host
         /// <summary>Files and addresses the app asked the device to open (Launcher, Browser), in order.</summary>
         public static List<string> LaunchedFiles { get; } = new();
 
+        /// <summary>Full paths of the files the app handed to the share sheet (Share), in order.</summary>
+        public static List<string> SharedFiles { get; } = new();
+
         /// <summary>Full paths the next file/photo picks return, in order; empty = the user cancels the pick.</summary>
         public static ConcurrentQueue<string> PendingPickedFiles { get; } = new();
 
@@ -221,9 +224,9 @@ namespace PeltaVex.Host
 
         public Task RequestAsync(ShareTextRequest request) => Shared(request.Text ?? request.Uri);
 
-        public Task RequestAsync(ShareFileRequest request) => Shared(request.File.FullPath);
+        public Task RequestAsync(ShareFileRequest request) => SharedFiles(request.File);
 
-        public Task RequestAsync(ShareMultipleFilesRequest request) => Shared(string.Join(", ", request.Files.Select(f => f.FullPath)));
+        public Task RequestAsync(ShareMultipleFilesRequest request) => SharedFiles(request.Files.ToArray());
 
         private static Task<bool> Open(string what)
         {
@@ -231,6 +234,13 @@ namespace PeltaVex.Host
                 DevicePlatform.LaunchedFiles.Add(what);
             Console.WriteLine($"[open] {what}");
             return Task.FromResult(true);
+        }
+
+        private static Task SharedFiles(params ShareFile[] files)
+        {
+            lock (DevicePlatform.SharedFiles)
+                DevicePlatform.SharedFiles.AddRange(files.Select(f => f.FullPath));
+            return Shared(string.Join(", ", files.Select(f => f.FullPath)));
         }
 
         private static Task Shared(string what)

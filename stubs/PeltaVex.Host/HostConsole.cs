@@ -33,7 +33,7 @@ namespace PeltaVex.Host
         {
         }
 
-        /// <summary>A push message arrived (the `push` command); the app's push stand-in subscribes.</summary>
+        /// <summary>A push message arrived (the `push` command, a JSON object of its data).</summary>
         public static Action<string> PushReceived { get; set; }
 
         public MauiApp MauiApp { get; private set; }
@@ -83,6 +83,11 @@ namespace PeltaVex.Host
         private void Open(MauiApp mauiApp)
         {
             MauiApp = mauiApp;
+            // The device hands a push message to the app's messaging service, as the system does.
+            PushReceived = json => Dispatcher.Dispatch(() =>
+                mauiApp.Services.GetService<Firebase.Messaging.FirebaseMessagingService>()?.DeliverMessage(
+                    new Firebase.Messaging.RemoteMessage(System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, System.Text.Json.JsonElement>>(
+                        string.IsNullOrWhiteSpace(json) ? "{}" : json).ToDictionary(pair => pair.Key, pair => pair.Value.ToString()))));
             var context = new MauiContext(new HostServices(mauiApp.Services, OnDialogOpened));
             var app = mauiApp.Services.GetRequiredService<IApplication>();
             IPlatformApplication.Current = new HostPlatformApplication { Services = mauiApp.Services, Application = app };
@@ -95,7 +100,12 @@ namespace PeltaVex.Host
             // Pages are shown by the platform: they are "platform enabled" (else their dialogs wait for a
             // platform that never comes), and the window's alert manager is subscribed (MAUI does that when
             // the window's page gets a handler; the host's pages have none).
-            Window.DescendantAdded += (_, e) => EnablePages(e.Element);
+            Window.DescendantAdded += (_, e) =>
+            {
+                EnablePages(e.Element);
+                if (e.Element is CarouselView carousel)
+                    FollowPosition(carousel);
+            };
             Window.PropertyChanged += (_, e) =>
             {
                 if (e.PropertyName == nameof(Window.Page))
@@ -124,6 +134,34 @@ namespace PeltaVex.Host
             if (element == Window && Window.Handler != null && AlertManager.GetValue(Window) is { } manager
                 && manager.GetType().GetProperty("Subscription")?.GetValue(manager) == null)
                 manager.GetType().GetMethod("Subscribe")!.Invoke(manager, null);
+        }
+
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<CarouselView, object> FollowedCarousels = new();
+
+        /// <summary>
+        /// A carousel's platform view shows the item at Position and reports it as CurrentItem
+        /// (CurrentItemChanged); the host has no platform view, so it does that part here.
+        /// </summary>
+        private static void FollowPosition(CarouselView carousel)
+        {
+            if (FollowedCarousels.TryGetValue(carousel, out _))
+                return;
+            FollowedCarousels.Add(carousel, null);
+            void Sync()
+            {
+                var items = carousel.ItemsSource?.Cast<object>().ToList();
+                if (items == null || items.Count == 0)
+                    return;
+                var current = items[Math.Clamp(carousel.Position, 0, items.Count - 1)];
+                if (!Equals(carousel.CurrentItem, current))
+                    carousel.CurrentItem = current;
+            }
+            carousel.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName is nameof(CarouselView.Position) or nameof(ItemsView.ItemsSource))
+                    Sync();
+            };
+            Sync();
         }
 
         private void OnDialogOpened(HostDialog dialog)
@@ -171,12 +209,16 @@ namespace PeltaVex.Host
             }
         }
 
-        /// <summary>The number of the first control whose line contains <paramref name="text"/> in the last render (0 = none).</summary>
-        public int Find(string text)
+        /// <summary>
+        /// The number of the first control (or the <paramref name="occurrence"/>-th, counting from 1) whose line
+        /// contains <paramref name="text"/>, in a new render (0 = none).
+        /// </summary>
+        public int Find(string text, int occurrence = 1)
         {
             var lines = Render().Split('\n');
             foreach (var line in lines.Select(l => l.Trim()))
-                if (line.StartsWith('[') && line.Contains(text, StringComparison.Ordinal) && int.TryParse(line[1..line.IndexOf(']')], out var n))
+                if (line.StartsWith('[') && line.Contains(text, StringComparison.Ordinal) && int.TryParse(line[1..line.IndexOf(']')], out var n)
+                    && --occurrence == 0)
                     return n;
             return 0;
         }

@@ -341,6 +341,7 @@ namespace PeltaVex.Host
                 SelectableItemsView { SelectionMode: SelectionMode.Single } s => Equals(s.SelectedItem, item),
                 SelectableItemsView { SelectionMode: SelectionMode.Multiple } s => s.SelectedItems?.Contains(item) == true,
                 ListView l => Equals(l.SelectedItem, item),
+                CarouselView c => Equals(c.CurrentItem, item), // the item the carousel shows
                 _ => false,
             };
             var prefix = selected ? "item *:" : "item:";

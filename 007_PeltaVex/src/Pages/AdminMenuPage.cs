@@ -9,7 +9,8 @@ namespace PeltaVex.Pages;
 
 /// <summary>
 /// Admin screen built as a table: one section showing the installed version and build, and a "Main"
-/// section whose cells run the view model's export and server-url commands.
+/// section whose cells run the view model's export and server-url commands and open the admin API
+/// and admin UI pages.
 /// </summary>
 public class AdminMenuPage : BaseTablePage
 {
@@ -47,6 +48,16 @@ public class AdminMenuPage : BaseTablePage
                 {
                     Text = "View/Edit server url",
                     Command = ((AdminMenuViewModel)(object)ViewModel).UpdateServerUrlCommand,
+                },
+                new TextCell
+                {
+                    Text = "Admin API",
+                    Command = ((AdminMenuViewModel)(object)ViewModel).ShowAdminApiPageCommand,
+                },
+                new TextCell
+                {
+                    Text = "Admin UI",
+                    Command = ((AdminMenuViewModel)(object)ViewModel).ShowAdminUIPageCommand,
                 },
             }
         };

@@ -75,6 +75,7 @@ public static class AppResources
 
     // clientlist_
     public static string clientlist_search => "Search";
+    public static string clientlist_title => "Clients";
 
     // common_
     public static string common_title => "PeltaVex";
@@ -126,6 +127,8 @@ public static class AppResources
 
     // home_
     public static string home_doneservices => "Completed services";
+    public static string home_logout => "Log out";
+    public static string home_messages => "Messages";
     public static string home_new_messages => "You have new messages.";
     public static string home_operationalplan => "Operations plan";
 
@@ -145,6 +148,9 @@ public static class AppResources
     public static string licenses_exceeded_title => "Licence limit reached";
 
     // login_
+    public static string login_admin_password_message => "Enter the password of the admin menu.";
+    public static string login_admin_password_title => "Admin menu";
+    public static string login_admin_password_wrong => "Wrong admin password.";
     public static string login_company_id_required => "Please enter the company ID.";
     public static string login_companyid_hint => "Company ID";
     public static string login_password_hint => "Password";
@@ -205,9 +211,18 @@ public static class AppResources
     public static string signature_required_message => "Please sign before saving.";
 
     // toast_
+    public static string toast_accesstokenexpired => "Your login has expired. Please log in again.";
     public static string toast_attachment_size_is_too_big => "The attachment is too large.";
+    public static string toast_companyunknown => "The company ID is unknown.";
     public static string toast_error => "An error occurred.";
+    public static string toast_errorwhiledownloading => "The data could not be downloaded.";
     public static string toast_featureTime => "Times in the future are not allowed. The time was set to now.";
+    public static string toast_loginunknownpassword => "Unknown user or wrong password.";
+    public static string toast_nointernetconnection => "No internet connection.";
+    public static string toast_noserverconnectionavailable => "The server cannot be reached.";
+    public static string toast_serverError => "The server reported an error. Please try again later.";
+    public static string toast_staffunknown => "The personnel number is unknown.";
+    public static string toast_timeout => "The server did not answer in time.";
     public static string toast_timespanfailure => "The end time must be after the start time.";
     public static string toast_unknownerror => "An unknown error occurred.";
 

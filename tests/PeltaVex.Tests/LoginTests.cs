@@ -1,0 +1,136 @@
+using CommunityToolkit.Maui.Alerts;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Maui.Networking;
+using PeltaVex.Backend;
+using PeltaVex.Core.Interfaces;
+using PeltaVex.Core.Localization;
+using PeltaVex.Core.Models.DataBase;
+using PeltaVex.Core.Services.Network;
+using PeltaVex.Host;
+using PeltaVex.Infrastructure.Interfaces;
+using PeltaVex.Pages;
+using DevicePlatform = PeltaVex.Host.DevicePlatform;
+
+namespace PeltaVex.Tests;
+
+/// <summary>
+/// Job 2: the login as a user does it on the device stand-in, against the server stand-in on a free
+/// port: company id and personnel number, then user id and password, then the first sync and the
+/// main page; and the login's refusals.
+/// </summary>
+public sealed class LoginTests : IAsyncLifetime
+{
+    private readonly string _dataDirectory = Path.Combine(Path.GetTempPath(), $"peltavex-login-{Guid.NewGuid():N}");
+    private readonly string _infoBackendUrl = Environment.GetEnvironmentVariable(InfoBackendApiService.InfoBackendUrlVariable);
+    private WebApplication _server;
+    private HostConsole _host;
+
+    public async Task InitializeAsync()
+    {
+        _server = await BackendServer.StartAsync();
+        Environment.SetEnvironmentVariable(InfoBackendApiService.InfoBackendUrlVariable, _server.BaseAddress());
+        DevicePlatform.Install(_dataDirectory);
+        HostConnectivity.Instance.SetNetworkAccess(NetworkAccess.Internet);
+        _host = await HostConsole.StartAsync(MauiProgram.CreateMauiApp);
+    }
+
+    public async Task DisposeAsync()
+    {
+        await _host.Services.GetRequiredService<IDatabaseService>().DisposeAsync();
+        Directory.Delete(_dataDirectory, true);
+        Environment.SetEnvironmentVariable(InfoBackendApiService.InfoBackendUrlVariable, _infoBackendUrl);
+        await _server.DisposeAsync();
+    }
+
+    [Fact]
+    public async Task The_seeded_user_logs_in_and_reaches_the_main_page_with_the_data()
+    {
+        await LogIn("4711", "Secret1");
+
+        Assert.True(await _host.WaitForTextAsync("(MainPage)", TimeSpan.FromSeconds(30)), _host.Render());
+        Assert.IsType<MainPage>(_host.CurrentPage);
+        Assert.True(await _host.WaitForTextAsync("== Anna Muster (MainPage) =="), _host.Render());
+        Assert.NotEmpty(await _host.Services.GetRequiredService<IDatabaseService>().GetAllAsync<Client>());
+        Assert.True(await _host.Services.GetRequiredService<ISettingsService>().GetIsLoggedIn());
+    }
+
+    [Fact]
+    public async Task A_wrong_password_gives_its_message_and_stays_on_the_login_page()
+    {
+        var toastBefore = Toast.Last;
+
+        await LogIn("4711", "wrong");
+
+        Assert.True(await Until(() => !ReferenceEquals(toastBefore, Toast.Last)));
+        Assert.Equal(AppResources.toast_loginunknownpassword, Toast.Last.Text);
+        Assert.IsType<LoginPage>(_host.CurrentPage);
+        Assert.False(await _host.Services.GetRequiredService<ISettingsService>().GetIsLoggedIn());
+    }
+
+    [Fact]
+    public async Task An_empty_company_id_gives_the_forms_message()
+    {
+        await EnterOrganization(companyId: null, personnelNumber: "4711");
+
+        Assert.Contains(AppResources.login_company_id_required, _host.Render());
+        Assert.Contains("item *: Company ID", _host.Render());
+        Assert.Null(await _host.Services.GetRequiredService<ISettingsService>().GetServerUrl());
+    }
+
+    [Fact]
+    public async Task The_licence_refusal_gives_its_message_and_no_login()
+    {
+        // Both licences are held by users logged in on other devices.
+        var store = _server.Store();
+        Assert.Equal(LoginOutcome.Ok, store.Login("4711", "Secret1", "device-a", out _, out _));
+        Assert.Equal(LoginOutcome.Ok, store.Login("4712", "Pflege2", "device-b", out _, out _));
+
+        await LogIn("4713", "Spitex3");
+
+        Assert.True(await _host.WaitForTextAsync(AppResources.licenses_exceeded_title), _host.Render());
+        var dialog = Assert.Single(_host.Dialogs);
+        Assert.Equal(AppResources.licenses_exceeded_title, dialog.Title);
+        await _host.Execute("answer 1");
+        Assert.IsType<LoginPage>(_host.CurrentPage);
+        Assert.False(await _host.Services.GetRequiredService<ISettingsService>().GetIsLoggedIn());
+        Assert.DoesNotContain(4713, store.LicenceHolders());
+    }
+
+    /// <summary>
+    /// Both steps of the login page, as typed on the screen.
+    /// </summary>
+    private async Task LogIn(string personnelNumber, string password)
+    {
+        await EnterOrganization("2346", personnelNumber);
+        // The user step is shown with the checked staff member (a new device knows no names).
+        Assert.True(await _host.WaitForTextAsync($"item *: {personnelNumber}"), _host.Render());
+
+        await _host.Execute($"type {_host.Find("entry \"Password\"")} {password}");
+        // The user step's Login button: the second on the page.
+        await _host.Execute($"tap {_host.Find("button: Login", 2)}");
+    }
+
+    private async Task EnterOrganization(string companyId, string personnelNumber)
+    {
+        if (companyId != null)
+        {
+            await _host.Execute($"type {_host.Find("entry \"Company ID\"")} {companyId}");
+        }
+
+        await _host.Execute($"type {_host.Find("entry \"User name\"")} {personnelNumber}");
+        await _host.Execute($"tap {_host.Find("button: Login")}");
+    }
+
+    private static async Task<bool> Until(Func<bool> condition)
+    {
+        for (var end = DateTime.UtcNow.AddSeconds(10); !condition(); await Task.Delay(50))
+        {
+            if (DateTime.UtcNow > end)
+            {
+                return false;
+            }
+        }
+
+        return true;
+    }
+}
