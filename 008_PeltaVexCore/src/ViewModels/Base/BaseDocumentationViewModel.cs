@@ -18,10 +18,6 @@ namespace PeltaVex.Core.ViewModels.Base;
 /// </summary>
 public partial class BaseDocumentationViewModel : BaseNavigationViewModel
 {
-    // Texts that AppResources does not hold yet (old keys in brackets).
-    private const string NoInternetConnectionText = "No internet connection. The entry is saved on the device and will be uploaded later."; // toast_nointernetconnection
-    private const string ReloginText = "Your session has expired. Please log in again."; // dialog_reloginFailed
-
     /// <summary>
     /// The client whose documentation is open, shared by all documentation view models: the
     /// editors' parameters (MedicationParameter, UrineTestParameter...) carry no patient id, so
@@ -202,7 +198,7 @@ public partial class BaseDocumentationViewModel : BaseNavigationViewModel
                 await HandleUnauthorizedException();
                 return;
             case SyncResult.NoInternetConnection:
-                await DialogService.ShowToast(NoInternetConnectionText);
+                await DialogService.ShowToast(AppResources.toast_nointernetconnection);
                 break;
             case SyncResult.Error:
                 await DialogService.ShowToast(AppResources.toast_error);
@@ -224,7 +220,7 @@ public partial class BaseDocumentationViewModel : BaseNavigationViewModel
     /// </summary>
     public async Task HandleUnauthorizedException()
     {
-        await DialogService.DisplaySimpleAlert(AppResources.toast_error, ReloginText, AppResources.dialog_ok);
+        await DialogService.DisplaySimpleAlert(AppResources.toast_error, AppResources.toast_accesstokenexpired, AppResources.dialog_ok);
         await NavigationService.ShowLoginPage();
     }
 
