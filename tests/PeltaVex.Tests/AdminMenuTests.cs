@@ -42,7 +42,7 @@ public sealed class AdminMenuTests : IAsyncLifetime
         var zipPath = TallevioConstants.ZipDatabasePath;
 
         await Tap("Export database");
-        await WaitUntil(() => { lock (DevicePlatform.SharedFiles) return DevicePlatform.SharedFiles.Contains(zipPath); });
+        Assert.True(await TestDevice.Until(() => { lock (DevicePlatform.SharedFiles) return DevicePlatform.SharedFiles.Contains(zipPath); }));
 
         var header = ReadEntry(zipPath, TallevioConstants.ExportDbPassword, out var entry);
         Assert.Equal(TallevioConstants.DATABASE_FILENAME, entry.Name);
@@ -50,7 +50,7 @@ public sealed class AdminMenuTests : IAsyncLifetime
         Assert.Equal("SQLite format 3\0", Encoding.ASCII.GetString(header));
         Assert.Throws<ZipException>(() => ReadEntry(zipPath, "PeltaVex_0", out _));
         Assert.Throws<ZipException>(() => ReadEntry(zipPath, null, out _));
-        await WaitUntil(() => CommunityToolkit.Maui.Alerts.Toast.Last?.Text == "Database exported");
+        Assert.True(await TestDevice.Until(() => CommunityToolkit.Maui.Alerts.Toast.Last?.Text == "Database exported"));
     }
 
     [Fact]
@@ -68,7 +68,7 @@ public sealed class AdminMenuTests : IAsyncLifetime
 
         await Tap("View/Edit server url");
         await _host.Execute("answer http://127.0.0.1:5080");
-        await WaitUntil(() => settings.GetServerUrl().Result == "http://127.0.0.1:5080");
+        Assert.True(await TestDevice.Until(() => settings.GetServerUrl().Result == "http://127.0.0.1:5080"));
         Assert.Empty(_host.Dialogs);
     }
 
@@ -105,11 +105,5 @@ public sealed class AdminMenuTests : IAsyncLifetime
         var header = new byte[16];
         stream.ReadExactly(header);
         return header;
-    }
-
-    private static async Task WaitUntil(Func<bool> condition)
-    {
-        for (var end = DateTime.UtcNow.AddSeconds(10); !condition(); await Task.Delay(50))
-            Assert.True(DateTime.UtcNow < end, "timed out");
     }
 }

@@ -61,7 +61,7 @@ public sealed class LoginTests : IAsyncLifetime
 
         await LogIn("4711", "wrong");
 
-        Assert.True(await Until(() => !ReferenceEquals(toastBefore, Toast.Last)));
+        Assert.True(await TestDevice.Until(() => !ReferenceEquals(toastBefore, Toast.Last)));
         Assert.Equal(AppResources.toast_loginunknownpassword, Toast.Last.Text);
         Assert.IsType<LoginPage>(_host.CurrentPage);
         Assert.False(await _host.Services.GetRequiredService<ISettingsService>().GetIsLoggedIn());
@@ -119,18 +119,5 @@ public sealed class LoginTests : IAsyncLifetime
 
         await _host.Execute($"type {_host.Find("entry \"User name\"")} {personnelNumber}");
         await _host.Execute($"tap {_host.Find("button: Login")}");
-    }
-
-    private static async Task<bool> Until(Func<bool> condition)
-    {
-        for (var end = DateTime.UtcNow.AddSeconds(10); !condition(); await Task.Delay(50))
-        {
-            if (DateTime.UtcNow > end)
-            {
-                return false;
-            }
-        }
-
-        return true;
     }
 }

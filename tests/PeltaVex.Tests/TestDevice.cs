@@ -27,6 +27,19 @@ public sealed class TestDevice : IAsyncDisposable
 
     public T Get<T>() => Services.GetRequiredService<T>();
 
+    /// <summary>
+    /// Waits up to ten seconds for something the app does in the background; false if it never came.
+    /// </summary>
+    public static async Task<bool> Until(Func<bool> condition)
+    {
+        for (var end = DateTime.UtcNow.AddSeconds(10); !condition(); await Task.Delay(50))
+        {
+            if (DateTime.UtcNow > end)
+                return false;
+        }
+        return true;
+    }
+
     public async ValueTask DisposeAsync()
     {
         await Get<IDatabaseService>().DisposeAsync();
