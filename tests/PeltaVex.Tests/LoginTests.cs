@@ -1,15 +1,11 @@
 using CommunityToolkit.Maui.Alerts;
-using Microsoft.AspNetCore.Builder;
-using Microsoft.Maui.Networking;
 using PeltaVex.Backend;
 using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Localization;
 using PeltaVex.Core.Models.DataBase;
-using PeltaVex.Core.Services.Network;
 using PeltaVex.Host;
 using PeltaVex.Infrastructure.Interfaces;
 using PeltaVex.Pages;
-using DevicePlatform = PeltaVex.Host.DevicePlatform;
 
 namespace PeltaVex.Tests;
 
@@ -20,32 +16,21 @@ namespace PeltaVex.Tests;
 /// </summary>
 public sealed class LoginTests : IAsyncLifetime
 {
-    private readonly string _dataDirectory = Path.Combine(Path.GetTempPath(), $"peltavex-login-{Guid.NewGuid():N}");
-    private readonly string _infoBackendUrl = Environment.GetEnvironmentVariable(InfoBackendApiService.InfoBackendUrlVariable);
-    private WebApplication _server;
+    private SignedInHost _device;
     private HostConsole _host;
 
     public async Task InitializeAsync()
     {
-        _server = await BackendServer.StartAsync();
-        Environment.SetEnvironmentVariable(InfoBackendApiService.InfoBackendUrlVariable, _server.BaseAddress());
-        DevicePlatform.Install(_dataDirectory);
-        HostConnectivity.Instance.SetNetworkAccess(NetworkAccess.Internet);
-        _host = await HostConsole.StartAsync(MauiProgram.CreateMauiApp);
+        _device = await SignedInHost.StartAsync();
+        _host = _device.Host;
     }
 
-    public async Task DisposeAsync()
-    {
-        await _host.Services.GetRequiredService<IDatabaseService>().DisposeAsync();
-        Directory.Delete(_dataDirectory, true);
-        Environment.SetEnvironmentVariable(InfoBackendApiService.InfoBackendUrlVariable, _infoBackendUrl);
-        await _server.DisposeAsync();
-    }
+    public async Task DisposeAsync() => await _device.DisposeAsync();
 
     [Fact]
     public async Task The_seeded_user_logs_in_and_reaches_the_main_page_with_the_data()
     {
-        await LogIn("4711", "Secret1");
+        await _device.LogIn("4711", "Secret1");
 
         Assert.True(await _host.WaitForTextAsync("(MainPage)", TimeSpan.FromSeconds(30)), _host.Render());
         Assert.IsType<MainPage>(_host.CurrentPage);
@@ -59,7 +44,7 @@ public sealed class LoginTests : IAsyncLifetime
     {
         var toastBefore = Toast.Last;
 
-        await LogIn("4711", "wrong");
+        await _device.LogIn("4711", "wrong");
 
         Assert.True(await TestDevice.Until(() => !ReferenceEquals(toastBefore, Toast.Last)));
         Assert.Equal(AppResources.toast_loginunknownpassword, Toast.Last.Text);
@@ -70,7 +55,7 @@ public sealed class LoginTests : IAsyncLifetime
     [Fact]
     public async Task An_empty_company_id_gives_the_forms_message()
     {
-        await EnterOrganization(companyId: null, personnelNumber: "4711");
+        await _device.EnterOrganization(companyId: null, personnelNumber: "4711");
 
         Assert.Contains(AppResources.login_company_id_required, _host.Render());
         Assert.Contains("item *: Company ID", _host.Render());
@@ -81,11 +66,11 @@ public sealed class LoginTests : IAsyncLifetime
     public async Task The_licence_refusal_gives_its_message_and_no_login()
     {
         // Both licences are held by users logged in on other devices.
-        var store = _server.Store();
+        var store = _device.Server.Store();
         Assert.Equal(LoginOutcome.Ok, store.Login("4711", "Secret1", "device-a", out _, out _));
         Assert.Equal(LoginOutcome.Ok, store.Login("4712", "Pflege2", "device-b", out _, out _));
 
-        await LogIn("4713", "Spitex3");
+        await _device.LogIn("4713", "Spitex3");
 
         Assert.True(await _host.WaitForTextAsync(AppResources.licenses_exceeded_title), _host.Render());
         var dialog = Assert.Single(_host.Dialogs);
@@ -94,30 +79,5 @@ public sealed class LoginTests : IAsyncLifetime
         Assert.IsType<LoginPage>(_host.CurrentPage);
         Assert.False(await _host.Services.GetRequiredService<ISettingsService>().GetIsLoggedIn());
         Assert.DoesNotContain(4713, store.LicenceHolders());
-    }
-
-    /// <summary>
-    /// Both steps of the login page, as typed on the screen.
-    /// </summary>
-    private async Task LogIn(string personnelNumber, string password)
-    {
-        await EnterOrganization("2346", personnelNumber);
-        // The user step is shown with the checked staff member (a new device knows no names).
-        Assert.True(await _host.WaitForTextAsync($"item *: {personnelNumber}"), _host.Render());
-
-        await _host.Execute($"type {_host.Find("entry \"Password\"")} {password}");
-        // The user step's Login button: the second on the page.
-        await _host.Execute($"tap {_host.Find("button: Login", 2)}");
-    }
-
-    private async Task EnterOrganization(string companyId, string personnelNumber)
-    {
-        if (companyId != null)
-        {
-            await _host.Execute($"type {_host.Find("entry \"Company ID\"")} {companyId}");
-        }
-
-        await _host.Execute($"type {_host.Find("entry \"User name\"")} {personnelNumber}");
-        await _host.Execute($"tap {_host.Find("button: Login")}");
     }
 }
