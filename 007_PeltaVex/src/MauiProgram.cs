@@ -61,6 +61,7 @@ public static class MauiProgram
         services.AddSingleton<INetworkDataService, NetworkDataService>();
         services.AddSingleton<IInfoBackendApiService, InfoBackendApiService>();
         services.AddSingleton<IDocumentService, DocumentService>();
+        services.AddSingleton<IOpenFilesService, OpenFilesService>();
         services.AddSingleton<IExportDataBaseService, ExportDataBaseService>();
         services.AddSingleton<ExportDataService>();
         services.AddSingleton<IExportDataService>(sp => sp.GetRequiredService<ExportDataService>());

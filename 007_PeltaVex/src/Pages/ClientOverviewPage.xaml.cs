@@ -23,6 +23,12 @@ public partial class ClientOverviewPage : TallevioContentPage
         Shell.SetTabBarIsVisible(this, false);
 
         ViewModel = clientOverviewViewModel;
+
+        DocumentsCollectionView.ItemTemplate = new DataTemplate(CreateDocumentItem);
+        Ext5Label.SetBinding(Label.TextProperty, CreateExt5Binding());
+        Ext6Label.SetBinding(Label.TextProperty, CreateExt6Binding());
+        Ext7Label.SetBinding(Label.TextProperty, CreateExt7Binding());
+        Ext8Label.SetBinding(Label.TextProperty, CreateExt8Binding());
     }
 
     private void MainTabViewOnSizeChanged(object sender, EventArgs e)

@@ -71,6 +71,9 @@ public static class AppResources
     public static string careplanningdetails_title => "Care planning entry";
 
     // clientdata_
+    public static string clientdata_additionalservices => "Additional services";
+    public static string clientdata_caredocumentation => "Care documentation";
+    public static string clientdata_documents => "Documents";
     public static string clientdata_progress => "Progress report";
 
     // clientlist_
@@ -90,6 +93,8 @@ public static class AppResources
     public static string dialog_comparedatemessage => "The selected date is not today. Record the service for today instead?";
     public static string dialog_current_password => "Current password";
     public static string dialog_datestart => "Start date";
+    public static string dialog_deleteservice_message => "Do you want to delete this service?";
+    public static string dialog_deleteservice_title => "Delete service";
     public static string dialog_deletesignature_message => "Do you want to delete the signature?";
     public static string dialog_deletesignature_title => "Delete signature";
     public static string dialog_done => "Done";
@@ -215,6 +220,7 @@ public static class AppResources
     public static string toast_attachment_size_is_too_big => "The attachment is too large.";
     public static string toast_companyunknown => "The company ID is unknown.";
     public static string toast_error => "An error occurred.";
+    public static string toast_error_openappintentfailed => "No app on this device can open this file.";
     public static string toast_errorwhiledownloading => "The data could not be downloaded.";
     public static string toast_featureTime => "Times in the future are not allowed. The time was set to now.";
     public static string toast_loginunknownpassword => "Unknown user or wrong password.";
