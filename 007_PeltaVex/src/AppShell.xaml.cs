@@ -100,7 +100,10 @@ public partial class AppShell : Shell
         // dictionary is complete.
         foreach (var route in Routes)
         {
-            Routing.RegisterRoute(route.Key, route.Value);
+            // The main page is a root of the shell (AppShell.xaml); a global route of the same
+            // name would make every location below it ambiguous, so popping a popup there failed.
+            if (route.Key != nameof(MainViewModel))
+                Routing.RegisterRoute(route.Key, route.Value);
         }
     }
 
