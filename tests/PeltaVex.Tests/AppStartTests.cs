@@ -1,4 +1,5 @@
 using Microsoft.Maui.Controls;
+using PeltaVex.Core.ViewModels;
 using PeltaVex.Host;
 using PeltaVex.Infrastructure.Interfaces;
 using PeltaVex.Pages;
@@ -64,7 +65,8 @@ public sealed class AppStartTests : IAsyncLifetime
             .GetValue(shell)!;
         Assert.Equal(36, routes.Count);
 
-        foreach (var (route, pageType) in routes)
+        // The main page is a root of the shell (AppShell.xaml), not a global route.
+        foreach (var (route, pageType) in routes.Where(r => r.Key != nameof(MainViewModel)))
         {
             var page = HostConsole.Dispatcher.Invoke(() => Routing.GetOrCreateContent(route, _host.Services));
             Assert.IsType(pageType, page);
