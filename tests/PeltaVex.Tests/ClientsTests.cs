@@ -1,5 +1,8 @@
 using PeltaVex.Backend;
+using PeltaVex.Core.Constants;
+using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Localization;
+using PeltaVex.Core.Models.DataBase;
 using PeltaVex.Core.ViewModels;
 using PeltaVex.Core.ViewModels.CareDocumentation;
 using PeltaVex.Host;
@@ -73,6 +76,28 @@ public sealed class ClientsTests : IAsyncLifetime
         await Tap("item: Arztbericht.pdf");
         Assert.Equal(AppResources.toast_errorwhiledownloading, Assert.Single(_host.Dialogs).Message);
         Assert.EndsWith("Pflegebericht.txt", LastOpened());
+    }
+
+    [Fact]
+    public async Task An_additional_service_of_the_client_is_listed_and_deleted_by_a_long_press_after_the_confirmation()
+    {
+        var data = _device.Get<IDataManagerService>();
+        var database = _device.Get<IDatabaseService>();
+        var service = (await database.GetAllAsync<Service>()).First(s => s.ServerId != null);
+        var day = await data.GetChoosenDateForDataBase();
+        Assert.True(await data.AddNewService(service, 101, day, day.AddHours(9), day.AddHours(10), "1", "", true, true, null,
+            (int)ServiceData.ServiceType.Additional));
+
+        await Tap("Meier, Hedwig");
+        await Tap("button: Additional services");
+        Assert.Contains($"item: {service.Name} | 09:00 - 10:00", _host.Render());
+        await _host.Execute($"long {_host.Find(service.Name)}");
+        Assert.Equal(AppResources.dialog_deleteservice_title, Assert.Single(_host.Dialogs).Title);
+        await _host.Execute($"answer {AppResources.dialog_ok}");
+        await _host.SettleAsync();
+
+        Assert.DoesNotContain(service.Name, _host.Render());
+        Assert.DoesNotContain(await database.GetAllAsync<AddedService>(), a => a.ServiceType == (int)ServiceData.ServiceType.Additional);
     }
 
     [Fact]
