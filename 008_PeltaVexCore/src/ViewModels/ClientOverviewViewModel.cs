@@ -123,7 +123,8 @@ public partial class ClientOverviewViewModel : BaseDocumentationViewModel
 
     protected override int? GetPatientId(object navigationData)
     {
-        // With no parameter, the current client and key stay unchanged.
+        // The clients list and the operations plan open the overview with the client record's
+        // parameter; any other parameter is read as the base reads it.
         if (navigationData is ClientdataViewmodelParameter parameter)
         {
             this.Key = parameter.Key;
