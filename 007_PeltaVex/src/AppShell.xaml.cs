@@ -62,7 +62,8 @@ public partial class AppShell : Shell
         Routes.Add(nameof(AdminMenuViewModel), typeof(AdminMenuPage));
 	    Routes.Add(nameof(AdminApiViewModel), typeof(AdminMenuApiPage));
 	    Routes.Add(nameof(AdminUIViewModel), typeof(AdminMenuUIPage));
-	    Routes.Add(nameof(MainViewModel), typeof(MainPage));
+	    // MainViewModel is the route of the main page's ShellContent (AppShell.xaml): registered again
+	    // as a page route, it made every ".." below the main page ambiguous.
 	    Routes.Add(nameof(ClientsListViewModel), typeof(ClientsListPage));
 	    Routes.Add(nameof(AdminServicesViewModel), typeof(AdminServicesPage));
 	    Routes.Add(nameof(DoneServicesViewModel), typeof(DoneServicesPage));

@@ -57,6 +57,10 @@ public static class AppResources
     // adminserviceslist_
     public static string adminserviceslist_title => "Administrative services";
 
+    // back_
+    public static string back_popup_message => "Leave without saving? Your entries will be lost.";
+    public static string back_popup_title => "Leave";
+
     // careplanning_
     public static string careplanning_title => "Care planning";
 
@@ -117,10 +121,20 @@ public static class AppResources
     public static string empty_list => "No entries";
 
     // fallprotocol_
+    public static string fallprotocol_aid => "Aid";
     public static string fallprotocol_fallart => "Type of fall";
     public static string fallprotocol_fallcause => "Cause of fall";
     public static string fallprotocol_fallsite => "Place of fall";
+    public static string fallprotocol_falltime => "Time of the fall";
+    public static string fallprotocol_footwear => "Footwear";
+    public static string fallprotocol_injurysite => "Injury site";
+    public static string fallprotocol_injurytype => "Type of injury";
+    public static string fallprotocol_precautions => "Precautions";
+    public static string fallprotocol_relativesinformed => "Relatives informed";
+    public static string fallprotocol_save => "Save";
+    public static string fallprotocol_situationafter => "Situation after the fall";
     public static string fallprotocol_title => "Fall protocol";
+    public static string fallprotocol_witnesses => "Witnesses";
 
     // feature_
     public static string feature_not_implemented => "This feature is not available yet.";

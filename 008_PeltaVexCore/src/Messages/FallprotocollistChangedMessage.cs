@@ -1,15 +1,15 @@
-using MvvmCross.Plugin.Messenger;
-
 namespace PeltaVex.Core.Messages
 {
     /// <summary>
-    /// Carries no payload; receivers reload the fall protocol list.
+    /// Carries no payload; receivers reload the fall protocol list. Sent with WeakReferenceMessenger.Default.
     /// </summary>
-    public class FallprotocollistChangedMessage : MvxMessage
+    public class FallprotocollistChangedMessage
     {
         public FallprotocollistChangedMessage(object sender)
-            : base(sender)
         {
+            Sender = sender;
         }
+
+        public object Sender { get; }
     }
 }

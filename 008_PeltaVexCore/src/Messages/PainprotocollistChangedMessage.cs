@@ -1,15 +1,15 @@
-using MvvmCross.Plugin.Messenger;
-
 namespace PeltaVex.Core.Messages
 {
     /// <summary>
-    /// Carries no payload; receivers reload the pain protocol list.
+    /// Carries no payload; receivers reload the pain protocol list. Sent with WeakReferenceMessenger.Default.
     /// </summary>
-    public class PainprotocollistChangedMessage : MvxMessage
+    public class PainprotocollistChangedMessage
     {
         public PainprotocollistChangedMessage(object sender)
-            : base(sender)
         {
+            Sender = sender;
         }
+
+        public object Sender { get; }
     }
 }
