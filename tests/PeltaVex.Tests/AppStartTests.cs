@@ -62,7 +62,8 @@ public sealed class AppStartTests : IAsyncLifetime
         var routes = (Dictionary<string, Type>)typeof(AppShell)
             .GetProperty("Routes", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
             .GetValue(shell)!;
-        Assert.Equal(36, routes.Count);
+        // The main page is the ShellContent route MainViewModel (AppShell.xaml), not a page route.
+        Assert.Equal(35, routes.Count);
 
         foreach (var (route, pageType) in routes)
         {

@@ -198,6 +198,9 @@ public static class AppResources
     public static string medication_weekdays_lower => "Weekdays";
 
     // painprotocol_
+    public static string painprotocol_item1 => "Kind of pain";
+    public static string painprotocol_item2 => "Character of the pain";
+    public static string painprotocol_item3 => "Location of the pain";
     public static string painprotocol_title => "Pain protocol";
 
     // password_

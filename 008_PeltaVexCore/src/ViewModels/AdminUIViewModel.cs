@@ -22,7 +22,7 @@ namespace PeltaVex.Core.ViewModels
         /// suffix for binding.
         /// </summary>
         [RelayCommand]
-        private async Task ShowMainPage() => await NavigationService.NavigateToAsync<MainViewModel>();
+        private async Task ShowMainPage() => await NavigationService.ShowMainPage();
 
         [RelayCommand]
         private async Task ShowClientsListPage() => await NavigationService.NavigateToAsync<ClientsListViewModel>();

@@ -9,6 +9,7 @@ public partial class PainProtocolPage : TallevioContentPage
 	public PainProtocolPage(PainProtocolViewModel painProtocolViewModel)
 	{
 		InitializeComponent();
+        Content = CreateProtocolLayout();
         Shell.SetPresentationMode(this, PresentationMode.NotAnimated);
         Shell.SetTabBarIsVisible(this, false);
 
