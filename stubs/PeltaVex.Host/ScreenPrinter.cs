@@ -79,6 +79,9 @@ namespace PeltaVex.Host
             printer.Tabs(tabsOf);
             foreach (var item in page.ToolbarItems)
                 printer.Numbered(item, $"toolbar: {item.Text ?? item.IconImageSource?.ToString()}", item.IsEnabled);
+            // The Shell title bar of the page (its client name and add/done buttons, where it has one).
+            if (Shell.GetTitleView(page) is View titleView)
+                printer.Visit(titleView, 0);
             printer.Visit(page, 0);
             foreach (var line in printer._lines)
                 sb.Append(' ', line.Indent * 2).AppendLine(line.Text);

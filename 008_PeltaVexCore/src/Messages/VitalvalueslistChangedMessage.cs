@@ -1,14 +1,11 @@
-using MvvmCross.Plugin.Messenger;
-
 namespace PeltaVex.Core.Messages
 {
     /// <summary>
     /// Carries no payload; receivers reload the vital values list.
     /// </summary>
-    public class VitalvalueslistChangedMessage : MvxMessage
+    public class VitalvalueslistChangedMessage
     {
         public VitalvalueslistChangedMessage(object sender)
-            : base(sender)
         {
         }
     }

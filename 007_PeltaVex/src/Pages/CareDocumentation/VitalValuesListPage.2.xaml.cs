@@ -25,6 +25,8 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 		NameScope.SetNameScope(this, nameScope);
 
 		IsBusy = false;
+		// The item template (LoadDataTemplate) takes its converters and styles from the page's Resources.
+		Resources.MergedDictionaries.Add(Application.Current.Resources);
 
 		var backButtonBehavior = new BackButtonBehavior();
 		backButtonBehavior.SetBinding(BackButtonBehavior.CommandProperty, "BackPressedCommand");
@@ -135,16 +137,7 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 			EmptyViewTemplate = FindStaticResource("CollectionEmptyViewTemplate") as DataTemplate,
 			VerticalOptions = LayoutOptions.Fill,
 			StyleId = "CurrentCollectionView",
-			ItemTemplate = new DataTemplate(() =>
-			{
-				var radioButton = new RadioButton
-				{
-					StyleClass = new[] { "GroupedListRadioButton" },
-				};
-				radioButton.SetBinding(RadioButton.ContentProperty, new Binding("CreatedAt", stringFormat: "{0:dd.MM.yyyy}"));
-				radioButton.SetBinding(RadioButton.IsCheckedProperty, "IsSelected");
-				return radioButton;
-			}),
+			ItemTemplate = new DataTemplate(LoadDataTemplate),
 		};
 		nameScope.RegisterName("CurrentCollectionView", collectionView);
 		collectionView.SetBinding(ItemsView.ItemsSourceProperty, "VitalValuesList");

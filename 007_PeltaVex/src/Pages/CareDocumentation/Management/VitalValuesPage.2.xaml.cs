@@ -57,9 +57,10 @@ public partial class VitalValuesPage : TallevioContentPage
             CreateValueEntry("CurrentVitalValues.BloodpressureBem", Keyboard.Text),
             CreateValueEntry("CurrentVitalValues.Bloodsugar", Keyboard.Numeric),
             CreateValueEntry("CurrentVitalValues.BloodsugarBem", Keyboard.Text),
-            CreateValueEntry("CurrentVitalValues.Weight", Keyboard.Numeric),
+            CreateValueEntry(nameof(VitalValuesViewModel.Weight), Keyboard.Numeric),
             CreateValueEntry("CurrentVitalValues.WeightBem", Keyboard.Text),
-            CreateValueEntry("CurrentVitalValues.Height", Keyboard.Numeric),
+            CreateValueEntry(nameof(VitalValuesViewModel.Height), Keyboard.Numeric),
+            CreateVitalReserveSection(),
             bmiEntry
         };
         valuesLayout.SetBinding(VisualElement.IsEnabledProperty, nameof(VitalValuesViewModel.CanEdit));

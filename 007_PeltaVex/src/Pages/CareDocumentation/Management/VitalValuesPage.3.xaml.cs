@@ -2,30 +2,14 @@ using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Xaml;
 using PeltaVex.Pages.Base;
 using PeltaVex.Core.ViewModels.CareDocumentation.Management;
-using PeltaVex.Core.ViewModels.CareDocumentation.Overview;
 using PeltaVex.Core.Models.DataBase;
-using PeltaVex.Core.Models.CareDocumentation.FluidManagement;
-using PeltaVex.Core.Models.DataBase.CareDocumentation;
 using Microsoft.Maui.Controls.Shapes;
-using PeltaVex.Helpers;
 
 namespace PeltaVex.Pages.CareDocumentation.Management;
 
 [XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class VitalValuesPage : TallevioContentPage
 {
-	/// <summary>
-	/// Receives the view model already built, so the page creates none of its data and only shows
-	/// what the view model holds.
-	/// </summary>
-	public VitalValuesPage(VitalValuesViewModel viewModel)
-	{
-		InitializeComponent();
-		// Every binding set below is resolved against this context, so the pickers and the editor
-		// only show data once it has been assigned.
-		BindingContext = viewModel;
-	}
-
 	/// <summary>
 	/// Builds the pickers for bowel movement and the three spare values, plus the remark editor,
 	/// stacked top to bottom in the order listed.
