@@ -227,10 +227,18 @@ public static class AppResources
     public static string toast_unknownerror => "An unknown error occurred.";
 
     // urinetest_
+    public static string urinetest_bilirubin => "Bilirubin";
+    public static string urinetest_blood => "Blood";
+    public static string urinetest_expert => "Tested by";
+    public static string urinetest_glucose => "Glucose";
+    public static string urinetest_hemoglobin => "Hemoglobin";
+    public static string urinetest_ketone => "Ketones";
     public static string urinetest_lc => "Leukocytes";
+    public static string urinetest_nitrit => "Nitrite";
     public static string urinetest_ph => "pH";
     public static string urinetest_protein => "Protein";
     public static string urinetest_title => "Urine tests";
+    public static string urinetest_urobilinogen => "Urobilinogen";
 
     // vitalvalues_
     public static string vitalvalues_bloodpressure => "Blood pressure";

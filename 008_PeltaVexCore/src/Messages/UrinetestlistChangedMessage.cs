@@ -1,14 +1,11 @@
-using MvvmCross.Plugin.Messenger;
-
 namespace PeltaVex.Core.Messages
 {
     /// <summary>
     /// Sent to make the urine test list reload.
     /// </summary>
-    public class UrinetestlistChangedMessage : MvxMessage
+    public class UrinetestlistChangedMessage
     {
         public UrinetestlistChangedMessage(object sender)
-            :base(sender)
         {
         }
     }

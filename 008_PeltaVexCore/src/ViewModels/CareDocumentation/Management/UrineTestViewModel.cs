@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Localization;
+using PeltaVex.Core.Messages;
 using PeltaVex.Core.Models.DataBase;
 using PeltaVex.Core.ViewModels.Base;
 using PeltaVex.Infrastructure.Enums;
@@ -11,6 +12,7 @@ using PeltaVex.Infrastructure.Exceptions;
 using PeltaVex.Infrastructure.Helpers;
 using PeltaVex.Infrastructure.Interfaces;
 using PeltaVex.Infrastructure.Models.Parameters;
+using PeltaVex.Infrastructure.Services;
 
 namespace PeltaVex.Core.ViewModels.CareDocumentation.Management;
 
@@ -172,6 +174,7 @@ public partial class UrineTestViewModel : BaseDocumentationViewModel
         // from SelectedStartTime.
         SelectedStartDate = DateTime.Now;
         SelectedStartTime = DateTime.Now.TimeOfDay;
+        PropertyChanged += UrineTestViewModel_PropertyChanged;
     }
 
     private async Task ConfigureForDetailsMode(int urineTestId)
@@ -182,6 +185,14 @@ public partial class UrineTestViewModel : BaseDocumentationViewModel
 
         if (CurrentUrineTest != null)
         {
+            // Saved only when the flag changes, so reopening a read test writes nothing.
+            if (!CurrentUrineTest.EntryHasBeenRead)
+            {
+                CurrentUrineTest.EntryHasBeenRead = true;
+                await DataManager.UpdateUrineTest(CurrentUrineTest);
+                TallevioMessagingService.Send(new UrinetestlistChangedMessage(this));
+            }
+
             SelectedStartDate = CurrentUrineTest.Testdate;
             SelectedStartTime = CurrentUrineTest.Testdate.TimeOfDay;
 
@@ -314,6 +325,7 @@ public partial class UrineTestViewModel : BaseDocumentationViewModel
                 if (SelectedHemoglobin != null) CurrentUrineTest.Hemoglobin = SelectedHemoglobin.Designation;
 
                 result = await DataManager.AddNewUrinetest(CurrentUrineTest);
+                TallevioMessagingService.Send(new UrinetestlistChangedMessage(this));
             }
 
             // The popup is hidden before the result is handled. The finally block hides it again
