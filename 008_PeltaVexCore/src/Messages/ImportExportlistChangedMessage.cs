@@ -1,14 +1,11 @@
-using MvvmCross.Plugin.Messenger;
-
 namespace PeltaVex.Core.Messages
 {
     /// <summary>
     /// Carries no payload; receivers reload the import/export list.
     /// </summary>
-    public class ImportExportlistChangedMessage : MvxMessage
+    public class ImportExportlistChangedMessage
     {
         public ImportExportlistChangedMessage(object sender)
-            : base(sender)
         {
         }
     }

@@ -16,6 +16,14 @@ public partial class ImportExportPage : TallevioContentPage
         ViewModel = importExportViewModel;
     }
 
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+        // The form is in a delayed view (ImportExportPage.2), loaded once the page appears, as
+        // on the other documentation pages.
+        MainThread.BeginInvokeOnMainThread(() => CurrentDelayedContentView.LoadView());
+    }
+
     protected override bool OnBackButtonPressed()
     {
         var handled = base.OnBackButtonPressed();
