@@ -81,4 +81,27 @@ public interface IDataManagerService : IBaseMobileDataService
     /// (Value of MaxValue, with the group's name as Message).
     /// </summary>
     Task WriteServerData(Models.Api.Import.ServerData data, bool isInitialSync, IProgress<ProgressPopupInfo> progress);
+
+    /// <summary>
+    /// The server's messages (get_push_all): a message not yet held is inserted, and a colleague's
+    /// unread one counts for that colleague's badge; the device's own copy of a sent message
+    /// (id "0") takes the server's id instead of being stored twice.
+    /// </summary>
+    Task WriteAllMessagesToDb(List<PushMessage> messageList);
+
+    /// <summary>
+    /// Stores a message written by the user, as distinct from received ones.
+    /// </summary>
+    Task WriteOwnMessageToDb(PushMessage pushMessage);
+
+    Task MarkMessagesFromMessageTreeAsRead(string mid);
+
+    /// <summary>
+    /// Transfer 2: the server does not know yet that the message was read.
+    /// </summary>
+    Task MarkMessagesFromMessageTreeAsNotTransferedByMessageId(string mid);
+
+    Task UpdateStaffNewDate(int staffId, DateTime datum);
+
+    Task UpdateStaffSetAsRead(int staffId);
 }

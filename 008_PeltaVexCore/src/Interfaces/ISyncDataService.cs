@@ -16,4 +16,10 @@ public interface ISyncDataService
     /// data is in the database; NoInternetConnection, UnauthorizedError or Error otherwise.
     /// </summary>
     Task<SyncResult> SyncData(bool fullSync);
+
+    /// <summary>
+    /// The user's messages from the server (get_push_all) into the database; false when the server
+    /// gave none.
+    /// </summary>
+    Task<bool> SyncMessages();
 }

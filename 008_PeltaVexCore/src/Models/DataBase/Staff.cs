@@ -38,4 +38,10 @@ public class Staff : BaseItem
     /// </summary>
     [Ignore]
     public bool IsExpanded { get; set; }
+
+    /// <summary>
+    /// "Lastname, Firstname", as the messenger lists the colleagues.
+    /// </summary>
+    [Ignore]
+    public string FullNameWithComma => $"{Lastname}, {Firstname}";
 }

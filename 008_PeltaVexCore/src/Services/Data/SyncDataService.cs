@@ -76,6 +76,27 @@ public class SyncDataService : BaseService, ISyncDataService
         }
     }
 
+    public async Task<bool> SyncMessages()
+    {
+        await _gate.WaitAsync();
+        try
+        {
+            var response = await _networkDataService.AuthenticateAndGetPush();
+            if (response.IsSuccess && response.Messages != null)
+                await _dataManagerService.WriteAllMessagesToDb(response.Messages);
+            return response.IsSuccess;
+        }
+        catch (Exception e)
+        {
+            Log?.LogException("SyncDataService.SyncMessages error", e);
+            return false;
+        }
+        finally
+        {
+            _gate.Release();
+        }
+    }
+
     async Task<SyncResult> RunAsync(bool fullSync)
     {
         if (!ConnectivityHelper.IsConnectedToNetwork())
