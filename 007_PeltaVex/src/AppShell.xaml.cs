@@ -62,7 +62,8 @@ public partial class AppShell : Shell
         Routes.Add(nameof(AdminMenuViewModel), typeof(AdminMenuPage));
 	    Routes.Add(nameof(AdminApiViewModel), typeof(AdminMenuApiPage));
 	    Routes.Add(nameof(AdminUIViewModel), typeof(AdminMenuUIPage));
-	    Routes.Add(nameof(MainViewModel), typeof(MainPage));
+	    // MainViewModel is a root of the shell (AppShell.xaml); registered here as well, going back
+	    // from a page two levels above it failed as an ambiguous route.
 	    Routes.Add(nameof(ClientsListViewModel), typeof(ClientsListPage));
 	    Routes.Add(nameof(AdminServicesViewModel), typeof(AdminServicesPage));
 	    Routes.Add(nameof(DoneServicesViewModel), typeof(DoneServicesPage));

@@ -79,6 +79,8 @@ namespace PeltaVex.Host
             printer.Tabs(tabsOf);
             foreach (var item in page.ToolbarItems)
                 printer.Numbered(item, $"toolbar: {item.Text ?? item.IconImageSource?.ToString()}", item.IsEnabled);
+            if (Shell.GetTitleView(page) is { } titleView) // the title bar's own view (a search bar, a title)
+                printer.Visit(titleView, 0);
             printer.Visit(page, 0);
             foreach (var line in printer._lines)
                 sb.Append(' ', line.Indent * 2).AppendLine(line.Text);

@@ -65,13 +65,12 @@ public class MessagesDataProviderService : BaseDataProviderService, IMessagesDat
 
     public async Task<List<Staff>> StaffMatchingLastnameListSorted(int staffId, string filter)
     {
-        // Also matches the filter against the id as text. Sort order: most new messages first,
-        // then latest message, then last name.
-        return await GetTableQuery<Staff>().Where(x => x.Id != staffId && (
-             x.Lastname.Contains(filter) || x.Firstname.Contains(filter) || x.Id.ToString().Contains(filter)))
-            .OrderByDescending(x => x.NewMessagesCount)
-            .ThenByDescending(x => x.LastMessageDate)
-            .ThenBy(x => x.Lastname).ToListAsync();
+        // Also matches the filter against the id as text (in SQL: sqlite-net cannot translate
+        // Id.ToString()). Sort order: most new messages first, then latest message, then last name.
+        var like = $"%{filter}%";
+        return await ExecuteQueryAsync<Staff>(
+            "select * from Staff where Id <> ? and (Lastname like ? or Firstname like ? or cast(Id as text) like ?) " +
+            "order by NewMessagesCount desc, LastMessageDate desc, Lastname", staffId, like, like, like);
     }
 
     // Alle Messages einer Person
