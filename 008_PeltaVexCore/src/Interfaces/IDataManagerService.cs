@@ -83,9 +83,11 @@ public interface IDataManagerService : IBaseMobileDataService
     Task WriteServerData(Models.Api.Import.ServerData data, bool isInitialSync, IProgress<ProgressPopupInfo> progress);
 
     /// <summary>
-    /// The server's messages (get_push_all): a message not yet held is inserted, and a colleague's
-    /// unread one counts for that colleague's badge; the device's own copy of a sent message
-    /// (id "0") takes the server's id instead of being stored twice.
+    /// The server's messages (get_push_all), all the user's: a message not yet held is inserted, a
+    /// held one takes the server's read state, and the device's own copy of a sent message (id "0")
+    /// takes the server's id instead of being stored twice. Held messages the server does not list
+    /// are removed, except the user's own not yet sent; each colleague's count of new messages is
+    /// counted again.
     /// </summary>
     Task WriteAllMessagesToDb(List<PushMessage> messageList);
 

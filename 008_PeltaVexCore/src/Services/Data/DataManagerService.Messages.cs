@@ -14,28 +14,36 @@ public partial class DataManagerService
 	{
 		var currentStaffId = await GetCurrentStaffId();
 		var held = await GetTableQuery<PushMessage>().ToListAsync();
+		var kept = new List<PushMessage>();
 
 		foreach (var message in messageList)
 		{
-			if (held.Any(h => h.MessageId == message.MessageId))
-				continue;
-
-			var own = held.FirstOrDefault(h => h.MessageId == "0" && h.StaffId == message.StaffId && h.EID == message.EID && h.Message == message.Message);
-			if (own != null)
+			var row = held.FirstOrDefault(h => h.MessageId == message.MessageId)
+			          ?? held.FirstOrDefault(h => h.MessageId == "0" && h.StaffId == message.StaffId && h.EID == message.EID && h.Message == message.Message && !kept.Contains(h));
+			if (row == null)
 			{
-				own.MessageId = message.MessageId;
-				await ExecuteNonQueryAsync("update PushMessage set MessageId = ? where Id = ?", message.MessageId, own.Id);
+				await AddItemAsync(message);
+				if (message.StaffId != currentStaffId)
+				{
+					var date = DateTime.TryParseExact(message.Date, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var sent) ? sent : DateTime.Now;
+					await UpdateStaffNewDate(message.StaffId, date);
+				}
 				continue;
 			}
 
-			await AddItemAsync(message);
-			held.Add(message);
-			if (message.StaffId != currentStaffId && !message.IsViewed)
-			{
-				var date = DateTime.TryParseExact(message.Date, "dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var sent) ? sent : DateTime.Now;
-				await ExecuteNonQueryAsync("update Staff set NewMessagesCount = NewMessagesCount + 1, LastMessageDate = ? where Id = ?", date.ToUniversalTime(), message.StaffId);
-			}
+			kept.Add(row);
+			// A read mark the server has not had yet (Transfer 2) stays.
+			await ExecuteNonQueryAsync("update PushMessage set MessageId = ?, IsViewed = ? where Id = ?",
+				message.MessageId, message.IsViewed || row.Transfer == 2, row.Id);
 		}
+
+		// What the server does not list is not the user's (another user's on this device), except
+		// the user's own messages that have not reached the server.
+		foreach (var row in held.Except(kept).Where(h => !(h.MessageId == "0" && h.StaffId == currentStaffId)))
+			await DeleteItemAsync(row);
+
+		await ExecuteNonQueryAsync("update Staff set NewMessagesCount = (select count(*) from PushMessage " +
+			"where PushMessage.StaffId = Staff.Id and PushMessage.EID = ? and PushMessage.IsViewed = 0)", currentStaffId);
 	}
 
 	public async Task WriteOwnMessageToDb(PushMessage pushMessage)
