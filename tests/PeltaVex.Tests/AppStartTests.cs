@@ -62,7 +62,8 @@ public sealed class AppStartTests : IAsyncLifetime
         var routes = (Dictionary<string, Type>)typeof(AppShell)
             .GetProperty("Routes", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
             .GetValue(shell)!;
-        Assert.Equal(36, routes.Count);
+        // 36 routes less the main page's, which is the shell's own (AppShell.xaml).
+        Assert.Equal(35, routes.Count);
 
         foreach (var (route, pageType) in routes)
         {

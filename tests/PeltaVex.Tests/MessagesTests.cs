@@ -58,7 +58,7 @@ public sealed class MessagesTests : IAsyncLifetime
         var messenger = Assert.IsType<MessengerViewModel>(Assert.IsType<MessengerPage>(_host.CurrentPage).BindingContext);
 
         // Both colleagues have an unread message; the later one comes first.
-        Assert.True(await Lists(messenger, "", "Rossi", "Keller"));
+        Assert.True(await TestDevice.Until(() => messenger.StaffList.Select(s => s.Lastname).SequenceEqual(["Rossi", "Keller"])));
         Assert.True(await Lists(messenger, "kel", "Keller"));
         Assert.True(await Lists(messenger, "Carla", "Rossi"));
         Assert.True(await Lists(messenger, "4712", "Keller"));
