@@ -103,19 +103,19 @@ public partial class ChatViewModel : BaseNavigationViewModel
 
     public async Task RefreshMessageList()
     {
+        // Read first and shown at once, so that a second load (a push message) cannot interleave.
+        var messages = await _messagesDataProviderService.GetMessageListById(_currentComStaff);
         PushMessageList.Clear();
-
-        // Each unread message of the colleague is marked read, so one server request goes out
-        // per such message.
-        foreach (var pushMessage in await _messagesDataProviderService.GetMessageListById(_currentComStaff))
-        {
+        foreach (var pushMessage in messages)
             PushMessageList.Add(pushMessage);
-            if (pushMessage.StaffId == _currentComStaff && !pushMessage.IsViewed)
-                await MarkMessagesAsReadByMessageId(pushMessage.MessageId);
-        }
 
         if (PushMessageList.Count > 0)
             OnMessageAdded?.Invoke(PushMessageList[^1]);
+
+        // Each unread message of the colleague is marked read, so one server request goes out
+        // per such message.
+        foreach (var pushMessage in messages.Where(m => m.StaffId == _currentComStaff && !m.IsViewed))
+            await MarkMessagesAsReadByMessageId(pushMessage.MessageId);
     }
 
     private async Task MarkMessagesAsReadByMessageId(string mid)
