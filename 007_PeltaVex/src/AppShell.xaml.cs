@@ -62,7 +62,8 @@ public partial class AppShell : Shell
         Routes.Add(nameof(AdminMenuViewModel), typeof(AdminMenuPage));
 	    Routes.Add(nameof(AdminApiViewModel), typeof(AdminMenuApiPage));
 	    Routes.Add(nameof(AdminUIViewModel), typeof(AdminMenuUIPage));
-	    Routes.Add(nameof(MainViewModel), typeof(MainPage));
+	    // MainViewModel is the main ShellContent's route (AppShell.xaml), not a global one: both made every
+	    // location under the main page match twice, and back ("..") and modal pops failed there.
 	    Routes.Add(nameof(ClientsListViewModel), typeof(ClientsListPage));
 	    Routes.Add(nameof(AdminServicesViewModel), typeof(AdminServicesPage));
 	    Routes.Add(nameof(DoneServicesViewModel), typeof(DoneServicesPage));

@@ -79,6 +79,7 @@ namespace PeltaVex.Host
             printer.Tabs(tabsOf);
             foreach (var item in page.ToolbarItems)
                 printer.Numbered(item, $"toolbar: {item.Text ?? item.IconImageSource?.ToString()}", item.IsEnabled);
+            printer.Visit(Shell.GetTitleView(page), 0); // the Shell title bar's own view (client name, add/done buttons)
             printer.Visit(page, 0);
             foreach (var line in printer._lines)
                 sb.Append(' ', line.Indent * 2).AppendLine(line.Text);

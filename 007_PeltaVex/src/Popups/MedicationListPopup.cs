@@ -22,6 +22,8 @@ public partial class MedicationListPopup
         Resources.Add("medicationReserveStrokeThicknessConverter", new MedicationReserveStrokeThicknessConverter());
 
         BindingContext = ServiceHelper.Services?.GetService<MedicationListViewModel>();
+        // The view model is not a page's: it loads the list of the client opened last here.
+        _ = (BindingContext as MedicationListViewModel)?.OnAppearing();
 
         MedicationCollectionView = new CollectionView
         {

@@ -58,6 +58,9 @@ public static class AppResources
     public static string adminserviceslist_title => "Administrative services";
 
     // careplanning_
+    public static string careplanning_newitems => "New entries";
+    public static string careplanning_olditems => "Read entries";
+    public static string careplanning_stopitem => "Stop this entry?";
     public static string careplanning_title => "Care planning";
 
     // careplanningdetails_
@@ -166,16 +169,20 @@ public static class AppResources
     // medication_
     public static string medication_all => "All";
     public static string medication_begin => "Start";
+    public static string medication_copyentry => "Copy and stop";
     public static string medication_evening_uc => "Evening";
     public static string medication_friday => "Fri";
     public static string medication_info => "Info";
     public static string medication_midday_uc => "Midday";
+    public static string medication_modify => "Edit";
     public static string medication_monday => "Mon";
     public static string medication_morning_uc => "Morning";
     public static string medication_night_uc => "Night";
     public static string medication_saturday => "Sat";
     public static string medication_serving => "Administration";
     public static string medication_stop => "End";
+    public static string medication_stopentry => "Stop";
+    public static string medication_stopentry_dialog => "Stop this medication?";
     public static string medication_sunday => "Sun";
     public static string medication_thursday => "Thu";
     public static string medication_tuesday => "Tue";
