@@ -190,7 +190,8 @@ namespace CommunityToolkit.Maui.Behaviors
             base.OnAttachedTo(bindable);
             if (bindable is View view)
             {
-                _tap = new TapGestureRecognizer { Command = new Command(RaiseTap) };
+                // Without a Command a tap is not the behavior's (e.g. it goes to the list's selection).
+                _tap = new TapGestureRecognizer { Command = new Command(RaiseTap, () => Command != null) };
                 view.GestureRecognizers.Add(_tap);
             }
         }

@@ -403,7 +403,7 @@ namespace PeltaVex.Host
 
         private static bool SendTapped(View view)
         {
-            var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired <= 1).ToList();
+            var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired <= 1 && t.Command?.CanExecute(t.CommandParameter) != false).ToList();
             var send = typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
             foreach (var tap in taps)
                 send!.Invoke(tap, new object[] { view, (Func<IElement, Microsoft.Maui.Graphics.Point?>)(_ => null) });

@@ -2,7 +2,10 @@ using PeltaVex.Backend;
 using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.ViewModels.CareDocumentation;
 using PeltaVex.Core.ViewModels.CareDocumentation.Management;
+using CommunityToolkit.Maui.Alerts;
+using PeltaVex.Core.Localization;
 using PeltaVex.Host;
+using PeltaVex.Infrastructure.Enums;
 using PeltaVex.Infrastructure.Interfaces;
 using PeltaVex.Infrastructure.ViewModels;
 using PeltaVex.Infrastructure.ViewModelParameters;
@@ -103,5 +106,49 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
         Assert.DoesNotContain("image button", _host.Render());
         await Run($"long {_host.Find("Metformin 500 mg")}");
         Assert.Empty(_host.Dialogs);
+    }
+
+    [Fact]
+    public async Task A_care_planning_added_shows_in_its_list_and_is_edited_from_its_details()
+    {
+        await Open<CarePlanningListViewModel>(101);
+        Assert.True(await _host.WaitForTextAsync("Rollator bereitstellen") && await _host.WaitForTextAsync("image button"), _host.Render());
+
+        await Run($"tap {_host.Find("image button")}");
+        Assert.IsType<CarePlanningPage>(_host.CurrentPage);
+        await Run($"type {_host.Find("editor \"Core problem\"")} Schmerzen");
+        await Run($"type {_host.Find("editor \"Planned interventions\"")} Schmerzmittel nach Verordnung");
+        await Run($"tap {_host.Find("image button")}");
+
+        Assert.True(await _host.WaitForTextAsync("Schmerzmittel nach Verordnung"), _host.Render());
+        Assert.IsType<CarePlanningListPage>(_host.CurrentPage);
+        var stored = Assert.Single(_device.Server.Store().Rows("pflegeplanung"), r => (string)r["kernproblem1"] == "Schmerzen");
+        Assert.Equal("AM", (string)stored["initialen"]);
+
+        await Run($"tap {_host.Find("Schmerzmittel nach Verordnung")}");
+        var details = (CarePlanningViewModel)_host.CurrentPage.BindingContext;
+        Assert.Equal(CareDocumentsViewMode.Details, details.Mode);
+        await Run($"tap {_host.Find("image button")}");
+        Assert.Equal(CareDocumentsViewMode.EditFromDetails, details.Mode);
+        await Run($"type {_host.Find("editor \"Final evaluation\"")} Ziel erreicht");
+        await Run($"tap {_host.Find("image button")}");
+
+        Assert.True(await TestDevice.Until(() => details.Mode == CareDocumentsViewMode.Details), _host.Render());
+        Assert.Contains("Ziel erreicht", _host.Render());
+        Assert.True(await TestDevice.Until(() => _device.Server.Store().Rows("pflegeplanung").Any(r => (string)r["schlussevaluation"] == "Ziel erreicht" && (string)r["kernproblem1"] == "Schmerzen")));
+    }
+
+    [Fact]
+    public async Task A_care_planning_time_in_the_future_is_set_back_to_now()
+    {
+        await Open<CarePlanningListViewModel>(101);
+        Assert.True(await _host.WaitForTextAsync("image button"), _host.Render());
+        await Run($"tap {_host.Find("image button")}");
+        var page = (CarePlanningViewModel)_host.CurrentPage.BindingContext;
+
+        page.SelectedStartTime = DateTime.Now.TimeOfDay.Add(TimeSpan.FromHours(1));
+
+        Assert.True(page.SelectedStartDate.Date + page.SelectedStartTime <= DateTime.Now);
+        Assert.True(await TestDevice.Until(() => Toast.Last?.Text == AppResources.toast_featureTime));
     }
 }

@@ -57,6 +57,10 @@ public static class AppResources
     // adminserviceslist_
     public static string adminserviceslist_title => "Administrative services";
 
+    // back_
+    public static string back_popup_message => "Leave without saving?";
+    public static string back_popup_title => "Back";
+
     // careplanning_
     public static string careplanning_newitems => "New entries";
     public static string careplanning_olditems => "Read entries";

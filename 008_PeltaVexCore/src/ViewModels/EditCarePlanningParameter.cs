@@ -1,18 +1,18 @@
-using PeltaVex.Core.Models;
+using PeltaVex.Core.Models.DataBase;
+using PeltaVex.Infrastructure.Enums;
 
-namespace PeltaVex.Core.ViewModels
+namespace PeltaVex.Core.ViewModels;
+
+/// <summary>
+/// Immutable navigation payload: the mode of the care planning page and its entry (none to add).
+/// </summary>
+public class EditCarePlanningParameter
 {
-    /// <summary>
-    /// Immutable navigation payload: the edit mode and the care-planning entry to edit.
-    /// </summary>
-    public class EditCarePlanningParameter
+    public CareDocumentsViewMode EditMode { get; }
+    public CarePlanning Item { get; }
+    public EditCarePlanningParameter(CareDocumentsViewMode editMode, CarePlanning item)
     {
-        public CarePlanningEditMode EditMode { get; }
-        public CarePlanning Item { get; }
-        public EditCarePlanningParameter(CarePlanningEditMode editMode, CarePlanning item)
-        {
-            EditMode = editMode;
-            Item = item;
-        }
+        EditMode = editMode;
+        Item = item;
     }
 }

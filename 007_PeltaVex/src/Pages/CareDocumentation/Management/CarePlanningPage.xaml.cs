@@ -18,6 +18,14 @@ public partial class CarePlanningPage : TallevioContentPage
         ViewModel = carePlanningViewModel;
     }
 
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+
+        // The form is in the delayed view of the code-built part (.2), loaded as the list pages load theirs.
+        MainThread.BeginInvokeOnMainThread(() => CurrentDelayedContentView.LoadView());
+    }
+
     /// <summary>
     /// Always returns true, so the platform never closes the modal page itself; leaving it is up to
     /// the documentation view model's back command.
