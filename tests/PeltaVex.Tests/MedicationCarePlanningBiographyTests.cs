@@ -97,15 +97,22 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
     }
 
     [Fact]
-    public async Task Without_the_write_right_of_its_position_medication_offers_no_add_and_no_long_tap_menu()
+    public async Task Without_the_write_right_of_their_positions_the_screens_offer_no_add_no_long_tap_menu_and_no_save()
     {
-        await _device.Get<ISettingsService>().SetPermissions(Permissions('1', '3', '3'));
+        await _device.Get<ISettingsService>().SetPermissions(Permissions('1', '1', '1'));
         await Open<MedicationListViewModel>(101);
         Assert.True(await _host.WaitForTextAsync("Metformin 500 mg"), _host.Render());
-
         Assert.DoesNotContain("image button", _host.Render());
         await Run($"long {_host.Find("Metformin 500 mg")}");
         Assert.Empty(_host.Dialogs);
+
+        await Open<CarePlanningListViewModel>(101);
+        Assert.True(await _host.WaitForTextAsync("Rollator bereitstellen"), _host.Render());
+        Assert.DoesNotContain("image button", _host.Render());
+
+        await Open<BiographyViewModel>(101);
+        Assert.True(await _host.WaitForTextAsync("Karl Meier"), _host.Render());
+        Assert.Contains("button: Save (disabled)", _host.Render());
     }
 
     [Fact]
@@ -150,5 +157,22 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
 
         Assert.True(page.SelectedStartDate.Date + page.SelectedStartTime <= DateTime.Now);
         Assert.True(await TestDevice.Until(() => Toast.Last?.Text == AppResources.toast_featureTime));
+    }
+
+    [Fact]
+    public async Task The_biography_is_edited_and_saved_with_its_death_dates_ending_today()
+    {
+        await Open<BiographyViewModel>(101);
+        Assert.IsType<BiographyPage>(_host.CurrentPage);
+        Assert.True(await _host.WaitForTextAsync("Karl Meier"), _host.Render());
+
+        await Run($"type {_host.Find("Karl Meier")} Karl Meier-Huber");
+        await Run($"date {_host.Find("date: 1975-04-12")} 2999-01-01");
+        await Run($"tap {_host.Find("button: Save")}");
+
+        Assert.True(await TestDevice.Until(() => _device.Server.Store().Rows("biografie").Any(r => (string)r["vater"] == "Karl Meier-Huber")), _host.Render());
+        var biography = ((BiographyViewModel)_host.CurrentPage.BindingContext).Biography;
+        Assert.Equal("Karl Meier-Huber", biography.Father);
+        Assert.Equal(DateTime.Today, biography.FatherDeathDate);
     }
 }
