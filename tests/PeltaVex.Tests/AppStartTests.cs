@@ -62,7 +62,7 @@ public sealed class AppStartTests : IAsyncLifetime
         var routes = (Dictionary<string, Type>)typeof(AppShell)
             .GetProperty("Routes", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!
             .GetValue(shell)!;
-        Assert.Equal(36, routes.Count);
+        Assert.Equal(35, routes.Count);
 
         foreach (var (route, pageType) in routes)
         {

@@ -4,6 +4,7 @@ using PeltaVex.Core.ViewModels.CareDocumentation;
 using PeltaVex.Core.ViewModels.CareDocumentation.Management;
 using CommunityToolkit.Maui.Alerts;
 using PeltaVex.Core.Localization;
+using PeltaVex.Core.Models.Parameters.Navigation;
 using PeltaVex.Host;
 using PeltaVex.Infrastructure.Enums;
 using PeltaVex.Infrastructure.Interfaces;
@@ -11,6 +12,7 @@ using PeltaVex.Infrastructure.ViewModels;
 using PeltaVex.Infrastructure.ViewModelParameters;
 using PeltaVex.Pages.CareDocumentation;
 using PeltaVex.Pages.CareDocumentation.Management;
+using PeltaVex.Services;
 
 namespace PeltaVex.Tests;
 
@@ -94,6 +96,18 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
         await Run("back");
         await Open<MedicationListViewModel>(102);
         Assert.Equal("Marcoumar 3 mg", Assert.Single(((MedicationListViewModel)_host.CurrentPage.BindingContext).MedicationList).Drug);
+    }
+
+    [Fact]
+    public async Task The_medication_popup_lists_the_medication_of_the_client_opened_last()
+    {
+        await Open<MedicationListViewModel>(102);
+        var dialogs = (TallevioDialogService)_device.Get<ITallevioDialogService>();
+
+        await HostConsole.Dispatcher.InvokeAsync(() => { _ = dialogs.ShowMedicationListDialog(new MedicationListParameter()); return Task.FromResult(0); });
+
+        Assert.True(await _host.WaitForTextAsync("Marcoumar 3 mg"), _host.Render());
+        Assert.StartsWith("==  (PopupContainerPage, modal)", _host.Render());
     }
 
     [Fact]
