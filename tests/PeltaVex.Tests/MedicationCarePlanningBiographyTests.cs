@@ -85,6 +85,24 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task Copy_and_stop_stops_the_medication_and_opens_its_copy()
+    {
+        await Open<MedicationListViewModel>(101);
+        Assert.True(await _host.WaitForTextAsync("Metformin 500 mg"), _host.Render());
+
+        await Run($"long {_host.Find("Metformin 500 mg")}");
+        await Run("answer Copy and stop");
+        await Run("answer Yes");
+
+        var copy = Assert.IsType<MedicationViewModel>(_host.CurrentPage.BindingContext).CurrentMedication;
+        Assert.Equal("Metformin 500 mg", copy.Drug);
+        Assert.NotEqual("DELETE", copy.Ext1);
+        var rows = _device.Server.Store().Rows("medikation").Where(r => (string)r["medikament"] == "Metformin 500 mg").ToList();
+        Assert.Equal(2, rows.Count);
+        Assert.Single(rows, r => (int)r["id"] == 301 && !string.IsNullOrEmpty((string)r["stop_datum"]));
+    }
+
+    [Fact]
     public async Task The_medication_list_holds_what_is_not_stopped_before_the_chosen_day()
     {
         var settings = _device.Get<ISettingsService>();
