@@ -66,6 +66,7 @@ public static class MauiProgram
         services.AddSingleton<IExportDataService>(sp => sp.GetRequiredService<ExportDataService>());
         services.AddSingleton<IUploadAttachmentsService>(sp => sp.GetRequiredService<ExportDataService>());
         services.AddSingleton<IProgressImagesService, ProgressImagesService>();
+        services.AddSingleton<IAttachmentsService, AttachmentsService>();
         services.AddSingleton<ISyncDataService, SyncDataService>();
         services.AddSingleton<IDataManagerService, DataManagerService>();
 
