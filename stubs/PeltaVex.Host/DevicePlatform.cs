@@ -280,7 +280,7 @@ namespace PeltaVex.Host
                 return null;
             }
             Console.WriteLine($"[pick] {path}");
-            return new FileResult(path);
+            return HostFileResult.Create(path);
         }
 
         private static List<FileResult> All()
@@ -291,7 +291,7 @@ namespace PeltaVex.Host
             while (DevicePlatform.PendingPickedFiles.TryDequeue(out var path))
             {
                 Console.WriteLine($"[pick] {path}");
-                files.Add(new FileResult(path));
+                files.Add(HostFileResult.Create(path));
             }
             return files;
         }

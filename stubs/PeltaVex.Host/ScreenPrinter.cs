@@ -79,6 +79,9 @@ namespace PeltaVex.Host
             printer.Tabs(tabsOf);
             foreach (var item in page.ToolbarItems)
                 printer.Numbered(item, $"toolbar: {item.Text ?? item.IconImageSource?.ToString()}", item.IsEnabled);
+            // The page's title bar (Shell.TitleView), as the platform shows it above the page.
+            if (Shell.GetTitleView(page) is { } titleView)
+                printer.Visit(titleView, 0);
             printer.Visit(page, 0);
             foreach (var line in printer._lines)
                 sb.Append(' ', line.Indent * 2).AppendLine(line.Text);
