@@ -100,7 +100,10 @@ public partial class AppShell : Shell
         // dictionary is complete.
         foreach (var route in Routes)
         {
-            Routing.RegisterRoute(route.Key, route.Value);
+            // The main page is a ShellContent of its own route; registered again, ".." from a
+            // page two above it is ambiguous.
+            if (route.Key != nameof(MainViewModel))
+                Routing.RegisterRoute(route.Key, route.Value);
         }
     }
 

@@ -64,7 +64,8 @@ public sealed class AppStartTests : IAsyncLifetime
             .GetValue(shell)!;
         Assert.Equal(36, routes.Count);
 
-        foreach (var (route, pageType) in routes)
+        // The main page is built by its ShellContent (its route is not registered a second time).
+        foreach (var (route, pageType) in routes.Where(r => r.Key != "MainViewModel"))
         {
             var page = HostConsole.Dispatcher.Invoke(() => Routing.GetOrCreateContent(route, _host.Services));
             Assert.IsType(pageType, page);

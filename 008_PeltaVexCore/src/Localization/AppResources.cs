@@ -205,6 +205,11 @@ public static class AppResources
     // progressphotos_
     public static string progressphotos_pictures_title => "Pictures to download";
 
+    // selectfile_
+    public static string selectfile_popup_addfile => "Choose file";
+    public static string selectfile_popup_addphoto => "Take photo";
+    public static string selectfile_popup_addpicture => "Choose picture";
+
     // signature_
     public static string signature_pad_cancel => "Cancel";
     public static string signature_pad_clear => "Clear";

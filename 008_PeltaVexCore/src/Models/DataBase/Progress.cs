@@ -34,6 +34,11 @@ public class Progress : BaseItem
     public bool IsNew { get; set; }
 
     /// <summary>
+    /// Edited on the device since the last upload (the report page opened from the list).
+    /// </summary>
+    public bool IsChanged { get; set; }
+
+    /// <summary>
     /// The catchphrase designation. It is a column so that the list query can fill it through the
     /// alias "Catchphrase.Designation AS 'Catchphrase'".
     /// </summary>

@@ -64,7 +64,7 @@ public class ExportDataService(
         var result = new Dictionary<string, IList>();
 
         await AddUnsynced<VitalValues>(result, x => x.IsNew);
-        await AddUnsynced<Progress>(result, x => x.IsNew);
+        await AddUnsynced<Progress>(result, x => x.IsNew || x.IsChanged);
         await AddUnsynced<FallProtocol>(result, x => x.IsNew);
         await AddUnsynced<PainProtocol>(result, x => x.IsNew);
         await AddUnsynced<ImportExport>(result, x => x.IsNew);

@@ -46,6 +46,38 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
     
     private Microsoft.Maui.Graphics.IImage? image;
 
+    /// <summary>
+    /// The longest report text the editors take.
+    /// </summary>
+    public int TextMaxLenght => 1024;
+
+    public BaseProgressViewModel(
+        IDataManagerService dataManagerService,
+        IClientDataProviderService clientDataProviderService,
+        ITallevioDialogService dialogService,
+        ITallevioNavigationService navigationService,
+        IExportDataService exportDataService,
+        IProgressDataProviderService progressDataProviderService,
+        IStaffDataProviderService staffDataProviderService,
+        IServiceDataProviderService serviceDataProviderService,
+        IAttachmentsService attachmentsService)
+        : base(dataManagerService, clientDataProviderService, dialogService, navigationService)
+    {
+        _exportDataService = exportDataService;
+        _progressDataProviderService = progressDataProviderService;
+        _staffDataProviderService = staffDataProviderService;
+        _serviceDataProviderService = serviceDataProviderService;
+        _currentAttachmentsService = attachmentsService;
+        Images = new List<ImageDocument>();
+        CatchphraseListToExclude = new List<string>();
+        _attachmentsMenu = new List<AttachmentsMenuItem>
+        {
+            new(AppResources.selectfile_popup_addphoto, SelectFileItemType.Camera),
+            new(AppResources.selectfile_popup_addpicture, SelectFileItemType.Photo),
+            new(AppResources.selectfile_popup_addfile, SelectFileItemType.FileBrowser)
+        };
+    }
+
     protected override async Task InitializeAsync()
     {
         await base.InitializeAsync();
@@ -326,6 +358,7 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
             // Snippets are joined with a comma, for example "washed" then "dressed" gives "washed,
             // dressed".
             CurrentProgress.Text1 += (string.IsNullOrEmpty(CurrentProgress.Text1) ? progressBricks.TextBrick : $", {progressBricks.TextBrick}");
+            OnPropertyChanged(nameof(CurrentProgress));
         }
     }
 
@@ -453,11 +486,26 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
         {
             await ShowDataSavingPopup();
 
-            await _currentAttachmentsService.ValidateAttachments(CurrentProgress);
+            // Only the attachments added on this page are checked and stored; those of a report
+            // opened from the list are stored already.
+            var newAttachments = new Progress { StaffId = CurrentProgress.StaffId, Images = CurrentProgress.Images.Where(i => i.Id == 0).ToList() };
+            await _currentAttachmentsService.ValidateAttachments(newAttachments);
 
-            await DataManager.AddNewProgress(CurrentProgress, false);
+            if (CurrentProgress.Id == 0)
+            {
+                await DataManager.AddNewProgress(CurrentProgress, false);
 
-            await _currentAttachmentsService.SaveAttachments(CurrentProgress);
+                await _currentAttachmentsService.SaveAttachments(newAttachments);
+            }
+            else
+            {
+                // An edited report keeps its id: its new attachments get their picture records
+                // first and are inserted with the report's update.
+                newAttachments.Images.ForEach(i => i.ProgressId = CurrentProgress.Id);
+                await _currentAttachmentsService.SaveAttachments(newAttachments);
+                CurrentProgress.IsChanged = true;
+                await DataManager.UpdateProgressAsync(CurrentProgress);
+            }
 
             var result = await _exportDataService.UploadAddedData();
 

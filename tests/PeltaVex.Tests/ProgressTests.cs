@@ -1,0 +1,170 @@
+using CommunityToolkit.Maui.Alerts;
+using PeltaVex.Backend;
+using PeltaVex.Core.Localization;
+using PeltaVex.Core.Models.DataBase;
+using PeltaVex.Core.ViewModels.CareDocumentation;
+using PeltaVex.Core.ViewModels.CareDocumentation.Management.ProgressPages;
+using PeltaVex.Host;
+using PeltaVex.Infrastructure.Enums;
+using PeltaVex.Infrastructure.Interfaces;
+using PeltaVex.Infrastructure.Models.Parameters;
+using PeltaVex.Infrastructure.ViewModelParameters;
+using PeltaVex.Pages.CareDocumentation;
+using PeltaVex.Pages.CareDocumentation.Management.Progress;
+using SkiaSharp;
+
+namespace PeltaVex.Tests;
+
+/// <summary>
+/// Job 12 (and 22 for its attachments): a client's progress reports in the program on the device
+/// stand-in, logged in against the server stand-in: the list, a new report with its catchphrase,
+/// text brick and attachment, an edit, and the rules of saving.
+/// </summary>
+public sealed class ProgressTests : IAsyncLifetime
+{
+    private const int PatientId = 101;
+    private readonly string _files = Path.Combine(Path.GetTempPath(), $"peltavex-progress-{Guid.NewGuid():N}");
+    private SignedInHost _device;
+    private HostConsole _host;
+
+    public async Task InitializeAsync()
+    {
+        Directory.CreateDirectory(_files);
+        _device = await SignedInHost.StartLoggedInAsync();
+        _host = _device.Host;
+    }
+
+    public async Task DisposeAsync()
+    {
+        await _device.DisposeAsync();
+        Directory.Delete(_files, true);
+    }
+
+    [Fact]
+    public async Task A_new_report_with_catchphrase_brick_and_photo_is_stored_listed_and_uploaded_with_its_file()
+    {
+        await OpenList();
+        Assert.Contains("Klientin wach und orientiert.", _host.Render());
+
+        await Tap("image button", 1);
+        Assert.IsType<ProgressPage>(_host.CurrentPage);
+        await _host.Execute($"pick {_host.Find("picker \"Category\"")} 2");
+        await _host.Execute($"type {_host.Find("editor")} Verband neu angelegt");
+        await Tap("Keine Besonderheiten.");
+        // A photo of 3000 x 1000 pixels is stored at most 1920 pixels wide.
+        await _host.Execute($"file {Photo(3000, 1000)}");
+        await AddAttachment(AppResources.selectfile_popup_addpicture);
+        Assert.True(await _host.WaitForTextAsync("Attachments: 1"), _host.Render());
+        await Tap("image button", 3); // done
+
+        Assert.True(await TestDevice.Until(() => _host.CurrentPage is ProgressListPage), _host.Render());
+        Assert.True(await _host.WaitForTextAsync("Verband neu angelegt, Keine Besonderheiten."), _host.Render());
+        var progress = Assert.Single(await Stored<Progress>(p => p.Text1 == "Verband neu angelegt, Keine Besonderheiten."));
+        Assert.Equal("Schmerz", (await Stored<Catchphrase>(c => c.Id == progress.Ext1 || c.ServerId == progress.Ext1)).Single().Designation);
+        var image = Assert.Single(await Stored<ImageDocument>(i => i.ProgressId == progress.Id));
+        Assert.Equal(1920, SKBitmap.Decode(image.ImageBytes).Width);
+
+        var store = _device.Server.Store();
+        var row = Assert.Single(store.Rows("verlauf"), r => (string)r["text1"] == progress.Text1);
+        var picture = Assert.Single(store.Pictures(), p => p.ProgressId == (int)row["id"]);
+        Assert.Equal(image.ImageBytes, picture.Bytes);
+    }
+
+    [Fact]
+    public async Task A_report_opened_from_the_list_is_saved_under_its_id_and_uploaded_again()
+    {
+        await OpenList();
+        var seeded = Assert.Single(await Stored<Progress>(p => p.PatientId == PatientId));
+
+        await _host.Execute($"tap {_host.Find("Klientin wach und orientiert.")}");
+        Assert.IsType<ProgressPage>(_host.CurrentPage);
+        Assert.Contains("picker \"Category\": Mobilität", _host.Render());
+        await _host.Execute($"type {_host.Find("editor")} Klientin wach, Medikamente verweigert.");
+        await Tap("image button", 3);
+
+        Assert.True(await TestDevice.Until(() => _host.CurrentPage is ProgressListPage), _host.Render());
+        var edited = Assert.Single(await Stored<Progress>(p => p.PatientId == PatientId));
+        Assert.Equal(seeded.Id, edited.Id);
+        Assert.Equal("Klientin wach, Medikamente verweigert.", edited.Text1);
+        Assert.False(edited.IsChanged);
+        Assert.Equal("Klientin wach, Medikamente verweigert.",
+            (string)Assert.Single(_device.Server.Store().Rows("verlauf"), r => (int)r["id"] == seeded.ServerId)["text1"]);
+    }
+
+    [Fact]
+    public async Task A_file_over_ten_megabytes_is_refused_with_its_message()
+    {
+        await OpenReportForm(new AddProgressInfo { Mode = AddProgressMode.New });
+        var file = Path.Combine(_files, "scan.pdf");
+        await File.WriteAllBytesAsync(file, new byte[10 * 1024 * 1024 + 1024]);
+
+        await _host.Execute($"file {file}");
+        await AddAttachment(AppResources.selectfile_popup_addfile);
+
+        Assert.True(await TestDevice.Until(() => Toast.Last?.Text == AppResources.toast_attachment_size_is_too_big));
+        Assert.Empty(((ProgressViewModel)_host.CurrentPage.BindingContext).CurrentProgress.Images);
+    }
+
+    [Fact]
+    public async Task A_report_is_not_saved_unsigned_where_a_signature_is_required_nor_with_under_ten_characters()
+    {
+        await OpenReportForm(new AddProgressInfo { Mode = AddProgressMode.New, IsSignatureRequired = true });
+        var viewModel = (ProgressViewModel)_host.CurrentPage.BindingContext;
+        await _host.Execute($"type {_host.Find("editor")} Klientin schläft ruhig.");
+
+        await Tap("image button", 3);
+        Assert.True(await TestDevice.Until(() => Toast.Last?.Text == AppResources.signature_required_message));
+
+        viewModel.IsSigned = true;
+        await _host.Execute($"type {_host.Find("editor")} ruhig");
+        await Tap("image button", 3);
+        Assert.True(await _host.WaitForTextAsync(AppResources.dialog_minimumlength), _host.Render());
+
+        Assert.Single(await Stored<Progress>(p => p.PatientId == PatientId));
+        Assert.IsType<ProgressPage>(_host.CurrentPage);
+    }
+
+    private Task OpenList() => Navigate<ProgressListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = PatientId });
+
+    private async Task OpenReportForm(AddProgressInfo info)
+    {
+        await OpenList();
+        await Navigate<ProgressViewModel, AddProgressInfo>(info);
+    }
+
+    private async Task Navigate<TViewModel, TParameter>(TParameter parameter) where TViewModel : PeltaVex.Infrastructure.ViewModels.BaseViewModel
+    {
+        var navigation = _device.Get<ITallevioNavigationService>();
+        await HostConsole.Dispatcher.InvokeAsync(async () => { await navigation.NavigateToAsync<TViewModel, TParameter>(parameter); return 0; });
+        await _host.SettleAsync();
+    }
+
+    /// <summary>The add-document button, and the menu entry in its action sheet.</summary>
+    private async Task AddAttachment(string menuEntry)
+    {
+        await Tap("image button", 2);
+        await _host.Execute($"answer {menuEntry}");
+        await _host.SettleAsync();
+    }
+
+    private async Task Tap(string text, int occurrence = 1)
+    {
+        var number = _host.Find(text, occurrence);
+        Assert.True(number > 0, $"no control '{text}' on the screen:\n{_host.Render()}");
+        await _host.Execute($"tap {number}");
+        await _host.SettleAsync();
+    }
+
+    private async Task<List<T>> Stored<T>(Func<T, bool> match) where T : class, new() =>
+        (await _device.Get<IDatabaseService>().GetAllAsync<T>()).Where(match).ToList();
+
+    private string Photo(int width, int height)
+    {
+        var path = Path.Combine(_files, "wound.jpg");
+        using var bitmap = new SKBitmap(width, height);
+        bitmap.Erase(SKColors.IndianRed);
+        using var stream = File.Create(path);
+        bitmap.Encode(stream, SKEncodedImageFormat.Jpeg, 80);
+        return path;
+    }
+}
