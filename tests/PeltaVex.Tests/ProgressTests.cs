@@ -124,6 +124,20 @@ public sealed class ProgressTests : IAsyncLifetime
         Assert.IsType<ProgressPage>(_host.CurrentPage);
     }
 
+    [Fact]
+    public async Task The_modal_form_takes_a_brick_from_its_XAML_template_and_saves_the_report()
+    {
+        await OpenList();
+        await Navigate<ModalProgressViewModel, AddProgressInfo>(new AddProgressInfo { Mode = AddProgressMode.New });
+        Assert.IsType<ModalProgressPage>(_host.CurrentPage);
+        await _host.Execute($"type {_host.Find("editor")} Nachtruhe ohne Unterbruch");
+        await Tap("Keine Besonderheiten.");
+        await Tap("image button", 2); // done
+
+        Assert.True(await TestDevice.Until(() => _host.CurrentPage is ProgressListPage), _host.Render());
+        Assert.Single(await Stored<Progress>(p => p.Text1 == "Nachtruhe ohne Unterbruch, Keine Besonderheiten."));
+    }
+
     private Task OpenList() => Navigate<ProgressListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = PatientId });
 
     private async Task OpenReportForm(AddProgressInfo info)

@@ -14,25 +14,7 @@ namespace PeltaVex.Pages.CareDocumentation.Management.Progress;
 
 public partial class ModalProgressPage : TallevioContentPage
 {
-    public ModalProgressPage(ModalProgressViewModel vm)
-    {
-        // Bindings set during InitializeComponent resolve against this view model.
-        BindingContext = vm;
-        InitializeComponent();
-    }
-
-    protected override bool OnBackButtonPressed()
-    {
-        // check if is combobox open
-        if(FormNavigation.Instance.IsPickerOpen)
-        {
-			// Clear the open picker state before the page handles back navigation.
-			FormNavigation.Instance.ResetGlobalPickerState();
-		}
-        return base.OnBackButtonPressed();
-    }
-
-    private void InitializeComponent()
+    private void BuildView()
     {
         Shell.SetNavBarHasShadow(this, false);
         Shell.SetNavBarIsVisible(this, true);

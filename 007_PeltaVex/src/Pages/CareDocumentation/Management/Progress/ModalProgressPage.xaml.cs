@@ -8,11 +8,18 @@ public partial class ModalProgressPage : Base.TallevioContentPage
     public ModalProgressPage(ModalProgressViewModel modalProgressViewModel)
     {
         InitializeComponent();
+        // The XAML holds the brick template; the code-built part (.2) builds the view around it.
+        _progressBrickTemplate = BindableLayout.GetItemTemplate((BindableObject)Content);
+        BuildView();
         // Shows the page without a transition animation.
         Shell.SetPresentationMode(this, PresentationMode.NotAnimated);
         Shell.SetTabBarIsVisible(this, false);
         ViewModel = modalProgressViewModel;
     }
+
+    private readonly DataTemplate _progressBrickTemplate;
+
+    private object LoadProgressBrickTemplate() => _progressBrickTemplate.CreateContent();
 
     /// <summary>
     /// Returning true consumes the hardware back press, so the user cannot leave this page while
