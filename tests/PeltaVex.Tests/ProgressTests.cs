@@ -1,5 +1,6 @@
 using CommunityToolkit.Maui.Alerts;
 using PeltaVex.Backend;
+using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Localization;
 using PeltaVex.Core.Models.DataBase;
 using PeltaVex.Core.ViewModels.CareDocumentation;
@@ -8,9 +9,11 @@ using PeltaVex.Host;
 using PeltaVex.Infrastructure.Enums;
 using PeltaVex.Infrastructure.Interfaces;
 using PeltaVex.Infrastructure.Models.Parameters;
+using PeltaVex.Infrastructure.Models.Popup;
 using PeltaVex.Infrastructure.ViewModelParameters;
 using PeltaVex.Pages.CareDocumentation;
 using PeltaVex.Pages.CareDocumentation.Management.Progress;
+using PeltaVex.Popups;
 using SkiaSharp;
 
 namespace PeltaVex.Tests;
@@ -136,6 +139,21 @@ public sealed class ProgressTests : IAsyncLifetime
 
         Assert.True(await TestDevice.Until(() => _host.CurrentPage is ProgressListPage), _host.Render());
         Assert.Single(await Stored<Progress>(p => p.Text1 == "Nachtruhe ohne Unterbruch, Keine Besonderheiten."));
+    }
+
+    [Fact]
+    public async Task The_list_popup_shows_the_reports_of_one_wound()
+    {
+        var dialogs = _device.Get<ITallevioDialogService>();
+        await HostConsole.Dispatcher.InvokeAsync(async () =>
+        {
+            await dialogs.ShowProgressListPopup(new ProgressListPopupOptions { PatientId = 102, WoundNumber = 2 });
+            return 0;
+        });
+        await _host.SettleAsync();
+
+        Assert.IsType<ProgressListPopup>(_host.CurrentPage);
+        Assert.True(await _host.WaitForTextAsync("Verband gewechselt, Wunde sauber."), _host.Render());
     }
 
     private Task OpenList() => Navigate<ProgressListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = PatientId });
