@@ -154,6 +154,8 @@ public sealed class ProgressTests : IAsyncLifetime
 
         Assert.IsType<ProgressListPopup>(_host.CurrentPage);
         Assert.True(await _host.WaitForTextAsync("Verband gewechselt, Wunde sauber."), _host.Render());
+        await Tap($"button: {AppResources.dialog_ok}");
+        Assert.IsNotType<ProgressListPopup>(_host.CurrentPage);
     }
 
     private Task OpenList() => Navigate<ProgressListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = PatientId });
@@ -175,6 +177,7 @@ public sealed class ProgressTests : IAsyncLifetime
     private async Task AddAttachment(string menuEntry)
     {
         await Tap("image button", 2);
+        Assert.True(await _host.WaitForTextAsync("[actionsheet]"), _host.Render());
         await _host.Execute($"answer {menuEntry}");
         await _host.SettleAsync();
     }
