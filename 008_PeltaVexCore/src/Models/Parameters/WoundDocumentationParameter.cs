@@ -1,11 +1,15 @@
-using PeltaVex.Infrastructure.Enums;
+using PeltaVex.Core.Models;
 
-namespace PeltaVex.Core.Models.Parameters;
-
-/// <summary>
-/// Navigation payload of the wound documentation screen.
-/// </summary>
-public class WoundDocumentationParameter
+namespace PeltaVex.Core.ViewModels
 {
-    public CareDocumentsViewMode Mode { get; set; }
+    /// <summary>
+    /// Navigation payload for editing a wound record, carrying the mode, the item and a progress
+    /// id.
+    /// </summary>
+    public class EditWoundDocuParameter
+    {
+        public WoundDocuEditMode EditMode { get; set; }
+        public WoundDocu Item { get; set; }
+        public int ProgressId { get; set; }
+    }
 }
