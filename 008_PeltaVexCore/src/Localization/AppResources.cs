@@ -54,8 +54,49 @@ public static class AppResources
     public static string addvitalvalues_temperature_unit => "°C";
     public static string addvitalvalues_weight_unit => "kg";
 
+    // addwounddocu_
+    public static string addwounddocu_area => "Area";
+    public static string addwounddocu_bandage => "Bandage fixation";
+    public static string addwounddocu_bodymap => "Body map";
+    public static string addwounddocu_classification => "Classification";
+    public static string addwounddocu_copyitem => "Document this wound again, starting from a copy of this entry?";
+    public static string addwounddocu_depth => "Depth";
+    public static string addwounddocu_document => "Document";
+    public static string addwounddocu_exsudat => "Exudate";
+    public static string addwounddocu_exsudation => "Exudation";
+    public static string addwounddocu_exudateamount => "Amount of exudate";
+    public static string addwounddocu_healed_status => "Healing status";
+    public static string addwounddocu_healed_status_empty => "";
+    public static string addwounddocu_healed_status_endoftreatment => "End of treatment";
+    public static string addwounddocu_healed_status_healed => "Healed";
+    public static string addwounddocu_healingdate => "Healing date (dd.MM.yyyy HH:mm)";
+    public static string addwounddocu_make_document => "Progress report";
+    public static string addwounddocu_nutritionalcounseling => "Nutritional counselling";
+    public static string addwounddocu_origin => "Origin";
+    public static string addwounddocu_origincomment => "Comment on origin";
+    public static string addwounddocu_others => "Other";
+    public static string addwounddocu_painscale => "Pain scale";
+    public static string addwounddocu_painvalue => "Pain value";
+    public static string addwounddocu_periwound => "Wound surroundings";
+    public static string addwounddocu_showprogresses => "Show progress reports";
+    public static string addwounddocu_skinprotection => "Skin protection";
+    public static string addwounddocu_stadium => "Stage";
+    public static string addwounddocu_stopitem => "End the treatment of this wound?";
+    public static string addwounddocu_vacuum => "Vacuum sealing";
+    public static string addwounddocu_woundarea => "Wound bed";
+    public static string addwounddocu_woundcleaning => "Wound cleaning";
+    public static string addwounddocu_wounddressing => "Wound dressing";
+    public static string addwounddocu_woundedge => "Wound edge";
+    public static string addwounddocu_woundfiller => "Wound filler";
+    public static string addwounddocu_woundmoistening => "Wound moistening";
+    public static string addwounddocu_woundodor => "Wound odour";
+
     // adminserviceslist_
     public static string adminserviceslist_title => "Administrative services";
+
+    // back_
+    public static string back_popup_message => "Discard the changes?";
+    public static string back_popup_title => "Back";
 
     // careplanning_
     public static string careplanning_title => "Care planning";
@@ -111,6 +152,9 @@ public static class AppResources
     public static string dialog_timespan_title => "Working time";
     public static string dialog_title => "Notice";
     public static string dialog_today => "Today";
+    public static string dialog_woundhealingdatewrong => "The healing date is not valid (dd.MM.yyyy HH:mm).";
+    public static string dialog_woundlocalisationnotset => "Please choose the wound's location.";
+    public static string dialog_woundtypenotset => "Please choose the wound type.";
     public static string dialog_yes => "Yes";
 
     // empty_
@@ -205,6 +249,11 @@ public static class AppResources
     // progressphotos_
     public static string progressphotos_pictures_title => "Pictures to download";
 
+    // selectfile_
+    public static string selectfile_popup_addfile => "Add file";
+    public static string selectfile_popup_addphoto => "Take photo";
+    public static string selectfile_popup_addpicture => "Add picture";
+
     // signature_
     public static string signature_pad_cancel => "Cancel";
     public static string signature_pad_clear => "Clear";
@@ -249,4 +298,6 @@ public static class AppResources
     public static string wounddocu_woundart => "Kind of wound";
     public static string wounddocu_woundnumber => "Wound no.";
     public static string wounddocu_woundtype => "Wound type";
+    public static string wounddocu_woundtype_acute => "acute";
+    public static string wounddocu_woundtype_chronic => "chronic";
 }

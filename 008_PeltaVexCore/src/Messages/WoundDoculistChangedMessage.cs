@@ -1,11 +1,11 @@
-using MvvmCross.Plugin.Messenger;
+using CommunityToolkit.Mvvm.Messaging.Messages;
 
 namespace PeltaVex.Core.Messages
 {
     /// <summary>
     /// Carries no payload; receivers reload the wound docu list.
     /// </summary>
-    public class WoundDoculistChangedMessage : MvxMessage
+    public class WoundDoculistChangedMessage : ValueChangedMessage<object>
     {
         public WoundDoculistChangedMessage(object sender)
             : base(sender)

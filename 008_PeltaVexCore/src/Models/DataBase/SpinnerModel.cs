@@ -57,5 +57,11 @@ public class SpinnerModel
     [Indexed]
     public SpinnerTableType SpinnerTableType { get; set; }
 
+    /// <summary>
+    /// The number a localisation is shown and marked with on the body map; set by the wound form.
+    /// </summary>
+    [Ignore]
+    public int Nr { get; set; }
+
     public static string CreateKey(SpinnerTableType spinnerTableType, int id) => $"{(int)spinnerTableType}_{id}";
 }

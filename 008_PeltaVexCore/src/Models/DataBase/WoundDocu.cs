@@ -363,6 +363,12 @@ public class WoundDocu : BaseItem
     [Ignore]
     public string LocalisationDesignation { get; set; }
 
+    /// <summary>
+    /// Whether the wound has more than one entry; set for display in the list of wounds.
+    /// </summary>
+    [Ignore]
+    public bool HasHistory { get; set; }
+
     [Ignore]
     public string DateToString => Date.ToString("dd.MM.yyyy HH:mm");
 }

@@ -1,357 +1,361 @@
-using System;
-using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
-using System.Windows.Input;
-using MvvmCross.Commands;
-using MvvmCross.Plugin.Messenger;
-using PeltaVex.Core.Enums;
+using System.Collections.ObjectModel;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using PeltaVex.Core.Extensions;
+using PeltaVex.Core.Interfaces;
+using PeltaVex.Core.Localization;
 using PeltaVex.Core.Messages;
-using PeltaVex.Core.Models;
-using PeltaVex.Core.Models.Wrapper;
-using PeltaVex.Core.Navigation;
-using PeltaVex.Core.Navigation.Data;
-using PeltaVex.Core.Services;
-using Prinonor.MvvmCross.Plugins.Popup;
+using PeltaVex.Core.Models.DataBase;
+using PeltaVex.Core.Models.Parameters;
+using PeltaVex.Core.ViewModels.Base;
+using PeltaVex.Core.ViewModels.CareDocumentation.Management;
+using PeltaVex.Core.ViewModels.CareDocumentation.Management.ProgressPages;
+using PeltaVex.Infrastructure.Enums;
+using PeltaVex.Infrastructure.Interfaces;
+using PeltaVex.Infrastructure.Models.Parameters;
+using PeltaVex.Infrastructure.Models.Popup;
+using PeltaVex.Infrastructure.Services;
+using PeltaVex.Infrastructure.ViewModelParameters;
 
-namespace PeltaVex.Core.ViewModels
+namespace PeltaVex.Core.ViewModels.CareDocumentation;
+
+/// <summary>
+/// Lists one client's wounds, the newest entry of each, unread first, then read, with per-item
+/// actions behind a long tap; selecting a wound shows its history, the entries of that wound.
+/// </summary>
+public partial class WoundDocumentationListViewModel : BaseDocumentationViewModel
 {
+	#region fields
+
+	private readonly IWoundDocuDataProviderService _woundDocuDataProviderService;
+	private readonly IProgressDataProviderService _progressDataProviderService;
+	private readonly ISpinnerDataProviderService _spinnerDataProviderService;
+	private readonly IStaffDataProviderService _staffDataProviderService;
+	private List<Progress> _clientProgressList;
+
+	#endregion
+
+	#region properties
+
 	/// <summary>
-	/// Lists one client's wound records in two groups, unread first, then read, with per-item
-	/// actions behind a long tap.
+	/// The wounds (newest entry of each), or in the history view the entries of SelectedWoundNr.
 	/// </summary>
-	public class WoundDocumentationListViewModel : BaseViewModel
+	[ObservableProperty]
+	private ObservableCollection<WoundDocu> _displayedList = [];
+
+	[ObservableProperty]
+	private WoundDocu _selectedWoundDocumentation;
+
+	[ObservableProperty]
+	private bool _isHistoryView;
+
+	[ObservableProperty]
+	private int _selectedWoundNr;
+
+	public List<WoundDocu> WoundDocuList { get; set; } = [];
+
+	#endregion
+
+	public WoundDocumentationListViewModel(
+		IWoundDocuDataProviderService woundDocuDataProviderService,
+		IProgressDataProviderService progressDataProviderService,
+		ISpinnerDataProviderService spinnerDataProviderService,
+		IStaffDataProviderService staffDataProviderService,
+		IDataManagerService dataManagerService,
+		IClientDataProviderService clientDataProviderService,
+		ITallevioDialogService dialogService,
+		ITallevioNavigationService navigationService)
+		: base(dataManagerService, clientDataProviderService, dialogService, navigationService)
 	{
-		#region fields
+		_woundDocuDataProviderService = woundDocuDataProviderService;
+		_progressDataProviderService = progressDataProviderService;
+		_spinnerDataProviderService = spinnerDataProviderService;
+		_staffDataProviderService = staffDataProviderService;
+	}
 
-		/// <summary>
-		/// Static, so the single subscription is shared by every instance of this view model;
-		/// SubscribeSingle is passed this field by ref.
-		/// </summary>
-		private static MvxSubscriptionToken _mvxSubscription;
-		private readonly IProcessDataService _processDataService;
-		private readonly IPopupCreator _popupCreator;
-		private readonly IDialogService _dialogService;
-		private bool _canAddItems;
-		private List<Progress> _clientProgressList;
-		private IEnumerable<IGrouping<string, WoundDocuWrapper>> _groupedWoundDocuList;
+	#region public methods
 
+	protected override async Task InitializeAsync()
+	{
+		await base.InitializeAsync();
 
-		#endregion
+		// A WoundDoculistChangedMessage, including the one UpdateAllValuesAsRead fires,
+		// rebuilds the whole list.
+		TallevioMessagingService.Register<WoundDoculistChangedMessage>(this, async message => await UpdateList());
+		await UpdateList();
+	}
 
-		#region properties
-
-		public IEnumerable<IGrouping<string, WoundDocuWrapper>> GroupedWoundDocuList
+	/// <summary>
+	/// In the history view back returns to the list of wounds; otherwise it leaves the page.
+	/// </summary>
+	public override async Task OnBackAction(Action closeCanceledAction = null)
+	{
+		if (IsHistoryView)
 		{
-			get => _groupedWoundDocuList;
-			set => SetProperty(ref _groupedWoundDocuList, value);
+			IsHistoryView = false;
+			UpdateDisplayedList();
+			return;
 		}
 
-		public List<WoundDocu> WoundDocuList { get; set; }
+		await base.OnBackAction(closeCanceledAction);
+	}
 
-		public ICommand StopWoundDocuItemCommand { get; }
-		public ICommand ShowWoundDocuDetailCommand { get; }
-		public ICommand OpenAddWounddocuCommand { get; }
-
-		public bool CanAddItems
+	[RelayCommand]
+	private async Task ShowPhotos(WoundDocu woundDocu)
+	{
+		var progress = GetProgress(woundDocu);
+		var par = new AttachmentsGalleryPopupOptions
 		{
-			get => _canAddItems;
-			set => SetProperty(ref _canAddItems, value);
+			Mode = ProgressPhotosViewMode.Preview,
+			AttachmentUrls = progress.Images?.Select(i => i.Path).ToList() ?? [],
+			PatientId = CurrentPatientId
+		};
+
+		await DialogService.DisplayAttachmentsGalleryPopup(par);
+	}
+
+	/// <summary>
+	/// Marks every unread record as read, then fires the list change message so the view
+	/// refreshes, with a load dialog shown meanwhile.
+	/// </summary>
+	public async Task UpdateAllValuesAsRead()
+	{
+		await ShowDataSavingPopup();
+		foreach (var item in WoundDocuList.Where(item => !item.EntryHasBeenRead))
+		{
+			item.EntryHasBeenRead = true;
+			// The second argument is passed as false for every item in the loop.
+			await DataManager.UpdateWounddocu(item, false);
+		}
+		TallevioMessagingService.Send(new WoundDoculistChangedMessage(this));
+		await HideCurrentPopup();
+	}
+
+	/// <summary>
+	/// Picks the newest progress note for this wound that has at least one image; with no match
+	/// it returns an empty Progress, never null.
+	/// </summary>
+	public Progress GetProgress(WoundDocu woundDocu)
+	{
+		// A progress note names its wound by the wound number (DataManagerService sets Point
+		// to WoundNr), so that is what is matched here.
+		return _clientProgressList
+			.Where(p => p.Point == woundDocu.WoundNr.ToString())
+			.Where(p => p.ImageCount > 0)
+			.OrderByDescending(p => p.Date)
+			.FirstOrDefault() ?? new Progress();
+	}
+
+	#endregion
+
+	#region private methods
+
+	/// <summary>
+	/// Rebuilds labels and the shown list from the data providers, so it must run after any
+	/// change to wound records.
+	/// </summary>
+	private async Task UpdateList()
+	{
+		var progresses = await _progressDataProviderService.GetProgressListForCurrentClient(CurrentPatientId);
+
+		// Only progresses with a Point other than empty or "0" are kept, because GetProgress
+		// matches Point against a wound number as a string.
+		_clientProgressList = progresses
+			.Where(p => !string.IsNullOrEmpty(p.Point) && p.Point != "0")
+			.ToList();
+
+		WoundDocuList = await _woundDocuDataProviderService.GetWounddocuListByClientId(CurrentPatientId);
+		CanAddItems = true;
+
+		var acuteText = AppResources.wounddocu_woundtype_acute;
+		var chronicText = AppResources.wounddocu_woundtype_chronic;
+
+		foreach (var i in WoundDocuList)
+		{
+			// A WoundType of 0 shows the acute label; every other value shows the chronic
+			// label.
+			i.SelectedWoundType = i.WoundType == 0 ? acuteText : chronicText;
+			i.Initials = await _staffDataProviderService.GetInitialsByStaffId(i.StaffId) ?? i.Initials;
+
+			var loc = await _spinnerDataProviderService.GetWounddocuLocalisationById(i.Localisation);
+			// Localisations whose number is -1 or higher show only the designation; below -1
+			// the id is prefixed, e.g. id 12 gives "12-Designation".
+			var woundLoc = loc.GetLocalisationNumber() >= -1 ? loc.Designation : $"{i.Localisation}-{loc.Designation}";
+			i.LocalisationDesignation = woundLoc;
+			i.ImageCount = GetProgress(i).ImageCount;
+			i.HasHistory = WoundDocuList.Count(w => w.WoundNr == i.WoundNr) > 1;
 		}
 
-		#endregion
+		UpdateDisplayedList();
+	}
 
-		public WoundDocumentationListViewModel(
-			IProcessDataService processDataService,
-			IPopupCreator popupCreator,
-			IDialogService dialogService,
-			IProvideDataService provideDataService,
-			ITallevioCrashlyticsService tallevioCrashlyticsService) : base(provideDataService, tallevioCrashlyticsService)
-		{
-			_processDataService = processDataService;
-			_popupCreator = popupCreator;
-			_dialogService = dialogService;
-
-			// Long-tap actions are enabled only while CanAddItems is true, and UpdateList sets
-			// that.
-			StopWoundDocuItemCommand = new MvxCommand<WoundDocuWrapper>(ItemLongTap, item => CanAddItems);
-			ShowWoundDocuDetailCommand = new MvxCommand<WoundDocuWrapper>(ShowWoundDocuDetail);
-			OpenAddWounddocuCommand = new MvxCommand(async () => await DoOpenAddWounddocuView());
-		}
-
-		#region public methods
-
-		public override async Task Initialize()
-		{
-			await base.Initialize();
-
-			// A WoundDoculistChangedMessage, including the one UpdateAllValuesAsRead fires,
-			// rebuilds the whole list.
-			this.SubscribeSingle<WoundDoculistChangedMessage>(message => UpdateList(), ref _mvxSubscription);
-			UpdateList();
-		}
-
-		public void ShowPhotosClicked(Progress progress)
-		{
-			var par = new AttachmentsInfo
-			{
-				ProgressId = progress.Id,
-				Mode = ProgressPhotosViewMode.Preview
-			};
-
-			NavigationService.Navigate<ProgressPhotosViewModel, AttachmentsInfo>(par);
-		}
-
-		/// <summary>
-		/// Marks every unread record as read, then fires list and care-planning change messages so
-		/// both views refresh, with a load dialog shown meanwhile.
-		/// </summary>
-		public void UpdateAllValuesAsRead()
-		{
-			_popupCreator.ShowLoadDialog();
-			foreach (var item in WoundDocuList.Where(item => !item.EntryHasBeenRead))
-			{
-				item.EntryHasBeenRead = true;
-				// The second argument is passed as false for every item in the loop.
-				_processDataService.UpdateWounddocu(item, false);
-			}
-			FireMessage(new WoundDoculistChangedMessage(this));
-			FireMessage(new CarePlanningItemUpdatedMessage(this));
-			_popupCreator.HideLoadDialog();
-		}
-
-		/// <summary>
-		/// Picks the newest progress note for this wound that has at least one image; with no match
-		/// it returns an empty Progress, never null.
-		/// </summary>
-		public Progress GetProgress(WoundDocu woundDocu)
-		{
-			return _clientProgressList
-				.Where(p => p.Point == woundDocu.Id.ToString())
-				.Where(p => p.ImageCount > 0)
-				.OrderByDescending(p => p.Date)
-				.FirstOrDefault() ?? new Progress();
-		}
-
-		#endregion
-
-		#region private methods
-
-		/// <summary>
-		/// Rebuilds labels and groups from the data service, so it must run after any change to
-		/// wound records.
-		/// </summary>
-		private void UpdateList()
-		{
-			var headerText = TextSource.GetText("wounddocu_catch_phrase");
-			var progresses = ProvideDataServiceInstance.GetProgressListForCurrentClient();
-
-			// Only progresses with a Point other than empty or "0" are kept, because GetProgress
-			// matches Point against a wound Id as a string.
-			_clientProgressList = progresses
-				.Where(p => !string.IsNullOrEmpty(p.Point) && p.Point != "0")
-				.ToList();
-
-			WoundDocuList = ProvideDataServiceInstance.GetWounddocuListByClientId();
-			// Sets the field directly, so no property-changed notification is raised for
-			// CanAddItems here.
-			_canAddItems = true;
-
-			var localisationText = TextSource.GetText("wounddocu_localisation");
-			var woundNumberText = TextSource.GetText("wounddocu_woundnumber");
-			var woundtypeText = TextSource.GetText("wounddocu_woundtype");
-			var woundartText = TextSource.GetText("wounddocu_woundart");
-
-			var acuteText = TextSource.GetText("wounddocu_woundtype_acute");
-			var chronicText = TextSource.GetText("wounddocu_woundtype_chronic");
-
-			var woundOverviewText = TextSource.GetText("wounddocu_localisationlink");
-
-			foreach (var i in WoundDocuList)
-			{
-				i.LocalisationText = localisationText;
-				i.WoundNumberText = woundNumberText;
-				i.WoundtypeText = woundtypeText;
-				i.WoundartText = woundartText;
-
-				// A WoundType of 0 shows the acute label; every other value shows the chronic
-				// label.
-				i.SelectedWoundType = i.WoundType == 0 ? acuteText : chronicText;
-				i.Initials = ProvideDataServiceInstance.GetInitialsByStaffId(i.StaffId);
-
-				var loc = ProvideDataServiceInstance.GetWounddocuLocalisationById(i.Localisation);
-				// Localisations whose number is -1 or higher show only the designation; below -1
-				// the id is prefixed, e.g. id 12 gives "12-Designation".
-				var woundLoc = loc.GetLocalisationNumber() >= -1 ? loc.Designation : $"{i.Localisation}-{loc.Designation}";
-				i.LocalisationDesignation = woundLoc;
-				i.LocalisationOverviewText = woundOverviewText;
-			}
-
-			// Unread records form the "new items" group and read records the "old items" group;
-			// each GroupBy uses a constant key, so each side yields at most one group.
-			GroupedWoundDocuList = WoundDocuList
+	/// <summary>
+	/// The history view shows the entries of one wound, newest first. The list of wounds shows
+	/// the newest entry of each wound: unread ones form the first group and read ones the second.
+	/// </summary>
+	private void UpdateDisplayedList()
+	{
+		var items = IsHistoryView
+			? WoundDocuList.Where(item => item.WoundNr == SelectedWoundNr).OrderByDescending(item => item.Date)
+			: WoundDocuList.GroupBy(item => item.WoundNr)
+				.Select(wound => wound.OrderByDescending(item => item.Date).First())
 				.Where(item => !item.EntryHasBeenRead)
-				.Select(item => new WoundDocuWrapper(item, GetProgress(item), this))
-				.GroupBy(item => TextSource.GetText("careplanning_newitems"))
-				.Union(WoundDocuList
-					.Where(item => item.EntryHasBeenRead)
-					.Select(item => new WoundDocuWrapper(item, GetProgress(item), this))
-					.GroupBy(item => TextSource.GetText("careplanning_olditems"))
-				)
-				.ToList();
+				.Union(WoundDocuList.GroupBy(item => item.WoundNr)
+					.Select(wound => wound.OrderByDescending(item => item.Date).First())
+					.Where(item => item.EntryHasBeenRead));
+
+		DisplayedList = new ObservableCollection<WoundDocu>(items);
+	}
+
+	/// <summary>
+	/// A wound of the list opens its history; an entry of the history opens in the details mode.
+	/// </summary>
+	[RelayCommand]
+	private async Task SelectItem(WoundDocu woundDocu)
+	{
+		SelectedWoundDocumentation = null;
+		if (!IsHistoryView)
+		{
+			SelectedWoundNr = woundDocu.WoundNr;
+			IsHistoryView = true;
+			UpdateDisplayedList();
+			return;
 		}
 
-		private void ShowWoundDocuDetail(WoundDocuWrapper woundDocuWrapper)
+		await ShowWoundDocuDetail(woundDocu);
+	}
+
+	private async Task ShowWoundDocuDetail(WoundDocu woundDocu)
+	{
+		await NavigationService.NavigateToAsync<WoundDocumentationViewModel, WoundDocumentationParameter>(new WoundDocumentationParameter
 		{
-			NavigationService.Navigate<WoundDocumentationDetailsViewModel, int>(woundDocuWrapper.WoundDocument.Id);
+			Mode = CareDocumentsViewMode.Details,
+			Item = woundDocu,
+			ProgressId = GetProgress(woundDocu).Id
+		});
+	}
+
+	[RelayCommand]
+	private async Task OpenAddWoundDocumentationView()
+	{
+		await NavigationService.NavigateToAsync<WoundDocumentationViewModel, WoundDocumentationParameter>(
+			new WoundDocumentationParameter { Mode = CareDocumentsViewMode.Add });
+	}
+
+	/// <summary>
+	/// Long-tap actions are offered only while CanAddItems is true, and UpdateList sets that.
+	/// </summary>
+	protected override async Task OnItemLongTap(object item)
+	{
+		if (!CanAddItems || item is not WoundDocu woundDocu)
+			return;
+
+		// A heal date after the year 1900 means treatment has ended; such records offer no
+		// actions, so unset dates must stay at or before 1900.
+		if (woundDocu.WoundHealDate.Year > 1900)
+			return;
+
+		var options = new[]
+		{
+			AppResources.addwounddocu_make_document,
+			AppResources.addwounddocu_document,
+			AppResources.addwounddocu_healed_status_endoftreatment,
+			AppResources.addwounddocu_showprogresses
+		};
+
+		var choice = await DialogService.DisplayActionSheet(null, AppResources.dialog_cancel, null, options);
+
+		// The switch cases must match the order of options: document, copy, end treatment,
+		// show progresses.
+		switch (Array.IndexOf(options, choice))
+		{
+			case 0:
+				await MakeDocumentForWoundDocu(woundDocu);
+				break;
+			case 1:
+				await TryCopyWoundDocu(woundDocu);
+				break;
+			case 2:
+				await StopWoundDocu(woundDocu);
+				break;
+			case 3:
+				await ShowProgresses(woundDocu);
+				break;
 		}
+	}
 
-		private async Task DoOpenAddWounddocuView()
+	public async Task ShowProgresses(WoundDocu woundDocu)
+	{
+		await NavigationService.NavigateToAsync<ProgressListViewModel, PatientViewModelParameter>(
+			new PatientViewModelParameter { PatientId = woundDocu.PatientId });
+	}
+
+	private async Task MakeDocumentForWoundDocu(WoundDocu woundDocu)
+	{
+		var par = new AddProgressInfo
 		{
-			var par = await NavigationService.Navigate<AddWounddocuViewModel, AddWounddocuResult>();
-			if (par.AddedSuccessfully)
-			{
-				UpdateList();
-			}
-		}
+			Mode = AddProgressMode.Wounddocu,
+			WounddocuNumber = woundDocu.WoundNr
+		};
 
-		private void ItemLongTap(WoundDocuWrapper woundDocuWrapper)
+		await NavigationService.NavigateToAsync<ProgressViewModel, AddProgressInfo>(par);
+	}
+
+	private async Task StopWoundDocu(WoundDocu woundDocu)
+	{
+		if (await DialogService.DisplayConfirm(string.Empty, AppResources.addwounddocu_stopitem, AppResources.dialog_yes, AppResources.dialog_no))
 		{
-			var woundDocu = woundDocuWrapper.WoundDocument;
+			// Ending treatment saves a copy carrying the heal date and healed status, then
+			// opens that copy for editing; the shown record is not changed here.
+			var staff = await _staffDataProviderService.GetCurrentStaff();
+			var copiedWound = await _woundDocuDataProviderService.CopyWoundDocu(woundDocu, staff.Id, staff.Nickname);
 
-			// A heal date after the year 1900 means treatment has ended; such records offer no
-			// actions, so unset dates must stay at or before 1900.
-			if (woundDocu.WoundHealDate.Year > 1900)
-				return;
+			//new values
+			copiedWound.WoundHealDate = DateTime.Now;
+			copiedWound.WoundHealing = AppResources.addwounddocu_healed_status_healed;
+			copiedWound.IsChanged = true;
 
-			var options = new[]
+			var newCopiedWound = await _woundDocuDataProviderService.SaveWoundDocuCopy(copiedWound);
+
+			var par = new WoundDocumentationParameter
 			{
-				TextSource.GetText("addwounddocu_make_document"),
-				TextSource.GetText("addwounddocu_document"),
-				TextSource.GetText("addwounddocu_healed_status_endoftreatment"),
-				TextSource.GetText("addwounddocu_showprogresses")
-			};
-
-			// The switch cases must match the order of options: document, copy, end treatment,
-			// show progresses.
-			async void Callback(int i)
-			{
-				switch (i)
-				{
-					case 0:
-						await MakeDocumentForWoundDocu(woundDocuWrapper);
-						break;
-					case 1:
-						await TryCopyWoundDocu(woundDocuWrapper);
-						break;
-					case 2:
-						await StopWoundDocu(woundDocuWrapper);
-						break;
-					case 3:
-						ShowProgresses(woundDocu);
-						break;
-				}
-			}
-
-			_dialogService.ShowMultipleOptionsDialog(string.Empty, options, Callback);
-		}
-
-		public void ShowProgresses(WoundDocu woundDocu)
-		{
-			var par = new ProgresslistParameters
-			{
-				WoundDocuId = woundDocu.Id,
-			};
-
-			NavigationService.Navigate<ProgressListSimpleViewModel, ProgresslistParameters>(par);
-		}
-
-		private async Task MakeDocumentForWoundDocu(WoundDocuWrapper woundDocuWrapper)
-		{
-			var par = new AddProgressInfo
-			{
-				Mode = AddProgressMode.NewForWounddocu,
-				WounddocuId = woundDocuWrapper.WoundDocument.WoundNr
-			};
-
-			var res = await NavigationService.Navigate<AddProgressBrickViewModel, AddProgressInfo, AddProgressResult>(par);
-			if (res.AddedSuccessfully)
-			{
-				UpdateList();
-			}
-		}
-
-		private async Task StopWoundDocu(WoundDocuWrapper woundDocuWrapper)
-		{
-			var options = new DialogOptions
-			{
-				Title = string.Empty,
-				Message = TextSource.GetText("addwounddocu_stopitem"),
-				OkText = TextSource.GetText("dialog_yes"),
-				CancelText = TextSource.GetText("dialog_no")
-			};
-
-			if (await _dialogService.ShowSimpleDialogAsync(options))
-			{
-				// Ending treatment saves a copy carrying the heal date and healed status, then
-				// opens that copy for editing; the shown wrapper's record is not changed here.
-				var copiedWound = woundDocuWrapper.WoundDocument.Copy();
-
-				//new values
-				copiedWound.WoundHealDate = DateTime.Now;
-				copiedWound.WoundHealing = TextSource.GetText("addwounddocu_healed_status_healed");
-				copiedWound.IsChanged = true;
-
-				var newCopiedWound = _processDataService.SaveWoundDocuCopy(copiedWound);
-
-				var par = new EditWoundDocuParameter
-				{
-					EditMode = WoundDocuEditMode.Copied,
-					Item = newCopiedWound,
-					ProgressId = woundDocuWrapper.WoundDocuProgress.Id
-				};
-				await NavigationService.Navigate<EditWoundDocuViewModel, EditWoundDocuParameter>(par);
-			}
-		}
-
-		private async Task TryCopyWoundDocu(WoundDocuWrapper woundDocuWrapper)
-		{
-
-			var options = new DialogOptions
-			{
-				Title = string.Empty,
-				Message = TextSource.GetText("addwounddocu_copyitem"),
-				OkText = TextSource.GetText("dialog_yes"),
-				CancelText = TextSource.GetText("dialog_no")
-			};
-
-			if (await _dialogService.ShowSimpleDialogAsync(options))
-			{
-				await CopyWoundDocu(woundDocuWrapper);
-			}
-		}
-
-		/// <summary>
-		/// Reloads the record by Id before copying, so the copy is built from stored data rather
-		/// than the displayed wrapper, and it is stamped with the current staff's Id and nickname.
-		/// </summary>
-		private async Task CopyWoundDocu(WoundDocuWrapper woundDocuWrapper)
-		{
-			var currenStaffId = ProvideDataServiceInstance.CurrentStaff.Id;
-			var currentStaffInitials = ProvideDataServiceInstance.CurrentStaff.Nickname;
-			var contentToCopy = ProvideDataServiceInstance.GetWoundDocuById(woundDocuWrapper.WoundDocument.Id);
-			var newCopiedWound = _processDataService.CopyWoundDocu(contentToCopy, currenStaffId, currentStaffInitials);
-
-			var par = new EditWoundDocuParameter
-			{
+				Mode = CareDocumentsViewMode.Edit,
 				EditMode = WoundDocuEditMode.Copied,
 				Item = newCopiedWound,
-				ProgressId = woundDocuWrapper.WoundDocuProgress.Id
+				ProgressId = GetProgress(woundDocu).Id
 			};
-			await NavigationService.Navigate<EditWoundDocuViewModel, EditWoundDocuParameter>(par);
+			await NavigationService.NavigateToAsync<WoundDocumentationViewModel, WoundDocumentationParameter>(par);
 		}
-
-		#endregion
 	}
+
+	private async Task TryCopyWoundDocu(WoundDocu woundDocu)
+	{
+		if (await DialogService.DisplayConfirm(string.Empty, AppResources.addwounddocu_copyitem, AppResources.dialog_yes, AppResources.dialog_no))
+		{
+			await CopyWoundDocu(woundDocu);
+		}
+	}
+
+	/// <summary>
+	/// Reloads the record by Id before copying, so the copy is built from stored data rather
+	/// than the displayed item, and it is stamped with the current staff's Id and nickname.
+	/// </summary>
+	private async Task CopyWoundDocu(WoundDocu woundDocu)
+	{
+		var currentStaff = await _staffDataProviderService.GetCurrentStaff();
+		var contentToCopy = await _woundDocuDataProviderService.GetWoundDocuById(woundDocu.Id);
+		var copiedWound = await _woundDocuDataProviderService.CopyWoundDocu(contentToCopy, currentStaff.Id, currentStaff.Nickname);
+		var newCopiedWound = await _woundDocuDataProviderService.SaveWoundDocuCopy(copiedWound);
+
+		var par = new WoundDocumentationParameter
+		{
+			Mode = CareDocumentsViewMode.Edit,
+			EditMode = WoundDocuEditMode.Copied,
+			Item = newCopiedWound,
+			ProgressId = GetProgress(woundDocu).Id
+		};
+		await NavigationService.NavigateToAsync<WoundDocumentationViewModel, WoundDocumentationParameter>(par);
+	}
+
+	#endregion
 }

@@ -1,46 +1,44 @@
-using System;
-using System.Collections.Generic;
 using System.Globalization;
-using System.Linq;
-using System.Threading.Tasks;
-using System.Windows.Input;
-using Prinonor.MvvmCross.Plugins.Popup;
-using MvvmCross;
-using MvvmCross.Commands;
-using MvvmCross.Core;
-using MvvmCross.ViewModels;
-using Newtonsoft.Json;
-using PeltaVex.Core.Enums;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
 using PeltaVex.Core.Extensions;
-using PeltaVex.Core.Models;
-using PeltaVex.Core.Navigation.Data;
-using PeltaVex.Core.Services;
-using PeltaVex.Core.Services.Exceptions;
+using PeltaVex.Core.Interfaces;
+using PeltaVex.Core.Localization;
+using PeltaVex.Core.Messages;
+using PeltaVex.Core.Models.DataBase;
+using PeltaVex.Core.Models.Parameters;
+using PeltaVex.Core.ViewModels.Base;
+using PeltaVex.Infrastructure.Enums;
+using PeltaVex.Infrastructure.Exceptions;
+using PeltaVex.Infrastructure.Interfaces;
+using PeltaVex.Infrastructure.Models.Popup;
+using PeltaVex.Infrastructure.Services;
 
-namespace PeltaVex.Core.ViewModels
-{
-    /// <summary>
-    /// View model for recording a new wound report for the current patient; it returns an
-    /// AddWounddocuResult whose AddedSuccessfully flag tells the caller whether the sync succeeded.
-    /// </summary>
-    public class AddWounddocuViewModel : BaseUploadableViewModel<bool, AddWounddocuResult>
+namespace PeltaVex.Core.ViewModels.CareDocumentation.Management;
+
+/// <summary>
+/// A wound entry of the current patient with the progress report (photos) that goes with it:
+/// Add records a new wound, Edit saves a new version of an entry (a copy opened from the list),
+/// Details shows an entry read-only and marks it read.
+/// </summary>
+public partial class WoundDocumentationViewModel : BaseDocumentationViewModel
 	{
 		/// <summary>
-		/// Shared by Date, HealingDate and the parsing in AddWounddocu, so a value written in one
-		/// place must parse back in the others; changing it alone breaks that round trip.
+		/// The format of HealingDate, written and parsed back with it.
 		/// </summary>
 		private const string DATE_TIME_FORMAT = "dd.MM.yyyy HH:mm";
-		/// <summary>
-		/// Bundle key for the attachment list saved in SaveStateToBundle and read back in
-		/// ReloadFromBundle; both sides must use the same key.
-		/// </summary>
-		private const string PROGRESS_ATTACHMENTS_KEY = "PROGRESS_ATTACHMENTS_KEY";
 
 		private readonly IAttachmentsService _attachmentsService;
-		private readonly IProcessDataService _processDataService;
-		private readonly IPopupCreator _popupCreator;
-	    private readonly IDialogService _dialogService;
-	    private MvxCommand _showLocalisationOverviewCommand;
+		private readonly ISpinnerDataProviderService _spinnerDataProviderService;
+		private readonly IProgressDataProviderService _progressDataProviderService;
+		private readonly IStaffDataProviderService _staffDataProviderService;
+		private readonly IExportDataService _exportDataService;
+		private Staff _currentStaff;
+		private WoundDocu _woundDocu;
+		private WoundDocumentationParameter _editWoundDocuParameter;
+		private WoundDocuEditMode _editMode;
+		private bool _isCheckingTime;
+
 	    private bool _isPainSelected;
 	    private bool _isInfectionSelected;
 	    private bool _isUnterminierung;
@@ -48,7 +46,6 @@ namespace PeltaVex.Core.ViewModels
 
 		private bool _isRecurrence;
 		private string _woundDuration;
-		private string _date;
 		private string _healingDate;
 		private string _originComment;
 		private string _area;
@@ -68,13 +65,11 @@ namespace PeltaVex.Core.ViewModels
 
 		private List<AddServiceCategoryFilter> _woundtypeItems;
 		private AddServiceCategoryFilter _selectedWoundtype;
-		private Progress _currentProgress;
 
 		/// <summary>
-		/// Seeds CurrentProgress.Images in CreateNewProgress, so attachments restored from the
-		/// bundle before Initialize end up in the new progress.
+		/// Seeds CurrentProgress.Images in CreateNewProgress.
 		/// </summary>
-		private List<Image> _images = new List<Image>();
+		private List<ImageDocument> _images = new List<ImageDocument>();
 		/// <summary>
 		/// Starts with an empty designation rather than null, so GetCurrentWoundDocu can read Id
 		/// and Designation before the user picks anything.
@@ -109,34 +104,46 @@ namespace PeltaVex.Core.ViewModels
 		private string _selectedWoundMoisteningDesignation = string.Empty;
 		private string _selectedEdgeProtectionDesignation = string.Empty;
 
-		public List<SpinnerModel> OriginList { get; set; }
-		public List<SpinnerModel> LocalisationList { get; set; }
-		public List<SpinnerModel> WoundArtList { get; set; }
-		public List<SpinnerModel> StadiumList { get; set; }
-		public List<SpinnerModel> ClassificationList { get; set; }
-		public List<SpinnerModel> ExsudationList { get; set; }
-		public List<SpinnerModel> ExsudatList { get; set; }
-		public List<SpinnerModel> WoundOdorList { get; set; }
-		public List<SpinnerModel> PeriwoundList { get; set; }
-		public List<SpinnerModel> WoundEdgeList { get; set; }
-		public List<SpinnerModel> WoundCleaningList { get; set; }
-		public List<SpinnerModel> SkinProtectionList { get; set; }
-		public List<SpinnerModel> WoundFillerList { get; set; }
-		public List<SpinnerModel> WoundAreaList { get; set; }
-		public List<SpinnerModel> WoundDressingList { get; set; }
-		public List<SpinnerModel> BandageList { get; set; }
-		public List<SpinnerModel> VacuumList { get; set; }
-		public List<SpinnerModel> NutritionalCounselingList { get; set; }
-		public List<SpinnerModel> HealedStatusList { get; set; }
-		public List<SpinnerModel> ScaleList { get; set; }
-		public List<SpinnerModel> PainValueList { get; set; }
-		public List<SpinnerModel> ExudateAmountList { get; set; }
-		public List<SpinnerModel> WoundMoisteningList { get; set; }
 
-		public ICommand ShowLocalisationOverviewCommand =>
-			_showLocalisationOverviewCommand ?? (_showLocalisationOverviewCommand = new MvxCommand(DoShowLocalisationImage));
+		[ObservableProperty] private List<SpinnerModel> _originList;
+		[ObservableProperty] private List<SpinnerModel> _localisationList;
+		[ObservableProperty] private List<SpinnerModel> _woundArtList;
+		[ObservableProperty] private List<SpinnerModel> _stadiumList;
+		[ObservableProperty] private List<SpinnerModel> _classificationList;
+		[ObservableProperty] private List<SpinnerModel> _exsudationList;
+		[ObservableProperty] private List<SpinnerModel> _exsudatList;
+		[ObservableProperty] private List<SpinnerModel> _woundOdorList;
+		[ObservableProperty] private List<SpinnerModel> _periwoundList;
+		[ObservableProperty] private List<SpinnerModel> _woundEdgeList;
+		[ObservableProperty] private List<SpinnerModel> _woundCleaningList;
+		[ObservableProperty] private List<SpinnerModel> _skinProtectionList;
+		[ObservableProperty] private List<SpinnerModel> _woundFillerList;
+		[ObservableProperty] private List<SpinnerModel> _woundAreaList;
+		[ObservableProperty] private List<SpinnerModel> _woundDressingList;
+		[ObservableProperty] private List<SpinnerModel> _bandageList;
+		[ObservableProperty] private List<SpinnerModel> _vacuumList;
+		[ObservableProperty] private List<SpinnerModel> _nutritionalCounselingList;
+		[ObservableProperty] private List<SpinnerModel> _healedStatusList;
+		[ObservableProperty] private List<SpinnerModel> _scaleList;
+		[ObservableProperty] private List<SpinnerModel> _painValueList;
+		[ObservableProperty] private List<SpinnerModel> _exudateAmountList;
+		[ObservableProperty] private List<SpinnerModel> _woundMoisteningList;
 
-		public IMvxCommand ShowPhotosClick => new MvxAsyncCommand(ShowProgressAttachmentsView);
+		[ObservableProperty] private DateTime _maxSelectedDate;
+		[ObservableProperty] private DateTime _minSelectedDate;
+		[ObservableProperty] private DateTime _selectedStartDate;
+		[ObservableProperty] private TimeSpan _selectedStartTime;
+
+		/// <summary>
+		/// False in the details mode: the entry is shown, not changed.
+		/// </summary>
+		[ObservableProperty] private bool _canEdit;
+
+		/// <summary>
+		/// The entry shown or edited (Edit, Details); a new one is built from the form on saving.
+		/// </summary>
+		[ObservableProperty] private WoundDocu _currentWoundDocumentation;
+
 	    public bool IsPainSelected
 	    {
 	        get => _isPainSelected;
@@ -144,7 +151,7 @@ namespace PeltaVex.Core.ViewModels
 	        {
 	            if (value == _isPainSelected) { return; }
 	            _isPainSelected = value;
-	            RaisePropertyChanged(() => IsPainSelected);
+	            OnPropertyChanged(nameof(IsPainSelected));
 	        }
 	    }
 
@@ -155,7 +162,7 @@ namespace PeltaVex.Core.ViewModels
 	        {
 	            if (value == _isInfectionSelected) { return; }
 	            _isInfectionSelected = value;
-	            RaisePropertyChanged(() => IsInfectionSelected);
+	            OnPropertyChanged(nameof(IsInfectionSelected));
 	        }
 	    }
 
@@ -166,7 +173,7 @@ namespace PeltaVex.Core.ViewModels
 	        {
 	            if (value == _isUnterminierung) { return; }
 	            _isUnterminierung = value;
-	            RaisePropertyChanged(() => IsUnterminierung);
+	            OnPropertyChanged(nameof(IsUnterminierung));
 	        }
 	    }
 
@@ -177,7 +184,7 @@ namespace PeltaVex.Core.ViewModels
 	        {
 	            if (value == _isTasche) { return; }
 	            _isTasche = value;
-	            RaisePropertyChanged(() => IsTasche);
+	            OnPropertyChanged(nameof(IsTasche));
 	        }
 	    }
 
@@ -193,42 +200,6 @@ namespace PeltaVex.Core.ViewModels
 			set { if (value != _woundDuration) SetProperty(ref _woundDuration, value); }
 		}
 
-		public string Date
-		{
-			get => _date;
-			set
-			{
-				var currentTime = DateTime.Now;
-				
-                // Falls back to a culture-dependent DateTime.Parse when the text is not in
-                // DATE_TIME_FORMAT; that call throws on null or unparseable text.
-                if(!DateTime.TryParseExact(value, DATE_TIME_FORMAT, null, DateTimeStyles.None, out var selectedTime))
-                    selectedTime = DateTime.Parse(value);
-
-				// The time can't be later than the local time; a later time is replaced by the current minute
-				if (selectedTime > currentTime)
-				{
-					// Seconds are dropped so the clamped value matches the minute precision of
-					// DATE_TIME_FORMAT, e.g. 14:07:42 becomes 14:07.
-					selectedTime = new DateTime(
-						currentTime.Year, currentTime.Month, currentTime.Day, 
-						currentTime.Hour, currentTime.Minute, 0);
-					// The backing field is set directly rather than through the setter, which
-					// would run the future check again.
-					_date = selectedTime.ToString(DATE_TIME_FORMAT);
-					_popupCreator.ShowToast(new ToastOptions(TextSource.GetText(LocaleTextKey.toast_featureTime)));
-				}
-				else
-				{
-					// The text is stored as given, so a value that only parsed through the
-					// DateTime.Parse fallback is kept in its original format.
-					_date = value;
-				}
-				
-				RaisePropertyChanged(() => Date);
-			}
-		}
-
 		public string HealingDate
 		{
 			get => _healingDate;
@@ -240,7 +211,7 @@ namespace PeltaVex.Core.ViewModels
 			get => _originComment;
 			set {
 				_originComment = value;
-				RaisePropertyChanged(() => OriginComment);
+				OnPropertyChanged(nameof(OriginComment));
 			}
 		}
 
@@ -251,7 +222,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_area = value;
 
-				RaisePropertyChanged(() => Area);
+				OnPropertyChanged(nameof(Area));
 			}
 		}
 
@@ -280,7 +251,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_depth = value;
 
-				RaisePropertyChanged(() => Depth);
+				OnPropertyChanged(nameof(Depth));
 			}
 		}
 
@@ -291,7 +262,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_ext3 = value;
 
-				RaisePropertyChanged(() => Ext3);
+				OnPropertyChanged(nameof(Ext3));
 			}
 		}
 
@@ -302,7 +273,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_depthUnit = value;
 
-				RaisePropertyChanged(() => DepthUnit);
+				OnPropertyChanged(nameof(DepthUnit));
 			}
 		}
 
@@ -313,7 +284,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_nekrose = value;
 
-				RaisePropertyChanged(() => Nekrose);
+				OnPropertyChanged(nameof(Nekrose));
 			}
 		}
 
@@ -324,7 +295,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_granulationst = value;
 
-				RaisePropertyChanged(() => GranulationSt);
+				OnPropertyChanged(nameof(GranulationSt));
 			}
 		}
 
@@ -335,7 +306,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_others = value;
 
-				RaisePropertyChanged(() => Others);
+				OnPropertyChanged(nameof(Others));
 			}
 		}
 
@@ -370,7 +341,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_selectedOrigin = value;
 
-				RaisePropertyChanged(() => SelectedOrigin);
+				OnPropertyChanged(nameof(SelectedOrigin));
 			}
 		}
 
@@ -387,7 +358,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_selectedLocalisation = value;
 
-				RaisePropertyChanged(() => SelectedLocalisation);
+				OnPropertyChanged(nameof(SelectedLocalisation));
 			}
 		}
 
@@ -524,7 +495,7 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_woundtypeItems = value;
 
-				RaisePropertyChanged(() => WoundtypeItems);
+				OnPropertyChanged(nameof(WoundtypeItems));
 			}
 		}
 
@@ -535,144 +506,148 @@ namespace PeltaVex.Core.ViewModels
 			{
 				_selectedWoundtype = value;
 
-				RaisePropertyChanged(() => SelectedWoundtype);
+				OnPropertyChanged(nameof(SelectedWoundtype));
 			}
 		}
 
-		public Progress CurrentProgress
-		{
-			get => _currentProgress;
-			set => SetProperty(ref _currentProgress, value);
-		}
 
-		public AddWounddocuViewModel(
-			IDialogService dialogService,
-			IProcessDataService processDataService,
-			IPopupCreator popupCreator,
+		[ObservableProperty] private Progress _currentProgress;
+
+		public WoundDocumentationViewModel(
 			IAttachmentsService attachmentsService,
-			IProvideDataService provideDataService,
-			ITallevioCrashlyticsService tallevioCrashlyticsService) : base(popupCreator, provideDataService, tallevioCrashlyticsService)
+			ISpinnerDataProviderService spinnerDataProviderService,
+			IProgressDataProviderService progressDataProviderService,
+			IStaffDataProviderService staffDataProviderService,
+			IExportDataService exportDataService,
+			IDataManagerService dataManagerService,
+			IClientDataProviderService clientDataProviderService,
+			ITallevioDialogService dialogService,
+			ITallevioNavigationService navigationService)
+			: base(dataManagerService, clientDataProviderService, dialogService, navigationService)
 		{
-			_processDataService = processDataService;
-			_dialogService = dialogService;
-			_popupCreator = popupCreator;
 			_attachmentsService = attachmentsService;
+			_spinnerDataProviderService = spinnerDataProviderService;
+			_progressDataProviderService = progressDataProviderService;
+			_staffDataProviderService = staffDataProviderService;
+			_exportDataService = exportDataService;
 		}
 
-		public override async Task Initialize()
+		protected override async Task InitializeAsync()
 		{
-			await base.Initialize();
-			UpdateLists();
+			await base.InitializeAsync();
+			_currentStaff = await _staffDataProviderService.GetCurrentStaff();
+			await UpdateLists();
 
-			CurrentProgress = CreateNewProgress();
 		    IsPainSelected = false;
 		    IsInfectionSelected = false;
 
 			WoundtypeItems = new List<AddServiceCategoryFilter>
 			{
-				new AddServiceCategoryFilter
-				{
-					Caption = TextSource.GetText(LocaleTextKey.wounddocu_woundtype_acute),
-					Key = 0,
-				},
-				new AddServiceCategoryFilter
-				{
-					Caption = TextSource.GetText(LocaleTextKey.wounddocu_woundtype_chronic),
-					Key = 1,
-				},
+				new AddServiceCategoryFilter(AppResources.wounddocu_woundtype_acute) { Key = 0 },
+				new AddServiceCategoryFilter(AppResources.wounddocu_woundtype_chronic) { Key = 1 },
 			};
 
-			// Set through the property so the future-time check runs; at this moment it always
-			// passes because the value is the current minute.
-			Date = DateTime.Now.ToString(DATE_TIME_FORMAT);
-            // Default units for a new report; the user may change them before saving.
-            DepthUnit = "mm";
-            AreaUnit = "mm";
-        }
+			MinSelectedDate = new DateTime(1900, 1, 1);
+			MaxSelectedDate = DateTime.Now.Date;
 
-        protected override void SaveStateToBundle(IMvxBundle bundle)
-        {
-            base.SaveStateToBundle(bundle);
-            // Binary content is stripped before serialising, because bundle state is meant to stay
-            // small.
-            var cleanAttachments = GetCleanAttachments(CurrentProgress.Images);
-            bundle.Data.Add(PROGRESS_ATTACHMENTS_KEY, JsonConvert.SerializeObject(cleanAttachments));
-        }
+			var parameter = CurrentParameter as WoundDocumentationParameter ?? new WoundDocumentationParameter();
+			Mode = parameter.Mode;
+			CanEdit = Mode != CareDocumentsViewMode.Details;
 
-        protected override void ReloadFromBundle(IMvxBundle state)
-        {
-            base.ReloadFromBundle(state);
+			if (Mode == CareDocumentsViewMode.Add)
+			{
+				CurrentProgress = await CreateNewProgress();
+				SelectedStartDate = DateTime.Now.Date;
+				SelectedStartTime = DateTime.Now.TimeOfDay;
+				// Default units for a new report; the user may change them before saving.
+				DepthUnit = "mm";
+				AreaUnit = "mm";
+				return;
+			}
 
-            try
-            {
-                // Logs whether CurrentProgress exists yet, to trace the order in which restore and
-                // Initialize run.
-                Console.WriteLine($"{nameof(AddWounddocuViewModel)} {nameof(CurrentProgress)} is null: {CurrentProgress == null}");
+			await FillFromWoundDocu(parameter);
 
-                //see SaveStateToBundle
-                string progressAttachmentsJson = null;
-                // The null-conditional calls leave the JSON null when there is no state or no key,
-                // and the null check below then skips restoring.
-                state?.SafeGetData()?.TryGetValue(PROGRESS_ATTACHMENTS_KEY, out progressAttachmentsJson);
+			if (Mode == CareDocumentsViewMode.Details)
+			{
+				// The photos of the entry are those of its progress report.
+				CurrentProgress = await _progressDataProviderService.GetProgress(parameter.ProgressId) ?? new Progress { Images = [] };
+				CurrentProgress.ImageCount = CurrentProgress.Images?.Count ?? 0;
 
-                if (progressAttachmentsJson != null)
-                {
-                    // This replaces only _images; it reaches the report only if CreateNewProgress
-                    // runs afterwards, because an existing CurrentProgress keeps its own list.
-                    _images = JsonConvert.DeserializeObject<List<Image>>(progressAttachmentsJson);
-                }
-            }
-            catch (Exception e)
-            {
+				// Only unread records are saved, so reopening a read record writes nothing.
+				if (!_woundDocu.EntryHasBeenRead)
+				{
+					_woundDocu.EntryHasBeenRead = true;
+					await DataManager.UpdateWounddocu(_woundDocu, true);
+					TallevioMessagingService.Send(new WoundDoculistChangedMessage(this));
+				}
+			}
+			else
+			{
+				CurrentProgress = await CreateNewProgress();
+			}
+		}
 
-                // Restore errors are logged and swallowed so the screen still opens, only without
-                // the restored attachments.
-                Console.WriteLine($"{nameof(AddWounddocuViewModel)} ReloadFromBundle error: " + e.Message);
-            }
-        }
+		partial void OnSelectedStartDateChanged(DateTime value) => CheckSelectedTime();
 
-        /// <summary>
-        /// Entry point for saving: validation shows its own dialog and stops here when it fails.
-        /// </summary>
-        public void TryAddWounddocu()
+		partial void OnSelectedStartTimeChanged(TimeSpan value) => CheckSelectedTime();
+
+		/// <summary>
+		/// The time can't be later than the local time; a later time is replaced by the current
+		/// minute, with a toast.
+		/// </summary>
+		private void CheckSelectedTime()
 		{
-			if (!IsWoundDocuDataValid()) return;
-			AddWounddocu();
+			var currentTime = DateTime.Now;
+			if (!CanEdit || _isCheckingTime || GetSelectedDateTime() <= currentTime)
+				return;
+
+			_isCheckingTime = true;
+			SelectedStartDate = currentTime.Date;
+			SelectedStartTime = new TimeSpan(currentTime.Hour, currentTime.Minute, 0);
+			_isCheckingTime = false;
+			DialogService.ShowToast(AppResources.toast_featureTime);
+		}
+
+		/// <summary>
+		/// Seconds are dropped, so the entry's time is that of its minute.
+		/// </summary>
+		private DateTime GetSelectedDateTime() =>
+			new(SelectedStartDate.Year, SelectedStartDate.Month, SelectedStartDate.Day,
+				SelectedStartTime.Hours, SelectedStartTime.Minutes, 0, DateTimeKind.Local);
+
+		/// <summary>
+		/// Saves the entry: validation shows its own dialog and stops here when it fails.
+		/// </summary>
+		[RelayCommand]
+		private async Task Done()
+		{
+			if (!CanEdit || !await IsWoundDocuDataValid()) return;
+
+			if (Mode == CareDocumentsViewMode.Add)
+				await AddWounddocu();
+			else
+				await SaveWoundDocu();
 		}
 
 		/// <summary>
 		/// Checks localisation, then wound type, then healing date, and shows only the first
 		/// failing rule's dialog, so the user fixes one problem at a time.
 		/// </summary>
-		private bool IsWoundDocuDataValid()
+		private async Task<bool> IsWoundDocuDataValid()
 		{
 			var isValid = false;
-			if (SelectedLocalisation.Nr == 0)
+			// Nr 0 (or no choice at all) is treated as "no localisation chosen".
+			if ((SelectedLocalisation?.Nr ?? 0) == 0)
 			{
-				var dialogOptions = new DialogOptions
-				{
-					OkText = TextSource.GetText(LocaleTextKey.dialog_ok),
-					Title = TextSource.GetText(LocaleTextKey.dialog_woundlocalisationnotset),
-				};
-				_dialogService.ShowSimpleOkDialog(dialogOptions, () => { });
+				await DialogService.DisplaySimpleAlert(AppResources.dialog_woundlocalisationnotset, string.Empty, AppResources.dialog_ok);
 			}
 			else if (SelectedWoundtype == null)
 			{
-				var dialogOptions = new DialogOptions
-				{
-					OkText = TextSource.GetText(LocaleTextKey.dialog_ok),
-					Title = TextSource.GetText(LocaleTextKey.dialog_woundtypenotset),
-				};
-				_dialogService.ShowSimpleOkDialog(dialogOptions, () => { });
+				await DialogService.DisplaySimpleAlert(AppResources.dialog_woundtypenotset, string.Empty, AppResources.dialog_ok);
 			}
 			else if (!ValidateHealingDate())
 			{
-				var dialogOptions = new DialogOptions
-				{
-					OkText = TextSource.GetText(LocaleTextKey.dialog_ok),
-					Title = TextSource.GetText(LocaleTextKey.dialog_woundhealingdatewrong),
-				};
-				_dialogService.ShowSimpleOkDialog(dialogOptions, () => { });
+				await DialogService.DisplaySimpleAlert(AppResources.dialog_woundhealingdatewrong, string.Empty, AppResources.dialog_ok);
 			}
 			else
 			{
@@ -691,22 +666,16 @@ namespace PeltaVex.Core.ViewModels
 		}
 
 		/// <summary>
-		/// async void because it is started from the view; only UnauthorizedException is caught, so
-		/// any other exception is not handled inside this method.
+		/// A new wound: the entry gets its wound number, the progress report with the photos is
+		/// stored with it, the photos are registered, then everything is uploaded.
 		/// </summary>
-		public async void AddWounddocu()
+		private async Task AddWounddocu()
 		{
-			bool isSuccess;
-
-			// The result of TryParseExact is ignored: if Date does not match the format, dateTime
-			// stays DateTime.MinValue and that value is saved.
-			DateTime.TryParseExact(Date, DATE_TIME_FORMAT, null, DateTimeStyles.None, out var dateTime);
-			// Marks the parsed time as local, because the Date setter compares it against
-			// DateTime.Now.
-			dateTime = DateTime.SpecifyKind(dateTime, DateTimeKind.Local);
+			var dateTime = GetSelectedDateTime();
 
             try
 			{
+				await ShowDataSavingPopup();
 				var wounddocu = GetCurrentWoundDocu(dateTime);
 				var progress = SetupProgress(dateTime);
 
@@ -714,101 +683,98 @@ namespace PeltaVex.Core.ViewModels
 				// before the report is sent.
 				await _attachmentsService.ValidateAttachments(progress);
 
-				var result = await _processDataService.AddNewWounddocu(wounddocu, progress);
+				await DataManager.AddNewWounddocu(wounddocu, progress, false);
+				CurrentWoundDocumentation = wounddocu;
 
-				// Attachments are saved after AddNewWounddocu has been called, whatever the sync
-				// result was.
-				await _attachmentsService.SaveAttachments(CurrentProgress, ProvideDataServiceInstance.CurrentStaff.Id);
-
-				isSuccess = result == SyncResult.Success;
-
-				// The view closes through HandleSyncResult, and the result carries whether the
-				// sync succeeded.
-				HandleSyncResult(result, async () =>
-				{
-					await CloseViewWithResult(new AddWounddocuResult { AddedSuccessfully = isSuccess });
-				});
+				await UploadWithAttachments();
 			}
 			catch (UnauthorizedException)
 			{
-				HandleUnauthorizedException();
+				await HideCurrentPopup();
+				await HandleUnauthorizedException();
 			}
 		}
 
-		public void BackPressedDialog()
+		/// <summary>
+		/// An edited entry: saved with its progress report, then uploaded.
+		/// </summary>
+		private async Task SaveWoundDocu()
 		{
-			var popupOptions = new PopupOptions(
-				TextSource.GetText(LocaleTextKey.back_popup_title),
-				TextSource.GetText(LocaleTextKey.back_popup_message),
-				TextSource.GetText(LocaleTextKey.dialog_yes),
-				TextSource.GetText(LocaleTextKey.dialog_no),
-				async () => { await CloseViewWithResult(new AddWounddocuResult { AddedSuccessfully = false }); }, 
-				() => { });
-			// Resolved through the IoC container, not the injected _popupCreator field.
-			Mvx.IoCProvider.Resolve<IPopupCreator>().ShowSimplePopup(popupOptions);
-		}
-
-		public void ShowAddFileMenu(Func<PopupListItem, object> getCustomView)
-		{
-			var items = new List<PopupListItem>()
+			try
 			{
-				new PopupListItem
-				{
-					Type = SelectFileItemType.AddPicture,
-					Text = TextSource.GetText(LocaleTextKey.selectfile_popup_addpicture)
-				},
-				new PopupListItem
-				{
-					Type = SelectFileItemType.AddPhoto,
-					Text = TextSource.GetText(LocaleTextKey.selectfile_popup_addphoto)
-				},
-				new PopupListItem
-				{
-					Type = SelectFileItemType.AddFile,
-					Text = TextSource.GetText(LocaleTextKey.selectfile_popup_addfile)
-				}
-			};
+				await ShowDataSavingPopup();
+				var dateTime = GetSelectedDateTime();
+				WoundDocu woundDocu = SetupWoundDocu(dateTime);
+				Progress progress = SetupProgress(dateTime);
+				await _attachmentsService.ValidateAttachments(progress);
+				await DataManager.UpdateWoundDocuAsync(woundDocu, progress, false);
 
-			// These options are built but not passed to ShowListPopup.
-			var options = new PopupOptions(
-				TextSource.GetText(LocaleTextKey.back_popup_title),
-				TextSource.GetText(LocaleTextKey.back_popup_message));
-			_dialogService.ShowListPopup(items, OnMenuItemSelected, getCustomView);
+				await UploadWithAttachments();
+			}
+			catch (UnauthorizedException)
+			{
+				await HideCurrentPopup();
+				await HandleUnauthorizedException();
+			}
 		}
 
-		public async Task CloseViewWithResult(AddWounddocuResult result)
+		/// <summary>
+		/// Attachments are registered after the entry is stored and before the upload, which sends
+		/// the entry, its report and the photo files; the list is told in every case.
+		/// </summary>
+		private async Task UploadWithAttachments()
 		{
-			await Close(result);
+			await _attachmentsService.SaveAttachments(CurrentProgress);
+			var result = await _exportDataService.UploadAddedData();
+			await HideCurrentPopup();
+
+			TallevioMessagingService.Send(new WoundDoculistChangedMessage(this));
+			await HandleSyncResult(result);
+		}
+
+		/// <summary>
+		/// Yes closes the view and discards unsaved edits; No leaves the form open. The details
+		/// close without asking.
+		/// </summary>
+		public override async Task OnBackAction(Action closeCanceledAction = null)
+		{
+			if (!CanEdit || await DialogService.DisplayConfirm(AppResources.back_popup_title, AppResources.back_popup_message, AppResources.dialog_yes, AppResources.dialog_no))
+			{
+				await Close();
+				return;
+			}
+
+			closeCanceledAction?.Invoke();
 		}
 
 		/// <summary>
 		/// Loads every option list from the data service and then normalises each one, so that no
 		/// spinner is bound to a null or empty list.
 		/// </summary>
-		private void UpdateLists()
+		private async Task UpdateLists()
 		{
-			OriginList = ProvideDataServiceInstance.GetWounddocuOriginList();
-			LocalisationList = ProvideDataServiceInstance.GetWounddocuLocalisationList();
-			WoundArtList = ProvideDataServiceInstance.GetWounddocuWoundartList();
-			StadiumList = ProvideDataServiceInstance.GetWounddocuStadiumList();
-			ClassificationList = ProvideDataServiceInstance.GetWounddocuClassificationList();
-			ExsudationList = ProvideDataServiceInstance.GetWounddocuExsudationList();
-			ExsudatList = ProvideDataServiceInstance.GetWounddocuExsudatList();
-			WoundOdorList = ProvideDataServiceInstance.GetWounddocuWoundodorList();
-			PeriwoundList = ProvideDataServiceInstance.GetWounddocuPeriwoundList();
-			WoundEdgeList = ProvideDataServiceInstance.GetWounddocuWoundedgeList();
-			WoundCleaningList = ProvideDataServiceInstance.GetWounddocuWoundcleaningList();
-			SkinProtectionList = ProvideDataServiceInstance.GetWounddocuSkinprotectionList();
-			WoundFillerList = ProvideDataServiceInstance.GetWounddocuWoundfillerList();
-			WoundAreaList = ProvideDataServiceInstance.GetWounddocuWoundareaList();
-			WoundDressingList = ProvideDataServiceInstance.GetWounddocuWounddressingList();
-			BandageList = ProvideDataServiceInstance.GetWounddocuBandageList();
-			VacuumList = ProvideDataServiceInstance.GetWounddocuVacuumList();
-			NutritionalCounselingList = ProvideDataServiceInstance.GetWounddocuNutritionalcounselingList();
-			ScaleList = ProvideDataServiceInstance.GetScaleList();
-			PainValueList = ProvideDataServiceInstance.GetPainValueList();
-			ExudateAmountList = ProvideDataServiceInstance.GetExudateAmountList();
-			WoundMoisteningList = ProvideDataServiceInstance.GetWoundMoisteningList();
+			OriginList = await _spinnerDataProviderService.GetWounddocuOriginList();
+			LocalisationList = await _spinnerDataProviderService.GetWounddocuLocalisationList();
+			WoundArtList = await _spinnerDataProviderService.GetWounddocuWoundartList();
+			StadiumList = await _spinnerDataProviderService.GetWounddocuStadiumList();
+			ClassificationList = await _spinnerDataProviderService.GetWounddocuClassificationList();
+			ExsudationList = await _spinnerDataProviderService.GetWounddocuExsudationList();
+			ExsudatList = await _spinnerDataProviderService.GetWounddocuExsudatList();
+			WoundOdorList = await _spinnerDataProviderService.GetWounddocuWoundodorList();
+			PeriwoundList = await _spinnerDataProviderService.GetWounddocuPeriwoundList();
+			WoundEdgeList = await _spinnerDataProviderService.GetWounddocuWoundedgeList();
+			WoundCleaningList = await _spinnerDataProviderService.GetWounddocuWoundcleaningList();
+			SkinProtectionList = await _spinnerDataProviderService.GetWounddocuSkinprotectionList();
+			WoundFillerList = await _spinnerDataProviderService.GetWounddocuWoundfillerList();
+			WoundAreaList = await _spinnerDataProviderService.GetWounddocuWoundareaList();
+			WoundDressingList = await _spinnerDataProviderService.GetWounddocuWounddressingList();
+			BandageList = await _spinnerDataProviderService.GetWounddocuBandageList();
+			VacuumList = await _spinnerDataProviderService.GetWounddocuVacuumList();
+			NutritionalCounselingList = await _spinnerDataProviderService.GetWounddocuNutritionalcounselingList();
+			ScaleList = await _spinnerDataProviderService.GetScaleList();
+			PainValueList = await _spinnerDataProviderService.GetPainValueList();
+			ExudateAmountList = await _spinnerDataProviderService.GetExudateAmountList();
+			WoundMoisteningList = await _spinnerDataProviderService.GetWoundMoisteningList();
 
 			// The localisation list alone gets numbered and sorted; see CheckSpinnerList.
 			OriginList = CheckSpinnerList(OriginList);
@@ -840,15 +806,15 @@ namespace PeltaVex.Core.ViewModels
 			{
 				new SpinnerModel()
 				{
-					Designation = TextSource.GetText(LocaleTextKey.addwounddocu_healed_status_empty),
+					Designation = AppResources.addwounddocu_healed_status_empty,
 				},
 				new SpinnerModel()
 				{
-					Designation = TextSource.GetText(LocaleTextKey.addwounddocu_healed_status_healed),
+					Designation = AppResources.addwounddocu_healed_status_healed,
 				},
 				new SpinnerModel()
 				{
-					Designation = TextSource.GetText(LocaleTextKey.addwounddocu_healed_status_endoftreatment),
+					Designation = AppResources.addwounddocu_healed_status_endoftreatment,
 				}
 			};
 		}
@@ -868,13 +834,32 @@ namespace PeltaVex.Core.ViewModels
 			CurrentProgress.ImageCount = CurrentProgress.Images.Count();
 		}
 
-		private void DoShowLocalisationImage()
+		/// <summary>
+		/// The body map, with the chosen localisation's number marked.
+		/// </summary>
+		[RelayCommand]
+		private async Task ShowLocalisationOverview()
 		{
-			NavigationService.Navigate<LocalisationOverviewViewModel, string>(CurrentClient.Fullname);
+			await DialogService.ShowWoundLocalisationPopup(SelectedLocalisation?.Nr ?? 0);
 		}
 
-		private async void OnMenuItemSelected(PopupListItem item)
+		/// <summary>
+		/// A photo, a picture or a file for the progress report that goes with the entry.
+		/// </summary>
+		[RelayCommand]
+		private async Task AddDocument()
 		{
+			var items = new List<AttachmentsMenuItem>
+			{
+				new(AppResources.selectfile_popup_addpicture, SelectFileItemType.Photo),
+				new(AppResources.selectfile_popup_addphoto, SelectFileItemType.Camera),
+				new(AppResources.selectfile_popup_addfile, SelectFileItemType.FileBrowser)
+			};
+			var choice = await DialogService.DisplayActionSheet(null, AppResources.dialog_cancel, null, items.Select(i => i.Tittle).ToArray());
+			var item = items.FirstOrDefault(i => i.Tittle == choice);
+			if (item == null)
+				return;
+
             try
             {
                 var attachment = await _attachmentsService.PickAttachmentAsync(item.Type);
@@ -885,66 +870,54 @@ namespace PeltaVex.Core.ViewModels
                 {
                     // Tagged with the current client so each file is linked to the right patient
                     // when it is saved.
-                    attachment.PatientId = ProvideDataServiceInstance.CurrentClient.Id;
+                    attachment.PatientId = CurrentPatientId;
                     CurrentProgress.ImageCount++;
                     CurrentProgress.Images.Add(attachment);
 
                     // Raised on CurrentProgress as a whole, because the images collection does not
                     // report its own changes here.
-                    await RaisePropertyChanged(() => CurrentProgress);
+                    OnPropertyChanged(nameof(CurrentProgress));
                 }
             }
             catch (FileSizeException)
             {
-                _popupCreator.ShowToast(new ToastOptions(TextSource.GetText(LocaleTextKey.toast_attachment_size_is_too_big)));
+                await DialogService.ShowToast(AppResources.toast_attachment_size_is_too_big);
             }
 		}
 
-		private async Task ShowProgressAttachmentsView()
+		[RelayCommand]
+		private async Task ShowAttachments()
 		{
 			var images = CurrentProgress.Images.Select(i => i.Path).ToList();
-			var attachmentsInfo = new AttachmentsInfo
+			var attachmentsInfo = new AttachmentsGalleryPopupOptions
 			{
-				Mode = ProgressPhotosViewMode.Edit,
-				ImagesUrls = images
+				Mode = CanEdit ? ProgressPhotosViewMode.Edit : ProgressPhotosViewMode.Preview,
+				AttachmentUrls = images,
+				PatientId = CurrentPatientId
 			};
-			var result = await NavigationService
-				.Navigate<ProgressPhotosViewModel, AttachmentsInfo, AttachmentsInfo>(attachmentsInfo);
+			var result = await DialogService.DisplayAttachmentsGalleryPopup(attachmentsInfo);
 
-			if (result != null)
+			if (result != null && CanEdit)
 			{
-				UpdateImagesWithUrls(result.ImagesUrls);
+				UpdateImagesWithUrls(result.AttachmentUrls);
+				OnPropertyChanged(nameof(CurrentProgress));
 			}
-		}
-
-		/// <summary>
-		/// Copies each image without its binary data for state saving; the originals in
-		/// CurrentProgress are left as they are.
-		/// </summary>
-		private List<Image> GetCleanAttachments(List<Image> images)
-		{
-			List<Image> cleanAttachments = new List<Image>();
-			foreach (var image in images)
-			{
-				cleanAttachments.Add(image.GetImageWithoutBinary());
-			}
-			return cleanAttachments;
 		}
 
 		/// <summary>
 		/// Ext1 holds the id looked up for the localised catch phrase, so both Ext1 and Catchphrase
 		/// follow the app language.
 		/// </summary>
-		private Progress CreateNewProgress()
+		private async Task<Progress> CreateNewProgress()
 		{
-			var catchPhrase = TextSource.GetText(LocaleTextKey.wounddocu_catch_phrase);
-			var catchPhraseId = ProvideDataServiceInstance.GetCatchpraseId(catchPhrase);
+			var catchPhrase = AppResources.wounddocu_catch_phrase;
+			var catchPhraseId = await _progressDataProviderService.GetCatchpraseId(catchPhrase);
 			return new Progress
 			{
-				PatientId = CurrentClient.PatientId,
+				PatientId = CurrentPatientId,
 				Point = "",
-				Initials = ProvideDataServiceInstance.CurrentStaff.Nickname,
-				StaffId = ProvideDataServiceInstance.CurrentStaff.Id,
+				Initials = _currentStaff?.Nickname,
+				StaffId = _currentStaff?.Id ?? 0,
 				Images = _images,
 				ImageCount = _images.Count(),
 				IsNew = true, 
@@ -1002,13 +975,13 @@ namespace PeltaVex.Core.ViewModels
 		{
 			return new WoundDocu
 			{
-				PatientId = CurrentClient.PatientId,
+				PatientId = CurrentPatientId,
 				Date = dateTime,
 				DateFrom = DateTime.Now,
 				DateTo = default,
 				WoundHealDate = GetHealingDate(),
-				WoundHealing = SelectedHealedStatus.Designation,
-				Localisation = SelectedLocalisation.Id,
+				WoundHealing = SelectedHealedStatus?.Designation,
+				Localisation = SelectedLocalisation?.Id ?? 0,
 				WoundClassification = SelectedClassificationDesignation,
 				WoundType = SelectedWoundtype.Key,
 				Area = Area,
@@ -1043,11 +1016,11 @@ namespace PeltaVex.Core.ViewModels
 				Pain = IsPainSelected ? 1 : 0,
 				Exsudat = SelectedExsudatDesignation,
 				WoundEdge = SelectedWoundEdgeDesignation,
-				Origin = SelectedOrigin.Id,
+				Origin = SelectedOrigin?.Id ?? 0,
 				OriginComment = OriginComment,
 				DoctorInfo = "",
-				StaffId = ProvideDataServiceInstance.CurrentStaff.Id,
-				Initials = ProvideDataServiceInstance.CurrentStaff.Nickname,
+				StaffId = _currentStaff?.Id ?? 0,
+				Initials = _currentStaff?.Nickname,
 				IsNew = true,
 				EntryHasBeenRead = true,
 				Duration = WoundDuration,
@@ -1093,5 +1066,157 @@ namespace PeltaVex.Core.ViewModels
 			}
 			return CurrentProgress;
 		}
+
+        /// <summary>
+        /// Fills the form from the entry of the parameter; the choice lists must be loaded before,
+        /// because the saved values are matched against them.
+        /// </summary>
+        private async Task FillFromWoundDocu(WoundDocumentationParameter parameter)
+        {
+            _editWoundDocuParameter = parameter;
+            var dateTime = DateTime.Now;
+
+            _editMode = _editWoundDocuParameter.EditMode;
+            _woundDocu = _editWoundDocuParameter.Item;
+            CurrentWoundDocumentation = _woundDocu;
+
+            Area = _woundDocu.Area;
+            AreaUnit = _woundDocu.AreaUnit; 
+            WoundWidth = _woundDocu.WoundPosX;
+            WoundLength = _woundDocu.WoundPosY;
+            Depth = _woundDocu.Depth;
+            DepthUnit = _woundDocu.DepthUnit;
+            Nekrose = _woundDocu.NekroseSt;
+            GranulationSt = _woundDocu.GranulationSt;
+            OriginComment = _woundDocu.OriginComment;
+            Ext3 = _woundDocu.Ext3;
+            Others = _woundDocu.Others;
+
+            // An edit is a new version of the entry, so its date starts at the current time; the
+            // details show the entry's own date.
+            if (Mode == CareDocumentsViewMode.Details)
+                dateTime = _woundDocu.Date;
+            SelectedStartDate = dateTime.Date;
+            SelectedStartTime = dateTime.TimeOfDay;
+
+            // The lookup result is dereferenced for its Id, so it must not be null. When no list
+            // item has that Id, the blank default selection is kept.
+            SpinnerModel origin = await _spinnerDataProviderService.GetWounddocuOriginById(_woundDocu.Origin);
+
+            var selectedOrigin = OriginList.FirstOrDefault(el => el.Id == origin.Id);
+            if (selectedOrigin != null)
+                SelectedOrigin = selectedOrigin;
+            
+            SpinnerModel localisation = await _spinnerDataProviderService.GetWounddocuLocalisationById(_woundDocu.Localisation);
+            
+            var selectedLocalisation = LocalisationList.FirstOrDefault(el => el.Id == localisation.Id);
+            if (selectedLocalisation != null)
+                SelectedLocalisation = selectedLocalisation;
+            
+            SelectedWoundArtDesignation = _woundDocu.WoundArt;
+            SelectedWoundStadiumDesignation = _woundDocu.WoundStadium;
+            SelectedExsudationDesignation = _woundDocu.Exsudation;
+            SelectedExsudatDesignation = _woundDocu.Exsudat;
+            SelectedWoundOdorDesignation = _woundDocu.WoundOdor;
+            SelectedPeriwoundDesignation = _woundDocu.Periwound;
+            SelectedWoundEdgeDesignation = _woundDocu.WoundEdge;
+            SelectedWoundCleaningDesignation = _woundDocu.WoundCleaning;
+            SelectedSkinProtectionDesignation = _woundDocu.SkinProtection;
+            SelectedWoundFillerDesignation = _woundDocu.WoundFiller;
+            SelectedWoundAreaDesignation = _woundDocu.WoundArea;
+            SelectedWoundDressingDesignation = _woundDocu.WoundDressing;
+            SelectedBandageDesignation = _woundDocu.Bandage;
+            SelectedVacuumDesignation = _woundDocu.Vacuum;
+            SelectedNutritionalCounselingDesignation = _woundDocu.NutritionalCounseling;
+            SelectedClassificationDesignation = _woundDocu.WoundClassification;
+            // The healing date is shown in the same format that is parsed back on save.
+            HealingDate = _woundDocu.WoundHealDate.ToString(DATE_TIME_FORMAT);
+            WoundDuration = _woundDocu.Duration;
+            SelectedScaleDesignation =  _woundDocu.PainScale;
+            SelectedPainValueDesignation = _woundDocu.PainValue;
+            Fistula = _woundDocu.PocketFistula;
+            WoundbedComment = _woundDocu.WoundbedComment;
+            SelectedExudateAmountDesignation = _woundDocu.ExsudateQuantity;
+            SelectedEdgeProtectionDesignation = _woundDocu.EdgeProtection;
+            WoundEdgeComment = _woundDocu.Extension5;
+            SelectedWoundMoisteningDesignation = _woundDocu.WoundMoistening;
+            BandageChangeInterval = _woundDocu.BandageChangeInterval;
+
+            // The healed status is matched by its localized designation text, not by an id. A
+            // saved text in another language leaves the blank default selected.
+            var healedStatus = HealedStatusList.FirstOrDefault(hs => hs.Designation.Equals(_woundDocu.WoundHealing));
+            if (healedStatus != null)
+                SelectedHealedStatus = healedStatus;
+
+            // Pain and infection are stored as 1/0 numbers, while recurrence, undermining and
+            // pocket are stored as "1"/"0" strings. Only the exact value 1 or "1" counts as set.
+            IsPainSelected = _woundDocu.Pain == 1;
+            IsRecurrence = _woundDocu.Recurrence == "1";
+            IsInfectionSelected = _woundDocu.Infection == 1;
+            IsUnterminierung = _woundDocu.IsUnterminierung == "1";
+            IsTasche = _woundDocu.IsTasche == "1";
+            // WoundType 0 selects the acute entry; any other value selects the chronic entry.
+            SelectedWoundtype = _woundDocu.WoundType == 0 ? WoundtypeItems.First() : WoundtypeItems.Last();
+        }
+
+
+        private WoundDocu SetupWoundDocu(DateTime dateTime)
+        {
+            _woundDocu.Date = dateTime;
+            _woundDocu.Area = Area;
+            _woundDocu.AreaUnit = AreaUnit;
+            _woundDocu.Depth = Depth;
+            _woundDocu.DepthUnit = DepthUnit;
+            _woundDocu.NekroseSt = Nekrose;
+            _woundDocu.GranulationSt = GranulationSt;
+            _woundDocu.OriginComment = OriginComment;
+            _woundDocu.Ext3 = Ext3;
+            _woundDocu.Others = Others;
+            _woundDocu.Origin = SelectedOrigin?.Id ?? 0;
+            _woundDocu.Localisation = SelectedLocalisation?.Id ?? 0;
+            _woundDocu.WoundArt = SelectedWoundArtDesignation;
+            _woundDocu.WoundStadium = SelectedWoundStadiumDesignation;
+            _woundDocu.Exsudation = SelectedExsudationDesignation;
+            _woundDocu.Exsudat = SelectedExsudatDesignation;
+            _woundDocu.WoundOdor = SelectedWoundOdorDesignation;
+            _woundDocu.Periwound = SelectedPeriwoundDesignation;
+            _woundDocu.WoundEdge = SelectedWoundEdgeDesignation;
+            _woundDocu.WoundCleaning = SelectedWoundCleaningDesignation;
+            _woundDocu.SkinProtection = SelectedSkinProtectionDesignation;
+            _woundDocu.WoundFiller = SelectedWoundFillerDesignation;
+            _woundDocu.WoundArea = SelectedWoundAreaDesignation;
+            _woundDocu.WoundDressing = SelectedWoundDressingDesignation;
+            _woundDocu.Bandage = SelectedBandageDesignation;
+            _woundDocu.Vacuum = SelectedVacuumDesignation;
+            _woundDocu.NutritionalCounseling = SelectedNutritionalCounselingDesignation;
+            _woundDocu.WoundClassification = SelectedClassificationDesignation;
+            _woundDocu.Vacuum = SelectedVacuumDesignation;
+            _woundDocu.Pain = IsPainSelected ? 1 : 0;
+            _woundDocu.Infection = IsInfectionSelected ? 1 : 0;
+            _woundDocu.IsUnterminierung = IsUnterminierung ? "1" : "0";
+            _woundDocu.IsTasche = IsTasche ? "1" : "0";
+            // SelectedWoundtype has already been checked for null by the validation before this
+            // runs.
+            _woundDocu.WoundType = SelectedWoundtype.Key;
+            _woundDocu.Duration = WoundDuration;
+            _woundDocu.Recurrence = IsRecurrence ? "1" : "0";
+            _woundDocu.PainScale = SelectedScaleDesignation;
+            _woundDocu.PainValue = SelectedPainValueDesignation;
+            _woundDocu.PocketFistula = Fistula;
+            _woundDocu.WoundbedComment = WoundbedComment;
+            _woundDocu.ExsudateQuantity = SelectedExudateAmountDesignation;
+            _woundDocu.EdgeProtection = SelectedEdgeProtectionDesignation;
+            _woundDocu.Extension5 = WoundEdgeComment;
+            _woundDocu.WoundMoistening = SelectedWoundMoisteningDesignation;
+            _woundDocu.BandageChangeInterval = BandageChangeInterval;
+
+            // The healed status is saved as its displayed text, which is what the match in Prepare
+            // compares against.
+            _woundDocu.WoundHealing = SelectedHealedStatus?.Designation;
+            _woundDocu.WoundHealDate = GetHealingDate();
+            _woundDocu.WoundPosX = WoundWidth;
+            _woundDocu.WoundPosY = WoundLength;
+            return _woundDocu;
+        }
+
 	}
-}
