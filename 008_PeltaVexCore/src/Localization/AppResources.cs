@@ -250,9 +250,9 @@ public static class AppResources
     public static string progressphotos_pictures_title => "Pictures to download";
 
     // selectfile_
-    public static string selectfile_popup_addfile => "Add file";
+    public static string selectfile_popup_addfile => "Choose file";
     public static string selectfile_popup_addphoto => "Take photo";
-    public static string selectfile_popup_addpicture => "Add picture";
+    public static string selectfile_popup_addpicture => "Choose picture";
 
     // signature_
     public static string signature_pad_cancel => "Cancel";
