@@ -4,7 +4,8 @@
 //   WoundDocumentationList, VitalValuesList): Command, CommandParameter, LongPressCommand,
 //   LongPressCommandParameter, LongPressDuration, DefaultAnimationDuration, DefaultScale,
 //   PressedAnimationDuration, PressedScale, BindingContext. A tap runs Command through a
-//   TapGestureRecognizer it adds to the view; a long press is raised by whoever plays the device
+//   TapGestureRecognizer it adds to the view while Command is set (without one the tap is left to
+//   the view's list, which selects the item); a long press is raised by whoever plays the device
 //   (RaiseLongPress), since MAUI has no long-press gesture of its own.
 // - IconTintColorBehavior (TallevioSegmentedControl, MedicationListPage): TintColor, given to the
 //   image's FontImageSource.
@@ -60,7 +61,7 @@ namespace CommunityToolkit.Maui.Behaviors
     public class TouchBehavior : BaseBehavior<VisualElement>
     {
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(
-            nameof(Command), typeof(ICommand), typeof(TouchBehavior));
+            nameof(Command), typeof(ICommand), typeof(TouchBehavior), propertyChanged: (b, _, _) => ((TouchBehavior)b).UpdateTap());
 
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(
             nameof(CommandParameter), typeof(object), typeof(TouchBehavior));
@@ -188,10 +189,24 @@ namespace CommunityToolkit.Maui.Behaviors
         protected override void OnAttachedTo(VisualElement bindable)
         {
             base.OnAttachedTo(bindable);
-            if (bindable is View view)
+            UpdateTap();
+        }
+
+        private void UpdateTap()
+        {
+            if (View is not View view)
+            {
+                return;
+            }
+            if (Command != null && _tap == null)
             {
                 _tap = new TapGestureRecognizer { Command = new Command(RaiseTap) };
                 view.GestureRecognizers.Add(_tap);
+            }
+            else if (Command == null && _tap != null)
+            {
+                view.GestureRecognizers.Remove(_tap);
+                _tap = null;
             }
         }
 
