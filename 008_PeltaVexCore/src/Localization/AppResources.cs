@@ -21,7 +21,11 @@ public static class AppResources
     public static string add_commenthint => "Comment";
 
     // addadditionalservices_
+    public static string addadditionalservices_cat1 => "All";
+    public static string addadditionalservices_cat2 => "Articles";
+    public static string addadditionalservices_cat3 => "Services";
     public static string addadditionalservices_searchhint => "Search services";
+    public static string addadditionalservices_selectedcheckboxrequired => "Please select at least one code.";
     public static string addadditionalservices_title => "Add services";
 
     // addimportexport_
@@ -88,8 +92,12 @@ public static class AppResources
     public static string dialog_backdatedtitle => "Backdated entry";
     public static string dialog_cancel => "Cancel";
     public static string dialog_comparedatemessage => "The selected date is not today. Record the service for today instead?";
+    public static string dialog_counttext => "Count";
     public static string dialog_current_password => "Current password";
     public static string dialog_datestart => "Start date";
+    public static string dialog_daytimeblockedmessage => "Services of this day can no longer be recorded.";
+    public static string dialog_deleteservice_message => "Do you want to delete this service?";
+    public static string dialog_deleteservice_title => "Delete service";
     public static string dialog_deletesignature_message => "Do you want to delete the signature?";
     public static string dialog_deletesignature_title => "Delete signature";
     public static string dialog_done => "Done";
@@ -204,6 +212,12 @@ public static class AppResources
 
     // progressphotos_
     public static string progressphotos_pictures_title => "Pictures to download";
+
+    // raiservice_
+    public static string raiservice_message => "Do you want to remove this code from the service?";
+    public static string raiservice_no => "No";
+    public static string raiservice_title => "Remove code";
+    public static string raiservice_yes => "Yes";
 
     // signature_
     public static string signature_pad_cancel => "Cancel";

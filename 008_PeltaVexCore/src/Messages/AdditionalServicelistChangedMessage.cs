@@ -1,15 +1,16 @@
-using MvvmCross.Plugin.Messenger;
-
 namespace PeltaVex.Core.Messages
 {
     /// <summary>
     /// Carries no payload; subscribers only learn that something changed and must reload.
+    /// Sent through TallevioMessagingService.
     /// </summary>
-    public class AdditionalServicelistChangedMessage : MvxMessage
+    public class AdditionalServicelistChangedMessage
     {
         public AdditionalServicelistChangedMessage(object sender)
-            : base(sender)
         {
+            Sender = sender;
         }
+
+        public object Sender { get; }
     }
 }

@@ -1,15 +1,16 @@
-using MvvmCross.Plugin.Messenger;
-
 namespace PeltaVex.Core.Messages
 {
     /// <summary>
     /// Carries no payload; receivers reload the operational plan.
+    /// Sent through TallevioMessagingService.
     /// </summary>
-    public class OperationalPlanChangedMessage : MvxMessage
+    public class OperationalPlanChangedMessage
     {
         public OperationalPlanChangedMessage(object sender)
-            : base(sender)
         {
+            Sender = sender;
         }
+
+        public object Sender { get; }
     }
 }

@@ -97,4 +97,33 @@ public class Service : BaseItem
     /// </summary>
     [Ignore]
     public Color CommentColor => string.IsNullOrWhiteSpace(Comment) ? Colors.Transparent : Colors.Gray;
+
+    // The done services page's row: times, date, the client (or, for a service without a
+    // patient, the service name held in Firstname), and the labels the view model sets.
+    [Ignore]
+    public string StartTimeOnly => StartTime.ToString("HH:mm");
+
+    [Ignore]
+    public string EndTimeOnly => EndTime.ToString("HH:mm");
+
+    [Ignore]
+    public string DateOnly => Date.ToString("dd.MM.yyyy");
+
+    [Ignore]
+    public string Fullname => FullnameWithComma;
+
+    [Ignore]
+    public bool HasFullname => !string.IsNullOrEmpty(Fullname);
+
+    [Ignore]
+    public bool HasName => !string.IsNullOrEmpty(Name);
+
+    [Ignore]
+    public string Duration => EndTime.Subtract(StartTime).ToString(@"hh\:mm");
+
+    [Ignore]
+    public string CountText { get; set; }
+
+    [Ignore]
+    public string DurationText { get; set; }
 }

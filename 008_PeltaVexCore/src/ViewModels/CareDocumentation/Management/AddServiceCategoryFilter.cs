@@ -1,6 +1,11 @@
+using PeltaVex.Infrastructure.Models;
+
 namespace PeltaVex.Core.ViewModels.CareDocumentation.Management;
 
-public class AddServiceCategoryFilter
+/// <summary>
+/// A category of the service lists' switch; the pages' template reads its Caption as a ServiceCategoryFilter.
+/// </summary>
+public class AddServiceCategoryFilter : ServiceCategoryFilter
 {
     /// <summary>
     /// Only Caption is set here; Key stays 0 until assigned.
@@ -9,8 +14,6 @@ public class AddServiceCategoryFilter
     {
         Caption = caption;
     }
-
-    public string Caption { get; set; }
 
     public int Key { get; set; }
 }
