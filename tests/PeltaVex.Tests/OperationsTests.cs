@@ -1,9 +1,11 @@
 using Microsoft.Maui.Controls;
+using PeltaVex.Backend;
 using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Models.DataBase;
 using PeltaVex.Core.ViewModels;
 using PeltaVex.Host;
 using PeltaVex.Infrastructure.Interfaces;
+using PeltaVex.Infrastructure.ViewModelParameters;
 using PeltaVex.Pages;
 
 namespace PeltaVex.Tests;
@@ -12,7 +14,7 @@ namespace PeltaVex.Tests;
 /// Jobs 5–9 in the running app, logged in as 4711 against the server stand-in: the operations
 /// plan of the day (tick done with its times, open the client, add an admin service), the admin
 /// services, the done services (delete), the RAI sub-codes of a planned service and a client's
-/// additional services with their codes.
+/// additional services with their codes; each reaches the server with the next upload.
 /// </summary>
 public sealed class OperationsTests : IAsyncLifetime
 {
@@ -34,6 +36,87 @@ public sealed class OperationsTests : IAsyncLifetime
         await Run(() => plan.OpenOverviewCommand.ExecuteAsync(plan.OperationalPlanList[2]));
         Assert.IsType<ClientOverviewPage>(Host.CurrentPage);
         Assert.Equal(102, ((ClientOverviewViewModel)Host.CurrentPage.BindingContext).CurrentPatientId);
+    }
+
+    [Fact]
+    public async Task A_ticked_service_gets_its_times_through_the_popup_and_is_uploaded()
+    {
+        var plan = await Open<OperationsPlanViewModel>();
+        await Run(() => plan.CheckBoxClickedCommand.ExecuteAsync(plan.OperationalPlanList[1]));
+        await ConfirmTimesNow();
+
+        Assert.True(await TestDevice.Until(() => Planning(5002).Done), Host.Render());
+        Assert.Equal(Planning(5002).StartTime, Planning(5002).EndTime);
+        Assert.True(Assert.Single(plan.OperationalPlanList, s => s.Id == 5002).Done);
+
+        await Upload();
+        var prest = Assert.Single(Store.Performed(), p => (int)p["id"] == 5002);
+        Assert.Equal(3, (int)prest["leistungsid"]);
+        Assert.Equal(1, (int)Assert.Single(Store.Rows("planung"), r => (int)r["id"] == 5002)["durchgef"]);
+    }
+
+    [Fact]
+    public async Task An_admin_service_is_recorded_shown_as_done_and_uploaded()
+    {
+        var plan = await Open<OperationsPlanViewModel>();
+        await Run(() => plan.AddAdminServiceCommand.ExecuteAsync(null));
+        var admin = (AdminServicesViewModel)Host.CurrentPage.BindingContext;
+        await Run(() => admin.ServiceSelectedCommand.ExecuteAsync(admin.AdminServiceList[0]));
+        await ConfirmTimesNow();
+        Assert.True(await TestDevice.Until(() => Host.CurrentPage is OperationsPlanPage), Host.Render());
+
+        var done = await Open<DoneServicesViewModel>();
+        Assert.Equal("Teamsitzung / Administration", Assert.Single(done.ServicesWithChildren).Service.Fullname);
+
+        await Upload();
+        Assert.Single(Store.Performed(), p => (int)p["leistungsid"] == 6 && (string)p["_kind"] == "prest");
+    }
+
+    [Fact]
+    public async Task Rai_codes_added_to_a_planned_service_are_stored_with_it_and_uploaded()
+    {
+        var plan = await Open<OperationsPlanViewModel>();
+        await Run(() => plan.CheckBoxClickedCommand.ExecuteAsync(plan.OperationalPlanList[0]));
+        var codes = (EditOperationChildrenViewModel)Host.CurrentPage.BindingContext;
+        var dressing = codes.RaiServiceCodeList.Single(c => c.Designation == "An- und Auskleiden");
+        dressing.Selected = true;
+        await Run(() => codes.DoSelectItemCommand.ExecuteAsync(dressing));
+        await Run(() => codes.AddRaiServiceCommand.ExecuteAsync(null));
+        await ConfirmTimesNow();
+
+        Assert.True(await TestDevice.Until(() => Planning(5001).Done), Host.Render());
+        var children = await _device.Get<IRaiServiceCodeDataProviderService>().GetPlanningChildrenListByPlanningId(5001);
+        Assert.Equal(new[] { 310, 320 }, children.Select(c => c.Id).Order());
+
+        await Upload();
+        Assert.Equal(new[] { 310, 320 }, Store.Performed().Where(p => (string)p["_kind"] == "prestrai").Select(p => (int)p["rid"]).Order());
+    }
+
+    [Fact]
+    public async Task An_additional_service_with_its_codes_is_added_for_a_client_and_uploaded()
+    {
+        var navigation = _device.Get<ITallevioNavigationService>();
+        await Run(() => navigation.NavigateToAsync<AddAdditionalServicesViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = 101 }));
+        var additional = (AddAdditionalServicesViewModel)Host.CurrentPage.BindingContext;
+        Assert.Equal(new[] { "Abklärung und Beratung", "Grundpflege", "Medikamente richten", "Verbandwechsel" }, additional.AdditionalServiceList.Select(s => s.Name));
+
+        await Run(() => additional.ServiceSelectedCommand.ExecuteAsync(additional.AdditionalServiceList[1]));
+        var children = (AddAdditionalServicesChildrenViewModel)Host.CurrentPage.BindingContext;
+        Assert.IsType<AddAdditionalServicesChildrenPage>(Host.CurrentPage);
+        var care = children.RaiServiceCodeList.Single(c => c.Designation == "Körperpflege");
+        care.Selected = true;
+        await Run(() => children.DoSelectItemCommand.ExecuteAsync(care));
+        await Run(() => children.AddRaiServiceCommand.ExecuteAsync(null));
+        await ConfirmTimesNow();
+
+        Assert.True(await TestDevice.Until(() => Host.CurrentPage is MainPage), Host.Render());
+        var added = Assert.Single(await _device.Get<IServiceDataProviderService>().GetAdditionalServiceListByClientId(101));
+        Assert.Equal("Grundpflege", added.Name);
+
+        await Upload();
+        var prest = Assert.Single(Store.Performed(), p => (string)p["_kind"] == "prest");
+        Assert.Equal((101, 2), ((int)prest["patientnummer"], (int)prest["leistungsid"]));
+        Assert.Equal(310, (int)Assert.Single(Store.Performed(), p => (string)p["_kind"] == "prestrai")["rid"]);
     }
 
     [Fact]
@@ -81,6 +164,26 @@ public sealed class OperationsTests : IAsyncLifetime
         Assert.True(await TestDevice.Until(() => done.ServicesWithChildren.Count == 0));
         var rows = await _device.Get<IDataManagerService>().GetTableAsync<AddedService>();
         Assert.DoesNotContain(rows, r => r.KkPosNr == 6 && r.ServerId == null);
+    }
+
+    private BackendStore Store => _device.Server.Store();
+
+    private AddedService Planning(int planningId) =>
+        _device.Get<IDataManagerService>().GetTableAsync<AddedService>().Result.Single(r => r.ServerId == planningId);
+
+    private Task Upload() => _device.Get<IExportDataService>().UploadAddedData();
+
+    /// <summary>
+    /// The open timespan popup: start and end set to now (never in the future), then OK.
+    /// </summary>
+    private async Task ConfirmTimesNow()
+    {
+        foreach (var button in new[] { Host.Find("button: Now", 1), Host.Find("button: Now", 2), Host.Find("button: OK") })
+        {
+            Assert.True(button > 0, Host.Render());
+            await Host.Execute($"tap {button}");
+            await Host.SettleAsync();
+        }
     }
 
     private async Task<T> Open<T>() where T : PeltaVex.Infrastructure.ViewModels.BaseViewModel

@@ -17,7 +17,7 @@ public class TallevioNavigationService : BaseNavigationService, ITallevioNavigat
     /// <summary>
     /// Makes the main page the root; the back stack, the login page's included, is dropped.
     /// </summary>
-    public Task ShowMainPage() => GlobalNavigateToAsync(nameof(MainViewModel));
+    public Task ShowMainPage() => GlobalNavigateToAsync("Main");
 
     /// <summary>
     /// Makes the login page the root again, e.g. after a logout or a refused login.
