@@ -56,6 +56,20 @@ public sealed class OperationsTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task The_times_of_a_service_not_done_are_set_through_the_operations_popup()
+    {
+        var plan = await Open<OperationsPlanViewModel>();
+        await Run(() => plan.OpenTimeDialogCommand.ExecuteAsync(plan.OperationalPlanList[0]));
+        await Host.Execute($"time {Host.Find("time: 08:00")} 07:30");
+        await Host.Execute($"time {Host.Find("time: 08:30")} 08:10");
+        await Host.Execute($"tap {Host.Find("button: OK")}");
+
+        Assert.True(await TestDevice.Until(() => Planning(5001).StartTime.ToLocalTime().TimeOfDay == new TimeSpan(7, 30, 0)), Host.Render());
+        Assert.Equal(new TimeSpan(8, 10, 0), Planning(5001).EndTime.ToLocalTime().TimeOfDay);
+        Assert.False(Planning(5001).Done);
+    }
+
+    [Fact]
     public async Task An_admin_service_is_recorded_shown_as_done_and_uploaded()
     {
         var plan = await Open<OperationsPlanViewModel>();
@@ -117,6 +131,24 @@ public sealed class OperationsTests : IAsyncLifetime
         var prest = Assert.Single(Store.Performed(), p => (string)p["_kind"] == "prest");
         Assert.Equal((101, 2), ((int)prest["patientnummer"], (int)prest["leistungsid"]));
         Assert.Equal(310, (int)Assert.Single(Store.Performed(), p => (string)p["_kind"] == "prestrai")["rid"]);
+    }
+
+    [Fact]
+    public async Task An_additional_service_counted_in_units_is_added_with_its_count()
+    {
+        var navigation = _device.Get<ITallevioNavigationService>();
+        await Run(() => navigation.NavigateToAsync<AddAdditionalServicesViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = 102 }));
+        var additional = (AddAdditionalServicesViewModel)Host.CurrentPage.BindingContext;
+        await Run(() => additional.ServiceSelectedCommand.ExecuteAsync(additional.AdditionalServiceList.Single(s => s.Name == "Verbandwechsel")));
+        var children = (AddAdditionalServicesChildrenViewModel)Host.CurrentPage.BindingContext;
+        await Run(() => children.AddRaiServiceCommand.ExecuteAsync(null));
+
+        await Host.Execute($"type {Host.Find("entry \"Count\"")} 2");
+        await Host.Execute($"tap {Host.Find("button: OK")}");
+        Assert.True(await TestDevice.Until(() => Host.CurrentPage is MainPage), Host.Render());
+        var rows = await _device.Get<IDataManagerService>().GetTableAsync<AddedService>();
+        var added = Assert.Single(rows, r => r.PatientId == 102 && r.KkPosNr == 4 && r.ServerId == null);
+        Assert.Equal(("2", true), (added.Count, added.Done));
     }
 
     [Fact]

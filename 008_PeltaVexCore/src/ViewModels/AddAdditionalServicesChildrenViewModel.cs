@@ -92,8 +92,13 @@ namespace PeltaVex.Core.ViewModels;
         /// uncheck before the dialog closes replaces the item those callbacks act on.
         /// </summary>
         [RelayCommand]
-        private async Task DoSelectItem(RaiServiceCode item)
+        private async Task DoSelectItem(object parameter)
         {
+            // A check box reports the state it is bound to before its parameter (the item) is
+            // bound; that report carries the event's arguments and changes nothing.
+            if (parameter is not RaiServiceCode item)
+                return;
+
             _item = item;
 
             // Checking adds an entry at once with no prompt. Only unchecking asks for
@@ -303,12 +308,58 @@ namespace PeltaVex.Core.ViewModels;
             }
         }
 
-        /// <summary>
-        /// The unit popup records no count yet (it only closes), so nothing is stored from it.
-        /// </summary>
         private async Task OpenUnitDialog(Service item)
         {
-            await DialogService.ShowServiceUnitDialog(new ServiceUnitPopupOptions());
+            var chosenDate = await SettingsService.GetChoosenDate();
+            var now = DateTime.Now;
+            // The current clock time is moved onto the chosen date, so a unit entry can be made
+            // for a past or future day.
+            var fromTime = new DateTime(chosenDate.Year, chosenDate.Month, chosenDate.Day,
+                                        now.Hour, now.Minute, now.Second);
+            // The end of the last service is used as the earliest time, capped so it is never
+            // later than now on the chosen day.
+            var toTime = (await ServiceDataProvider.GetLastDoneAndNewServiceOfTheDay()).EndTime; // last service end time
+            if (toTime > fromTime)
+            {
+                toTime = fromTime;
+            }
+
+            var options = new ServiceUnitPopupOptions
+            {
+                Title = CurrentClient?.FullnameWithComma,
+                ServiceName = item.Name,
+                CommentText = SelectedService.Comment,
+                StartTime = toTime,
+            };
+
+            await UnitDialogResultAction(await DialogService.ShowServiceUnitDialog(options));
+        }
+
+        private async Task UnitDialogResultAction(ServiceUnitPopupResult result)
+        {
+            if (!result.IsSuccess)
+            {
+                await CancelAddService();
+            }
+            else
+            {
+                // The result holds the time, the count as entered text, the comment and whether
+                // the time was edited.
+                var from = result.StartTime;
+                var count = result.Count;
+                var comment = result.Comment;
+
+                // The picker value is marked as local time so later conversions do not treat it as
+                // UTC.
+                from = DateTime.SpecifyKind(from, DateTimeKind.Local);
+
+                var timeChanged = result.IsTimeChanged;
+
+                // A unit service is a single point in time, so start and end are the same.
+                var to = from;
+
+                await AddUnitService(from, to, comment, timeChanged, count);
+            }
         }
 
         /// <summary>
@@ -319,6 +370,18 @@ namespace PeltaVex.Core.ViewModels;
         {
             var serviceType = timeChanged ? TallevioConstants.ServiceType.AdditionalChangedTime : TallevioConstants.ServiceType.AdditionalNormalTime;
             await DataManager.AddNewService(SelectedService, CurrentPatientId, start.Date, start, end, "", comment, true, true, AddedRaiServiceCodeList, serviceType);
+            TallevioMessagingService.Send(new AdditionalServicelistChangedMessage(this));
+
+            await NavigationService.RemoveTwoLastFromBackStackAsync();
+        }
+
+        /// <summary>
+        /// As AddService, with the count of a service counted in units.
+        /// </summary>
+        protected virtual async Task AddUnitService(DateTime start, DateTime end, string comment, bool timeChanged, string count)
+        {
+            var serviceType = timeChanged ? TallevioConstants.ServiceType.AdditionalChangedTime : TallevioConstants.ServiceType.AdditionalNormalTime;
+            await DataManager.AddNewService(SelectedService, CurrentPatientId, start.Date, start, end, count, comment, true, true, AddedRaiServiceCodeList, serviceType);
             TallevioMessagingService.Send(new AdditionalServicelistChangedMessage(this));
 
             await NavigationService.RemoveTwoLastFromBackStackAsync();

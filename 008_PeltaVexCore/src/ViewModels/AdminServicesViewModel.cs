@@ -258,12 +258,56 @@ namespace PeltaVex.Core.ViewModels;
             await NavigationService.RemoveLastFromBackStackAsync();
         }
 
-        /// <summary>
-        /// The unit popup records no count yet (it only closes), so nothing is stored from it.
-        /// </summary>
         private async Task OpenUnitDialog(Service item)
         {
-            await DialogService.ShowServiceUnitDialog(new ServiceUnitPopupOptions());
+            var choosenDateTime = await _settingsService.GetChoosenDate();
+            var nowTime = DateTime.Now;
+            // The end is the current clock time on the chosen date, to the second.
+            var to = new DateTime(choosenDateTime.Year, choosenDateTime.Month, choosenDateTime.Day, nowTime.Hour, nowTime.Minute, nowTime.Second, DateTimeKind.Local);
+
+            var from = (await _serviceDataProvider.GetLastDoneAndNewServiceOfTheDay()).EndTime;
+            // Clamped so the start is never after the end, e.g. a last service ending 18:00 when
+            // it is now 17:40 gives a start of 17:40.
+            if (from > to)
+            {
+                from = to;
+            }
+
+            var options = new ServiceUnitPopupOptions
+            {
+                Title = AppResources.adminserviceslist_title,
+                ServiceName = item.Name,
+                CommentText = "",
+                StartTime = from,
+            };
+
+            await UnitDialogResultAction(await DialogService.ShowServiceUnitDialog(options));
+        }
+
+        /// <summary>
+        /// The result holds the time, the count text and the comment; IsSuccess is false when the
+        /// dialog was cancelled.
+        /// </summary>
+        private async Task UnitDialogResultAction(ServiceUnitPopupResult result)
+        {
+            if (!result.IsSuccess)
+            {
+                return;
+            }
+
+            var startTime = result.StartTime;
+            var number = result.Count;
+            var comment = result.Comment;
+
+            startTime = DateTime.SpecifyKind(startTime, DateTimeKind.Local);
+
+            var serviceType = result.IsTimeChanged ? TallevioConstants.ServiceType.AdditionalChangedTime : TallevioConstants.ServiceType.AdditionalNormalTime;
+            // Unit entries have no duration, so start and end are stored equal and the count
+            // travels as text.
+            await _dataManagerService.AddNewService(_currentService, 0, startTime.Date, startTime, startTime, number, comment, false, true, null, serviceType);
+            TallevioMessagingService.Send(new OperationalPlanChangedMessage(this));
+
+            await NavigationService.RemoveLastFromBackStackAsync();
         }
 
         #endregion

@@ -129,6 +129,12 @@ namespace PeltaVex.Core.ViewModels;
         }
 
         /// <summary>
+        /// Same save as AddService; count is not used here.
+        /// </summary>
+        protected override Task AddUnitService(System.DateTime start, System.DateTime end, string comment, bool timeChanged, string count) =>
+            AddService(start, end, comment, timeChanged);
+
+        /// <summary>
         /// Rewrites the planning with its own stored values, so the only effect is that no edits
         /// are kept.
         /// </summary>
