@@ -75,7 +75,8 @@ public sealed class OperationsTests : IAsyncLifetime
         var plan = await Open<OperationsPlanViewModel>();
         await Run(() => plan.AddAdminServiceCommand.ExecuteAsync(null));
         var admin = (AdminServicesViewModel)Host.CurrentPage.BindingContext;
-        await Run(() => admin.ServiceSelectedCommand.ExecuteAsync(admin.AdminServiceList[0]));
+        await Host.Execute($"tap {Host.Find("item: 6 | Teamsitzung")}");
+        await Host.SettleAsync();
         await ConfirmTimesNow();
         Assert.True(await TestDevice.Until(() => Host.CurrentPage is OperationsPlanPage), Host.Render());
 

@@ -138,7 +138,10 @@ namespace PeltaVex.Core.ViewModels;
         [RelayCommand]
         private async Task ServiceSelected(Service item)
         {
-            // A cleared selection also raises the command.
+            // The page's parameter binding looks for a CollectionView above the list and finds
+            // none, so the item is the selection itself; a cleared selection also raises the
+            // command.
+            item ??= SelectedService;
             if (item == null)
                 return;
 
