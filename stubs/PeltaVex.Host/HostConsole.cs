@@ -349,6 +349,9 @@ namespace PeltaVex.Host
 
         private void Tap(object target)
         {
+            // A view that takes no input (InputTransparent) leaves the touch to the view under it.
+            while (target is VisualElement { InputTransparent: true, Parent: View under })
+                target = under;
             if (!Enabled(target))
                 return;
             switch (target)

@@ -56,6 +56,17 @@ public sealed class OperationsTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task Tapping_the_check_box_of_a_service_opens_its_times_popup()
+    {
+        // The check box takes no input: the tap goes to the command of the view under it.
+        await Open<OperationsPlanViewModel>();
+        await Host.Execute($"tap {Host.Find("checkbox", 2)}");
+        await Host.SettleAsync();
+
+        Assert.True(Host.Find("button: Now") > 0, Host.Render());
+    }
+
+    [Fact]
     public async Task The_times_of_a_service_not_done_are_set_through_the_operations_popup()
     {
         var plan = await Open<OperationsPlanViewModel>();
