@@ -1,4 +1,5 @@
 using CommunityToolkit.Maui.Alerts;
+using CommunityToolkit.Maui.Views;
 using PeltaVex.Backend;
 using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Localization;
@@ -125,6 +126,31 @@ public sealed class ProgressTests : IAsyncLifetime
 
         Assert.Single(await Stored<Progress>(p => p.PatientId == PatientId));
         Assert.IsType<ProgressPage>(_host.CurrentPage);
+    }
+
+    [Fact]
+    public async Task A_report_where_a_signature_is_required_is_saved_after_signing_with_its_signature()
+    {
+        await OpenReportForm(new AddProgressInfo { Mode = AddProgressMode.New, IsSignatureRequired = true });
+        await _host.Execute($"type {_host.Find("editor")} Klientin schläft ruhig.");
+        await Tap("tap: (image"); // the signature icon
+        IGraphicsView pad = Assert.IsType<SignaturePadPopup>(_host.CurrentPage).GetVisualTreeDescendants().OfType<DrawingView>().Single();
+        await HostConsole.Dispatcher.InvokeAsync(() =>
+        {
+            pad.StartInteraction([new(10, 10)]);
+            pad.DragInteraction([new(60, 40)]);
+            pad.EndInteraction([new(120, 20)], true);
+            return Task.FromResult(0);
+        });
+        await Tap($"button: {AppResources.dialog_ok}");
+        await Tap("image button", 3); // done
+
+        Assert.True(await TestDevice.Until(() => _host.CurrentPage is ProgressListPage), _host.Render());
+        var progress = Assert.Single(await Stored<Progress>(p => p.Text1 == "Klientin schläft ruhig."));
+        var signature = Assert.Single(await Stored<ImageDocument>(i => i.ProgressId == progress.Id));
+        Assert.Equal("progress_signature.jpg", signature.Name);
+        Assert.Equal(SKEncodedImageFormat.Jpeg, SKCodec.Create(new MemoryStream(signature.ImageBytes)).EncodedFormat);
+        Assert.Contains(_device.Server.Store().Pictures(), p => p.Bytes.SequenceEqual(signature.ImageBytes));
     }
 
     [Fact]
