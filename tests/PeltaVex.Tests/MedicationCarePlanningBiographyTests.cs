@@ -152,6 +152,8 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
     {
         await Open<CarePlanningListViewModel>(101);
         Assert.True(await _host.WaitForTextAsync("Rollator bereitstellen") && await _host.WaitForTextAsync("image button"), _host.Render());
+        // The planned service is shown by its designation (code 110 of the seed).
+        Assert.Contains("Bedarfsabklärung", _host.Render());
 
         await Run($"tap {_host.Find("image button")}");
         Assert.IsType<CarePlanningPage>(_host.CurrentPage);

@@ -1,8 +1,8 @@
 namespace PeltaVex.Controls
 {
     /// <summary>
-    /// A grid whose content (GridContent) can be covered by a second view (BlockContent), e.g. an
-    /// overlay that makes a read-only section untouchable.
+    /// A grid whose content (GridContent) is blocked, made untouchable, while BlockContent is true,
+    /// e.g. a section that is read-only in a details mode.
     /// </summary>
     public class BlockableGrid : Grid
     {
@@ -10,7 +10,7 @@ namespace PeltaVex.Controls
             nameof(GridContent), typeof(View), typeof(BlockableGrid), propertyChanged: (b, o, n) => ((BlockableGrid)b).Replace((View)o, (View)n));
 
         public static readonly BindableProperty BlockContentProperty = BindableProperty.Create(
-            nameof(BlockContent), typeof(View), typeof(BlockableGrid), propertyChanged: (b, o, n) => ((BlockableGrid)b).Replace((View)o, (View)n));
+            nameof(BlockContent), typeof(bool), typeof(BlockableGrid), propertyChanged: (b, _, _) => ((BlockableGrid)b).Block());
 
         public View GridContent
         {
@@ -18,15 +18,12 @@ namespace PeltaVex.Controls
             set => SetValue(GridContentProperty, value);
         }
 
-        public View BlockContent
+        public bool BlockContent
         {
-            get => (View)GetValue(BlockContentProperty);
+            get => (bool)GetValue(BlockContentProperty);
             set => SetValue(BlockContentProperty, value);
         }
 
-        /// <summary>
-        /// The content comes first and the block last, so the block lies on top.
-        /// </summary>
         private void Replace(View oldView, View newView)
         {
             if (oldView != null)
@@ -34,18 +31,18 @@ namespace PeltaVex.Controls
                 Remove(oldView);
             }
 
-            if (newView == null)
-            {
-                return;
-            }
-
-            if (newView == GridContent)
-            {
-                Insert(0, newView);
-            }
-            else
+            if (newView != null)
             {
                 Add(newView);
+                Block();
+            }
+        }
+
+        private void Block()
+        {
+            if (GridContent != null)
+            {
+                GridContent.InputTransparent = BlockContent;
             }
         }
     }

@@ -56,6 +56,13 @@ namespace PeltaVex.Core.Models.DataBase {
         public bool IsStopped { get; set; } = false;
         
         public bool IsDaily { get; set; } = false;
+
+        /// <summary>
+        /// The designation of the planned service (the code in ServicePlanning), shown in the list;
+        /// not stored.
+        /// </summary>
+        [Ignore]
+        public string ServiceDescription { get; set; }
         
         /// <summary>
         /// Two-digit day and month and a four-digit year, separated by dots. The time part is

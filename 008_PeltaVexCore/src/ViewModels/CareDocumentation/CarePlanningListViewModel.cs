@@ -17,6 +17,7 @@ namespace PeltaVex.Core.ViewModels.CareDocumentation;
 public partial class CarePlanningListViewModel : BaseDocumentationViewModel
 {
     private readonly ICarePlanningDataProviderService _carePlanningDataProviderService;
+    private readonly IRaiServiceCodeDataProviderService _raiServiceCodeDataProviderService;
     private IEnumerable<IGrouping<string, CarePlanning>> _groupedCarePlanningList;
     private List<CarePlanning> _carePlanningList;
     private CarePlanning _selectedCarePlanning;
@@ -45,6 +46,7 @@ public partial class CarePlanningListViewModel : BaseDocumentationViewModel
 
     public CarePlanningListViewModel(
         ICarePlanningDataProviderService carePlanningDataProviderService,
+        IRaiServiceCodeDataProviderService raiServiceCodeDataProviderService,
         IDataManagerService dataManagerService,
         IClientDataProviderService clientDataProviderService,
         ITallevioDialogService dialogService,
@@ -52,6 +54,7 @@ public partial class CarePlanningListViewModel : BaseDocumentationViewModel
         : base(dataManagerService, clientDataProviderService, dialogService, navigationService)
     {
         _carePlanningDataProviderService = carePlanningDataProviderService;
+        _raiServiceCodeDataProviderService = raiServiceCodeDataProviderService;
     }
 
     /// <summary>
@@ -91,6 +94,10 @@ public partial class CarePlanningListViewModel : BaseDocumentationViewModel
         SelectedCarePlanning = null;
         CarePlanningList = await _carePlanningDataProviderService.CarePlanningListByClientId(CurrentPatientId);
         CanAddItems = await _carePlanningDataProviderService.CanEditCarePlanning();
+        foreach (var carePlanning in CarePlanningList)
+        {
+            carePlanning.ServiceDescription = (await _raiServiceCodeDataProviderService.GetServiceDescriptionById(carePlanning.ServicePlanning ?? string.Empty))?.Designation;
+        }
 
         // An entry counts as daily when its MissionPlan contains "g7" or "t7". The flag is set
         // only on the objects just loaded, and only ever to true.
