@@ -361,6 +361,10 @@ public sealed partial class BackendStore
         int index = sentId > 0
             ? rows.FindIndex(r => Int(r[keyField]) == sentId && (item["patientnummer"] == null || Int(r["patientnummer"]) == Int(item["patientnummer"])))
             : -1;
+        // The app sends a note it uploaded again under the device's id (codtr "1") until it has
+        // the note's server id: it changes the row made from that upload.
+        if (table == "verlauf" && codtr == "1" && _verlaufIds.TryGetValue((staffId, sentId), out var uploaded))
+            (sentId, codtr, index) = (uploaded, "2", rows.FindIndex(r => Int(r["id"]) == uploaded));
 
         if (codtr == "3")
         {

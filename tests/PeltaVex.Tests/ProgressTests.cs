@@ -72,6 +72,13 @@ public sealed class ProgressTests : IAsyncLifetime
         var row = Assert.Single(store.Rows("verlauf"), r => (string)r["text1"] == progress.Text1);
         var picture = Assert.Single(store.Pictures(), p => p.ProgressId == (int)row["id"]);
         Assert.Equal(image.ImageBytes, picture.Bytes);
+
+        // Edited before the device has its server id, it changes the row it was uploaded as.
+        await _host.Execute($"tap {_host.Find("Verband neu angelegt")}");
+        await _host.Execute($"type {_host.Find("editor")} Verband neu angelegt, trocken.");
+        await Tap("image button", 3);
+        Assert.True(await TestDevice.Until(() => _host.CurrentPage is ProgressListPage), _host.Render());
+        Assert.Equal((int)row["id"], (int)Assert.Single(_device.Server.Store().Rows("verlauf"), r => ((string)r["text1"]).StartsWith("Verband neu"))["id"]);
     }
 
     [Fact]
