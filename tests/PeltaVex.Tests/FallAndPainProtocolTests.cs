@@ -34,16 +34,8 @@ public sealed class FallAndPainProtocolTests : IAsyncLifetime
 
     public async Task DisposeAsync() => await _device.DisposeAsync();
 
-    private async Task OpenList<TListViewModel>(int patientId) where TListViewModel : Infrastructure.ViewModels.BaseViewModel
-    {
-        var navigation = _device.Get<ITallevioNavigationService>();
-        await HostConsole.Dispatcher.InvokeAsync(async () =>
-        {
-            await navigation.NavigateToAsync<TListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = patientId });
-            return 0;
-        });
-        await _host.SettleAsync();
-    }
+    private Task OpenList<TListViewModel>(int patientId) where TListViewModel : Infrastructure.ViewModels.BaseViewModel =>
+        _device.Open<TListViewModel>(patientId);
 
     [Fact]
     public async Task A_fall_protocol_is_added_with_its_pickers_and_comments_and_uploaded()

@@ -27,13 +27,7 @@ public sealed class ImportExportTests : IAsyncLifetime
     private async Task OpenList()
     {
         _host = _device.Host;
-        var navigation = _device.Get<ITallevioNavigationService>();
-        await HostConsole.Dispatcher.InvokeAsync(async () =>
-        {
-            await navigation.NavigateToAsync<ImportExportListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = 102 });
-            return 0;
-        });
-        await _host.SettleAsync();
+        await _device.Open<ImportExportListViewModel>(102);
     }
 
     [Fact]

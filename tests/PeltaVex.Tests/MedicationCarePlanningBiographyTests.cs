@@ -34,12 +34,7 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
 
     public async Task DisposeAsync() => await _device.DisposeAsync();
 
-    private async Task Open<TViewModel>(int patientId) where TViewModel : BaseViewModel
-    {
-        var navigation = _device.Get<ITallevioNavigationService>();
-        await HostConsole.Dispatcher.InvokeAsync(async () => { await navigation.NavigateToAsync<TViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = patientId }); return 0; });
-        await _host.SettleAsync();
-    }
+    private Task Open<TViewModel>(int patientId) where TViewModel : BaseViewModel => _device.Open<TViewModel>(patientId);
 
     private async Task Run(string command)
     {

@@ -164,7 +164,7 @@ public sealed class ProgressTests : IAsyncLifetime
     public async Task The_modal_form_takes_a_brick_from_its_XAML_template_and_saves_the_report()
     {
         await OpenList();
-        await Navigate<ModalProgressViewModel, AddProgressInfo>(new AddProgressInfo { Mode = AddProgressMode.New });
+        await _device.Open<ModalProgressViewModel, AddProgressInfo>(new AddProgressInfo { Mode = AddProgressMode.New });
         Assert.IsType<ModalProgressPage>(_host.CurrentPage);
         await _host.Execute($"type {_host.Find("editor")} Nachtruhe ohne Unterbruch");
         await Tap("Keine Besonderheiten.");
@@ -191,19 +191,12 @@ public sealed class ProgressTests : IAsyncLifetime
         Assert.IsNotType<ProgressListPopup>(_host.CurrentPage);
     }
 
-    private Task OpenList() => Navigate<ProgressListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = PatientId });
+    private Task OpenList() => _device.Open<ProgressListViewModel>(PatientId);
 
     private async Task OpenReportForm(AddProgressInfo info)
     {
         await OpenList();
-        await Navigate<ProgressViewModel, AddProgressInfo>(info);
-    }
-
-    private async Task Navigate<TViewModel, TParameter>(TParameter parameter) where TViewModel : PeltaVex.Infrastructure.ViewModels.BaseViewModel
-    {
-        var navigation = _device.Get<ITallevioNavigationService>();
-        await HostConsole.Dispatcher.InvokeAsync(async () => { await navigation.NavigateToAsync<TViewModel, TParameter>(parameter); return 0; });
-        await _host.SettleAsync();
+        await _device.Open<ProgressViewModel, AddProgressInfo>(info);
     }
 
     /// <summary>The add-document button, and the menu entry in its action sheet.</summary>

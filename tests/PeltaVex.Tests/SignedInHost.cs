@@ -4,6 +4,8 @@ using PeltaVex.Backend;
 using PeltaVex.Core.Services.Network;
 using PeltaVex.Host;
 using PeltaVex.Infrastructure.Interfaces;
+using PeltaVex.Infrastructure.ViewModelParameters;
+using PeltaVex.Infrastructure.ViewModels;
 using DevicePlatform = PeltaVex.Host.DevicePlatform;
 
 namespace PeltaVex.Tests;
@@ -62,6 +64,22 @@ public sealed class SignedInHost : IAsyncDisposable
         // The user step's Login button: the second on the page.
         await Host.Execute($"tap {Host.Find("button: Login", 2)}");
     }
+
+    /// <summary>
+    /// Opens a screen by its route as the app does (on the main thread) and waits until the host is idle.
+    /// </summary>
+    public async Task Open<TViewModel, TParameter>(TParameter parameter) where TViewModel : BaseViewModel
+    {
+        var navigation = Get<ITallevioNavigationService>();
+        await HostConsole.Dispatcher.InvokeAsync(async () => { await navigation.NavigateToAsync<TViewModel, TParameter>(parameter); return 0; });
+        await Host.SettleAsync();
+    }
+
+    /// <summary>
+    /// A client's screen, opened with the patient as the client overview opens it.
+    /// </summary>
+    public Task Open<TViewModel>(int patientId) where TViewModel : BaseViewModel =>
+        Open<TViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = patientId });
 
     public async Task EnterOrganization(string companyId, string personnelNumber)
     {

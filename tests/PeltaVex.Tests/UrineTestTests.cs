@@ -27,13 +27,7 @@ public sealed class UrineTestTests : IAsyncLifetime
     private async Task OpenList()
     {
         _host = _device.Host;
-        var navigation = _device.Get<ITallevioNavigationService>();
-        await HostConsole.Dispatcher.InvokeAsync(async () =>
-        {
-            await navigation.NavigateToAsync<UrineTestListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = 103 });
-            return 0;
-        });
-        await _host.SettleAsync();
+        await _device.Open<UrineTestListViewModel>(103);
     }
 
     [Fact]

@@ -24,13 +24,7 @@ public sealed class VitalValuesTests : IAsyncLifetime
     {
         _device = await SignedInHost.StartLoggedInAsync();
         _host = _device.Host;
-        var navigation = _device.Get<ITallevioNavigationService>();
-        await HostConsole.Dispatcher.InvokeAsync(async () =>
-        {
-            await navigation.NavigateToAsync<VitalValuesListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = 101 });
-            return 0;
-        });
-        await _host.SettleAsync();
+        await _device.Open<VitalValuesListViewModel>(101);
     }
 
     public async Task DisposeAsync() => await _device.DisposeAsync();

@@ -167,13 +167,7 @@ public sealed class WoundDocumentationTests : IAsyncLifetime
 
     private async Task OpenList()
     {
-        var navigation = _device.Get<ITallevioNavigationService>();
-        await HostConsole.Dispatcher.InvokeAsync(async () =>
-        {
-            await navigation.NavigateToAsync<WoundDocumentationListViewModel, PatientViewModelParameter>(new PatientViewModelParameter { PatientId = PatientId });
-            return 0;
-        });
-        await _host.SettleAsync();
+        await _device.Open<WoundDocumentationListViewModel>(PatientId);
         Assert.IsType<WoundDocumentationListPage>(_host.CurrentPage);
     }
 
