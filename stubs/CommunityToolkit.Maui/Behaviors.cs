@@ -201,7 +201,7 @@ namespace CommunityToolkit.Maui.Behaviors
             if (Command != null && _tap == null)
             {
                 // Without a Command a tap is not the behavior's (e.g. it goes to the list's selection).
-                _tap = new TapGestureRecognizer { Command = new Command(RaiseTap, () => Command != null) };
+                _tap = new TapGestureRecognizer { Command = new Command(RaiseTap) };
                 view.GestureRecognizers.Add(_tap);
             }
             else if (Command == null && _tap != null)
