@@ -76,7 +76,7 @@ public sealed partial class BackendStore
         "sp_item1", "sp_item2", "sp_item3", "sp_item4", "sp_item5", "sp_item6", "sp_item7", "sp_item8",
         "sp_item9", "sp_item10", "sp_item11",
         "pdok_lc", "pdok_nitrit", "pdok_ph", "pdok_eiweiss", "pdok_glucose", "pdok_keton", "pdok_urobilinogen",
-        "pdok_bilirubin", "pdok_blut", "pdok_haemoglobin", "wunddoku", "einfuhrart", "ausfuhrart", "biografie",
+        "pdok_bilirubin", "pdok_blut", "pdok_haemoglobin", "fachperson", "wunddoku", "einfuhrart", "ausfuhrart", "biografie",
         "postfallevent",
     ];
 
@@ -98,7 +98,7 @@ public sealed partial class BackendStore
         "pdok_vitalreserve1", "pdok_vitalreserve2", "pdok_vitalreserve3", "wdoku_entstehungsort", "wdoku_wundart",
         "wdoku_stadium", "wdoku_exudat", "wdoku_wundrand", "pdok_schutzmassnahmen", "pdok_verletzungsort", "spital",
         "pdok_lc", "pdok_nitrit", "pdok_ph", "pdok_eiweiss", "pdok_glucose", "pdok_keton", "pdok_urobilinogen",
-        "pdok_bilirubin", "pdok_blut", "pdok_haemoglobin",
+        "pdok_bilirubin", "pdok_blut", "pdok_haemoglobin", "fachperson",
     ];
 
     /// <summary>The RootObjectExport lists that are records kept in the same-named table.</summary>
@@ -127,7 +127,7 @@ public sealed partial class BackendStore
     readonly List<PushMessage> _push = new();
     readonly List<JObject> _performed = new();
     readonly Dictionary<int, Dictionary<string, string>> _pushTokens = new();
-    readonly Dictionary<(int Staff, int SentId), int> _verlaufIds = new();
+    readonly Dictionary<(string Table, int Staff, int SentId), int> _uploadedIds = new();
     readonly Dictionary<(int Staff, int Patient), int> _lastVerlauf = new();
 
     public string CompanyId { get; init; }
@@ -361,10 +361,10 @@ public sealed partial class BackendStore
         int index = sentId > 0
             ? rows.FindIndex(r => Int(r[keyField]) == sentId && (item["patientnummer"] == null || Int(r["patientnummer"]) == Int(item["patientnummer"])))
             : -1;
-        // The app sends a note it uploaded again under the device's id (codtr "1") until it has
-        // the note's server id: it changes the row made from that upload.
-        if (table == "verlauf" && codtr == "1" && _verlaufIds.TryGetValue((staffId, sentId), out var uploaded))
-            (sentId, codtr, index) = (uploaded, "2", rows.FindIndex(r => Int(r["id"]) == uploaded));
+        // The app sends an entry it uploaded again under the device's id (codtr "1") until it has
+        // the entry's server id: it changes the row made from that upload.
+        if (codtr == "1" && _uploadedIds.TryGetValue((table, staffId, sentId), out var uploaded))
+            (sentId, codtr, index) = (uploaded, "2", rows.FindIndex(r => Int(r[keyField]) == uploaded));
 
         if (codtr == "3")
         {
@@ -405,9 +405,9 @@ public sealed partial class BackendStore
         row[keyField] = id;
         if (keyField != "id") row["id"] = id;
 
+        if (sentId != 0 && codtr == "1") _uploadedIds[(table, staffId, sentId)] = id;
         if (table == "verlauf")
         {
-            if (sentId != 0) _verlaufIds[(staffId, sentId)] = id;
             _lastVerlauf[(staffId, Int(row["patientnummer"]))] = id;
         }
         return id;
@@ -525,7 +525,7 @@ public sealed partial class BackendStore
     {
         bool IsVerlaufOfClient(int id) => _tables["verlauf"].Any(r => Int(r["id"]) == id
             && !((bool?)r["_deleted"] ?? false) && (clientId == 0 || Int(r["patientnummer"]) == clientId));
-        if (_verlaufIds.TryGetValue((staffId, sentProgress), out var mapped) && IsVerlaufOfClient(mapped)) return mapped;
+        if (_uploadedIds.TryGetValue(("verlauf", staffId, sentProgress), out var mapped) && IsVerlaufOfClient(mapped)) return mapped;
         if (IsVerlaufOfClient(sentProgress)) return sentProgress;
         if (_lastVerlauf.TryGetValue((staffId, clientId), out var last)) return last;
         return sentProgress;

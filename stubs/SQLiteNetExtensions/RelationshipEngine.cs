@@ -238,7 +238,31 @@ namespace SQLiteNetExtensions.Extensions
                     }
                     WriteRelated(connection, child, relation, recursive, visited);
                 }
+                if (relation.Kind == RelationKind.OneToMany)
+                {
+                    UnlinkRemovedChildren(connection, relation, ownKey, children);
+                }
             }
+        }
+
+        /// <summary>
+        /// Rows of the child table that still point at the owner but are no longer in its one-to-many
+        /// list lose the link: their foreign key goes back to its default.
+        /// </summary>
+        private static void UnlinkRemovedChildren(SQLiteConnection connection, Relation relation, object ownKey, List<object> children)
+        {
+            var childMapping = connection.GetMapping(relation.RelatedType);
+            var column = Column(childMapping, relation.ForeignKey).Name;
+            var pk = PrimaryKey(childMapping);
+            var keptKeys = children.Select(c => pk.GetValue(c)).ToList();
+            var type = relation.ForeignKey.PropertyType;
+            var unlinked = type.IsValueType && Nullable.GetUnderlyingType(type) == null ? Activator.CreateInstance(type) : null;
+            var sql = $"UPDATE \"{childMapping.TableName}\" SET \"{column}\" = ? WHERE \"{column}\" = ?";
+            if (keptKeys.Count > 0)
+            {
+                sql += $" AND \"{pk.Name}\" NOT IN ({string.Join(",", keptKeys.Select(_ => "?"))})";
+            }
+            connection.Execute(sql, new[] { unlinked, Relationships.ConvertKey(ownKey, type) }.Concat(keptKeys).ToArray());
         }
 
         private static void WriteRelated(SQLiteConnection connection, object related, Relation relation, bool recursive, HashSet<object> visited)

@@ -59,7 +59,7 @@ public partial class MessengerViewModel : BaseNavigationViewModel
         await LoadStaffList();
     }
 
-    private async Task LoadStaffList()
+    protected async Task LoadStaffList()
     {
         StaffList = await _messagesDataProviderService.StaffMatchingLastnameListSorted(await _settingsService.GetStaffId(), Filter ?? string.Empty);
     }

@@ -63,8 +63,11 @@ public partial class TabletMessengerViewModel : MessengerViewModel
     [RelayCommand]
     private async Task UpdateMessages(Staff staff)
     {
-        if (staff != null)
-            await _chat.Prepare(new MessageTreeViewModelParameter { Id = staff.Id, Fullname = staff.FullNameWithComma });
+        if (staff == null)
+            return;
+        await _chat.Prepare(new MessageTreeViewModelParameter { Id = staff.Id, Fullname = staff.FullNameWithComma });
+        // The chat has marked the colleague's messages read: the list drops the badge.
+        await LoadStaffList();
     }
 
     /// <summary>

@@ -11,4 +11,6 @@ public class AttachmentsGalleryPopupOptions
     public ProgressPhotosViewMode Mode { get; set; }
     public List<string> AttachmentUrls { get; set; } = new();
     public int PatientId { get; set; }
+    /// <summary>The report whose server pictures preview mode offers to download.</summary>
+    public int ProgressId { get; set; }
 }

@@ -826,6 +826,7 @@ public partial class DataManagerService
 		await ImportSpinners(data.PdokBilirubin, DataBaseHelper.UrinetestBilirubinTable);
 		await ImportSpinners(data.PdokBlut, DataBaseHelper.UrinetestBloodTable);
 		await ImportSpinners(data.PdokHaemoglobin, DataBaseHelper.UrinetestHemoglobinTable);
+		await ImportSpinners(data.Fachperson, DataBaseHelper.UrinetestExpertTable);
 
 		await ImportSpinners(data.Einfuhrart, DataBaseHelper.ImportExportImportTypeTable);
 		await ImportSpinners(data.Ausfuhrart, DataBaseHelper.ImportExportExportTypeTable);

@@ -80,7 +80,7 @@ public partial class DataManagerService(
 		var cachedMedication = await GetTableQuery<Medication>().FirstOrDefaultAsync();
 		var compendiumId = cachedMedication != null && !string.IsNullOrEmpty(cachedMedication.Ext4)
 			? cachedMedication.Ext4
-			: "https://www.compendium.ch";
+			: "https://www.compendium.ch/";
 
 		medication.Ext4 = compendiumId;
 		await AddItemAsync(medication);
@@ -93,7 +93,7 @@ public partial class DataManagerService(
 		var cachedMedication = await GetTableQuery<Medication>().FirstOrDefaultAsync();
 		var compendiumId = cachedMedication != null && !string.IsNullOrEmpty(cachedMedication.Ext4)
 			? cachedMedication.Ext4
-			: "https://www.compendium.ch";
+			: "https://www.compendium.ch/";
 
 		var medication = new Medication
 		{

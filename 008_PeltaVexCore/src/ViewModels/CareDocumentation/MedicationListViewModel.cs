@@ -153,8 +153,10 @@ public partial class MedicationListViewModel : BaseDocumentationViewModel
         {
             // The copy is taken before the original's stop fields are set, so it does not
             // inherit the stop date or the "DELETE" marker. The item itself is stored as the
-            // new row (the insert gives it a new id); the original is read again by its id.
+            // new row (the insert gives it a new id, and it has no server row yet); the original
+            // is read again by its id.
             var originalId = item.Id;
+            item.ServerId = null;
             item.IsNew = true;
             item.IsChanged = false;
             var retVal = await _medicationDataProviderService.SaveCopyOfMedication(item);

@@ -104,6 +104,7 @@ namespace PeltaVex.Core.ViewModels.CareDocumentation;
             {
                 AttachmentUrls = images.Select(i => i.Path).ToList(),
                 PatientId = CurrentPatientId,
+                ProgressId = progress.Id,
                 Mode = ProgressPhotosViewMode.Preview
             };
 

@@ -13,8 +13,9 @@ namespace PeltaVex.Core.ViewModels.Popups;
 
 /// <summary>
 /// The attachments of an entry (AttachmentsGalleryPopup): one tile per image file, opened full
-/// size on tap and, outside preview mode, removable. Done hands the options back with the
-/// remaining files.
+/// size on tap and, outside preview mode, removable. In preview mode the report's server pictures
+/// not on the device are listed too; a tap downloads one and shows it. Done hands the options back
+/// with the remaining files.
 /// </summary>
 public partial class AttachmentsGalleryPopupViewModel : BaseNavigationViewModel
 {
@@ -31,7 +32,7 @@ public partial class AttachmentsGalleryPopupViewModel : BaseNavigationViewModel
     private bool _allowDelete;
 
     /// <summary>
-    /// Pictures of the entry that are on the server only; none are listed here yet.
+    /// Pictures of the report (options.ProgressId) that are on the server only.
     /// </summary>
     [ObservableProperty]
     private ObservableCollection<ProgressPicture> _progressPicturesToDownload = [];
@@ -42,14 +43,17 @@ public partial class AttachmentsGalleryPopupViewModel : BaseNavigationViewModel
     private readonly Dictionary<TallevioAttachment, string> _paths = new();
     private AttachmentsGalleryPopupOptions _options;
     private Action<AttachmentsGalleryPopupOptions> _onClosed;
+    private readonly IProgressImagesService _progressImagesService;
 
-    public AttachmentsGalleryPopupViewModel(ITallevioDialogService dialogService, ITallevioNavigationService navigationService)
+    public AttachmentsGalleryPopupViewModel(ITallevioDialogService dialogService, ITallevioNavigationService navigationService,
+        IProgressImagesService progressImagesService)
         : base(dialogService, navigationService)
     {
         TrackBusyState = false;
+        _progressImagesService = progressImagesService;
     }
 
-    public Task Init(AttachmentsGalleryPopupOptions options, Action<AttachmentsGalleryPopupOptions> onClosed)
+    public async Task Init(AttachmentsGalleryPopupOptions options, Action<AttachmentsGalleryPopupOptions> onClosed)
     {
         _options = options;
         _onClosed = onClosed;
@@ -69,7 +73,11 @@ public partial class AttachmentsGalleryPopupViewModel : BaseNavigationViewModel
         }
 
         Attatachments = attachments;
-        return Task.CompletedTask;
+        if (options.Mode == ProgressPhotosViewMode.Preview)
+        {
+            var names = (options.AttachmentUrls ?? []).Select(Path.GetFileName).ToList();
+            ProgressPicturesToDownload = new(await _progressImagesService.GetProgressPicturesListForProgress(options.ProgressId, names));
+        }
     }
 
     [RelayCommand]
@@ -98,10 +106,27 @@ public partial class AttachmentsGalleryPopupViewModel : BaseNavigationViewModel
     }
 
     /// <summary>
-    /// Downloading server pictures is not joined yet: the list stays empty.
+    /// Downloads and stores the tapped server picture, moves it to the tiles and shows it; a failed
+    /// download stays offered.
     /// </summary>
     [RelayCommand]
-    private void DownloadPicture() => SelectedProgressPicture = null;
+    private async Task DownloadPicture(ProgressPicture picture)
+    {
+        SelectedProgressPicture = null;
+        if (picture == null)
+            return;
+
+        var image = await _progressImagesService.DownloadAndSaveProgressPicture(picture);
+        if (image == null)
+        {
+            await DialogService.ShowUnknownErrorToast();
+            return;
+        }
+
+        _options.AttachmentUrls.Add(image.Path);
+        await Init(_options, _onClosed);
+        await DialogService.DisplaySimpleImageViewerPopup(image.ImageBytes);
+    }
 
     [RelayCommand]
     private async Task Done()

@@ -47,6 +47,7 @@ namespace PeltaVex.Core.ViewModels.Popups;
             {
                 AttachmentUrls = images.Select(i => i.Path).ToList(),
                 PatientId = progress.PatientId,
+                ProgressId = progress.Id,
                 Mode = ProgressPhotosViewMode.Preview
             };
 

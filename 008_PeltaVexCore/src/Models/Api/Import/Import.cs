@@ -286,6 +286,10 @@ public class ServerData : TallevioBaseResponse
     [JsonProperty("pdok_haemoglobin")]
     public SpinnerId[] PdokHaemoglobin { get; set; }
 
+    /// <summary>The staff who may be named as tester of a urine test.</summary>
+    [JsonProperty("fachperson")]
+    public SpinnerId[] Fachperson { get; set; }
+
     [JsonProperty("wunddoku")]
     public WoundDoku[] Wunddoku { get; set; }
 

@@ -107,7 +107,7 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
         if (e.PropertyName == nameof(SelectedDate) || e.PropertyName == nameof(SelectedTime))
         {
             var selectedDateTime = GetSelectedDateTime();
-            // A future date or time is reset to now only while CanEdit is set.
+            // A future date or time is reset to now on the forms that add or edit a report.
             if (selectedDateTime > DateTime.Now && CanEdit)
             {
                 // dont execute on property changed because of recursive loop
@@ -138,6 +138,7 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
         try
         {
             IsSignatureRequired = addProgressInfo.IsSignatureRequired;
+            CanEdit = true;
             SelectedDate = DateTime.Now;
             SelectedTime = DateTime.Now.TimeOfDay;
 

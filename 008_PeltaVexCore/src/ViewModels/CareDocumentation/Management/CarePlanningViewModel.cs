@@ -141,9 +141,10 @@ public partial class CarePlanningViewModel : BaseDocumentationViewModel
         }
         else
         {
+            // The time goes first: today's date beside the entry's old time could lie ahead.
             var date = DateTime.Now;
-            SelectedStartDate = date.Date;
             SelectedStartTime = new TimeSpan(date.Hour, date.Minute, 0);
+            SelectedStartDate = date.Date;
         }
     }
 
