@@ -77,6 +77,8 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
 
         Assert.True(await _host.WaitForTextAsync("Ibuprofen 600 mg"), _host.Render());
         Assert.True(await TestDevice.Until(() => _device.Server.Store().Rows("medikation").Any(r => (string)r["medikament"] == "Ibuprofen 600 mg")));
+        // Edited before the device has its server id, it changes the row it was uploaded as.
+        Assert.Single(_device.Server.Store().Rows("medikation"), r => ((string)r["medikament"]).StartsWith("Ibuprofen"));
     }
 
     [Fact]
@@ -93,6 +95,13 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
         Assert.Equal("Metformin 500 mg", copy.Drug);
         Assert.NotEqual("DELETE", copy.Ext1);
         var rows = _device.Server.Store().Rows("medikation").Where(r => (string)r["medikament"] == "Metformin 500 mg").ToList();
+        Assert.Equal(2, rows.Count);
+        Assert.Single(rows, r => (int)r["id"] == 301 && !string.IsNullOrEmpty((string)r["stop_datum"]));
+
+        // The saved copy is a row of its own: the original stays stopped.
+        await Run($"tap {_host.Find("button: Done")}");
+        Assert.True(await _host.WaitForTextAsync("(MedicationListPage)"), _host.Render());
+        rows = _device.Server.Store().Rows("medikation").Where(r => (string)r["medikament"] == "Metformin 500 mg").ToList();
         Assert.Equal(2, rows.Count);
         Assert.Single(rows, r => (int)r["id"] == 301 && !string.IsNullOrEmpty((string)r["stop_datum"]));
     }
@@ -172,6 +181,7 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
         Assert.True(await TestDevice.Until(() => details.Mode == CareDocumentsViewMode.Details), _host.Render());
         Assert.Contains("Ziel erreicht", _host.Render());
         Assert.True(await TestDevice.Until(() => _device.Server.Store().Rows("pflegeplanung").Any(r => (string)r["schlussevaluation"] == "Ziel erreicht" && (string)r["kernproblem1"] == "Schmerzen")));
+        Assert.Single(_device.Server.Store().Rows("pflegeplanung"), r => (string)r["kernproblem1"] == "Schmerzen");
     }
 
     [Fact]

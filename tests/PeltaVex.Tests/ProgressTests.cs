@@ -103,6 +103,42 @@ public sealed class ProgressTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task An_attachment_removed_while_editing_a_report_is_gone_from_it()
+    {
+        await OpenReportForm(new AddProgressInfo { Mode = AddProgressMode.New });
+        await _host.Execute($"type {_host.Find("editor")} Zwei Fotos der Wunde");
+        foreach (var name in new[] { "front.jpg", "back.jpg" })
+        {
+            await _host.Execute($"file {Photo(40, 30, name)}");
+            await AddAttachment(AppResources.selectfile_popup_addpicture);
+        }
+        await Tap("image button", 3);
+        Assert.True(await _host.WaitForTextAsync("Attachments: 2"), _host.Render());
+
+        await _host.Execute($"tap {_host.Find("Zwei Fotos der Wunde")}");
+        await Tap("button: Attachments: 2");
+        await Tap("image button"); // removes front.jpg
+        await Tap("button: Done");
+        await Tap("image button", 3);
+
+        Assert.True(await TestDevice.Until(() => _host.CurrentPage is ProgressListPage), _host.Render());
+        var progress = Assert.Single(await Stored<Progress>(p => p.Text1 == "Zwei Fotos der Wunde"));
+        Assert.Equal("back.jpg", Assert.Single(await Stored<ImageDocument>(i => i.ProgressId == progress.Id)).Name);
+    }
+
+    [Fact]
+    public async Task A_report_time_in_the_future_is_set_back_to_now()
+    {
+        await OpenReportForm(new AddProgressInfo { Mode = AddProgressMode.New });
+        var viewModel = (ProgressViewModel)_host.CurrentPage.BindingContext;
+
+        HostConsole.Dispatcher.Invoke(() => viewModel.SelectedDate = DateTime.Today.AddDays(1));
+
+        Assert.Equal(DateTime.Today, viewModel.SelectedDate.Date);
+        Assert.True(await TestDevice.Until(() => Toast.Last?.Text == AppResources.toast_featureTime));
+    }
+
+    [Fact]
     public async Task A_file_over_ten_megabytes_is_refused_with_its_message()
     {
         await OpenReportForm(new AddProgressInfo { Mode = AddProgressMode.New });
@@ -219,9 +255,9 @@ public sealed class ProgressTests : IAsyncLifetime
     private async Task<List<T>> Stored<T>(Func<T, bool> match) where T : class, new() =>
         (await _device.Get<IDatabaseService>().GetAllAsync<T>()).Where(match).ToList();
 
-    private string Photo(int width, int height)
+    private string Photo(int width, int height, string name = "wound.jpg")
     {
-        var path = Path.Combine(_files, "wound.jpg");
+        var path = Path.Combine(_files, name);
         using var bitmap = new SKBitmap(width, height);
         bitmap.Erase(SKColors.IndianRed);
         using var stream = File.Create(path);

@@ -38,6 +38,7 @@ public sealed class UrineTestTests : IAsyncLifetime
         await _host.Execute($"tap {_host.Find("image button")}");
         await _host.SettleAsync();
 
+        await _host.Execute($"pick {_host.Find("picker \"Tested by\"")} 1"); // Muster, Anna
         await _host.Execute($"pick {_host.Find("picker \"Leukocytes\"")} 0");
         await _host.Execute($"pick {_host.Find("picker \"pH\"")} 2");
         await _host.Execute($"tap {_host.Find("button: Done")}");
@@ -45,6 +46,7 @@ public sealed class UrineTestTests : IAsyncLifetime
 
         var row = Assert.Single(_device.Server.Store().Rows("comburtest"), r => (int)r["patientnummer"] == 103 && (string)r["ph"] == "7");
         Assert.Equal("+", (string)row["lc"]);
+        Assert.Equal(4711, (int)row["fachpersonid"]);
         Assert.True(await _host.WaitForTextAsync("Leukocytes: | +"), _host.Render());
 
         await _host.Execute($"tap {_host.Find("item:")}");
