@@ -94,16 +94,18 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
         var copy = Assert.IsType<MedicationViewModel>(_host.CurrentPage.BindingContext).CurrentMedication;
         Assert.Equal("Metformin 500 mg", copy.Drug);
         Assert.NotEqual("DELETE", copy.Ext1);
-        var rows = _device.Server.Store().Rows("medikation").Where(r => (string)r["medikament"] == "Metformin 500 mg").ToList();
-        Assert.Equal(2, rows.Count);
-        Assert.Single(rows, r => (int)r["id"] == 301 && !string.IsNullOrEmpty((string)r["stop_datum"]));
+        void OriginalStoppedBesideItsCopy()
+        {
+            var rows = _device.Server.Store().Rows("medikation").Where(r => (string)r["medikament"] == "Metformin 500 mg").ToList();
+            Assert.Equal(2, rows.Count);
+            Assert.Single(rows, r => (int)r["id"] == 301 && !string.IsNullOrEmpty((string)r["stop_datum"]));
+        }
+        OriginalStoppedBesideItsCopy();
 
         // The saved copy is a row of its own: the original stays stopped.
         await Run($"tap {_host.Find("button: Done")}");
         Assert.True(await _host.WaitForTextAsync("(MedicationListPage)"), _host.Render());
-        rows = _device.Server.Store().Rows("medikation").Where(r => (string)r["medikament"] == "Metformin 500 mg").ToList();
-        Assert.Equal(2, rows.Count);
-        Assert.Single(rows, r => (int)r["id"] == 301 && !string.IsNullOrEmpty((string)r["stop_datum"]));
+        OriginalStoppedBesideItsCopy();
     }
 
     [Fact]
