@@ -97,7 +97,7 @@ namespace PeltaVex.Infrastructure.Extensions
 				var pk = $",PRIMARY KEY({string.Join(",", map.Columns.Where(c => c.IsPK).Select(c => c.Name).ToArray())})";
 				// The per-column "primary key" markers are removed because SQLite accepts only one
 				// primary key clause per table. The closing parenthesis is added after the key.
-				query = query.Replace("primary key", "") + pk + ")";
+				query = query.Replace("primary key", "").Replace("autoincrement", "") + pk + ")";
 
 				connection.Execute(query);
 			}
