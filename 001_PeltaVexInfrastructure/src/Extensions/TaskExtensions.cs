@@ -36,7 +36,8 @@ namespace PeltaVex.Infrastructure.Extensions
 	        });
             // Pauses here when a debugger is attached, so faults in fire-and-forget tasks show up
             // during development.
-            System.Diagnostics.Debugger.Break();
+            if (System.Diagnostics.Debugger.IsAttached)
+                System.Diagnostics.Debugger.Break();
         }
 
         #endregion
