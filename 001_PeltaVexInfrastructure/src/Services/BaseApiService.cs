@@ -53,9 +53,9 @@ public class BaseApiService : BaseService
             NullValueHandling = NullValueHandling.Ignore,
             StringEscapeHandling = StringEscapeHandling.EscapeNonAscii
         };
-        // Passing false means RestSharp does not take ownership of the HttpClient, so disposing
-        // the RestClient leaves it open.
-        var client = new RestClient(httpClient, options, false,
+        // Passing true means RestSharp takes ownership of the HttpClient, so disposing
+        // the RestClient also disposes it and its handler.
+        var client = new RestClient(httpClient, options, true,
             s => s.UseNewtonsoftJson(_serializerSettings));
 
         return client;
