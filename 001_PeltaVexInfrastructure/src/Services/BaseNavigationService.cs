@@ -27,8 +27,8 @@ public class BaseNavigationService : IBaseNavigationService
 
     private void Current_NavigatedFrom(object sender, NavigatedFromEventArgs e)
     {
-        // Reports the Closed mode through WillClose; DidClose is never raised in this class.
-        WillClose?.Invoke(this, new TALLEVIONavigateEventArgs(Enums.TallevioNavigationMode.CLosed));
+        // Reports the Closed mode through DidClose.
+        DidClose?.Invoke(this, new TALLEVIONavigateEventArgs(Enums.TallevioNavigationMode.CLosed));
     }
 
     private void Current_NavigatingFrom(object sender, NavigatingFromEventArgs e)
