@@ -144,8 +144,7 @@ public class DatabaseService :
         // Dropping comes first because creating a table that already exists would only migrate it
         // and keep its rows.
         await DropAllTablesAsync(tables);
-        // CreateTable is used here and not the composite-key path, so tables with several primary
-        // keys are created as the library defines them.
+        // Tables whose model has more than one primary key go through the composite-key path.
         await CreateAllTables(tables);
     }
 
@@ -187,7 +186,7 @@ public class DatabaseService :
             foreach (var table in tables)
             {
                 // Any existing table is migrated and keeps its rows.
-                await CreateTable(table);
+                await CreateTableIfNotExists(table);
             }
         }
     }
