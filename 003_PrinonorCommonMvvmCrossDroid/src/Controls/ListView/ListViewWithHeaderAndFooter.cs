@@ -24,6 +24,7 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls.ListView
         private readonly IMvxAdapter _adapter;
         private readonly View _listHeaderView;
         private readonly View _listFooterView;
+        private bool _headerAndFooterAdded;
 
         [MvxSetToNullAfterBinding]
         public new IEnumerable ItemsSource
@@ -86,14 +87,18 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls.ListView
 
         protected override void OnAttachedToWindow()
         {
-            // Header and footer are added before the adapter is set, then the adapter is set again
-            // on each attach.
+            // Header and footer are added once, before the adapter is first set, then the adapter
+            // is set again on each attach.
             base.OnAttachedToWindow();
 
-            if (_listHeaderView != null)
-                AddHeaderView(_listHeaderView, null, false);
-            if (_listFooterView != null)
-                AddFooterView(_listFooterView, null, false);
+            if (!_headerAndFooterAdded)
+            {
+                if (_listHeaderView != null)
+                    AddHeaderView(_listHeaderView, null, false);
+                if (_listFooterView != null)
+                    AddFooterView(_listFooterView, null, false);
+                _headerAndFooterAdded = true;
+            }
 
             Adapter = _adapter;
         }
