@@ -94,6 +94,10 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls
 			SetScaleType (ScaleType.Matrix);
 			_viewWidth = width;
 			_viewHeight = height;
+
+			var bitmapDrawable = Drawable as Android.Graphics.Drawables.BitmapDrawable;
+			if (width > 0 && height > 0 && bitmapDrawable != null && bitmapDrawable.Bitmap != null)
+				SetFixedBitmapAndCenterFitIt (bitmapDrawable.Bitmap);
 		}
 
 		/// <summary>
@@ -199,6 +203,8 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls
 					{
 						if (bitmap != null)
 							SetFixedBitmapAndCenterFitIt (bitmap);
+						else
+							SetFixedBitmapAndCenterFitIt (originalBitmap);
 					}
 				}
 				catch
@@ -214,6 +220,9 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls
 				return;
 
 			base.SetImageBitmap (bitmap);
+
+			if (_viewWidth == 0 || _viewHeight == 0)
+				return;
 
 			// Fits the whole bitmap: a wider bitmap fills the width and is centred vertically,
 			// otherwise it fills the height. E.g. 2000 by 1000 in a 1000 by 1000 view gives scale
