@@ -111,6 +111,7 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls
 				// Handlers come off the current button list before the list is replaced, so the
 				// replaced buttons no longer change the selection.
 				UnregisterEventsForAllSegmentButtons ();
+				_buttonsLayout.RemoveAllViews ();
 
 				_segmentButtons = new List< Button > ();
 
@@ -182,6 +183,7 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls
 			LinearLayout backgroundLayout = new LinearLayout (_context);
 			backgroundLayout.SetBackgroundColor (_backgroundColor);
 
+			RemoveAllViews ();
 			AddView (backgroundLayout);
 			AddView (borderLayout);
 			AddView (_buttonsLayout);
