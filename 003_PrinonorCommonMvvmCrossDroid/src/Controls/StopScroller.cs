@@ -66,8 +66,8 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls
 			{
 				_actionBarHeight = TypedValue.ComplexToDimensionPixelSize (tv.Data, context.Resources.DisplayMetrics);
 			}
-
-			_actionBarHeight = 0;
+			else
+				_actionBarHeight = 0;
 		}
 
 		protected override void OnFinishInflate ()
@@ -104,7 +104,7 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls
 			View scrollViewContent = FindViewById (_scrollViewContentId);
 			View stopper = FindViewById (_scrollViewStopperId);
 			// True once the scroll offset plus the action bar height passes the stopper's top.
-			bool reachedTop = stopper.Top - (t + _actionBarHeight) <= 0;
+			bool reachedTop = stopper != null && stopper.Top - (t + _actionBarHeight) <= 0;
 
 			for (int i = 0; i < _views.Count; i++)
 			{
