@@ -142,16 +142,16 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls.ViewPager
         }
 
         /// <summary>
-        /// Tracks swipes so the index follows the page under the finger, and raises the event only
+        /// Tracks scrolling so the index follows the pager's current item, and raises the event only
         /// when the position actually changes.
         /// </summary>
         protected override void OnPageScrolled(int position, float offset, int offsetPixels)
         {
             base.OnPageScrolled(position, offset, offsetPixels);
 
-            if (_currentPageIndex != position)
+            if (_currentPageIndex != CurrentItem)
             {
-                _currentPageIndex = position;
+                _currentPageIndex = CurrentItem;
 
                 if (CurrentPageIndexChanged != null)
                 {
