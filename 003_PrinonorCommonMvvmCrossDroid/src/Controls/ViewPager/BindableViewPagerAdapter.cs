@@ -227,8 +227,8 @@ namespace Prinonor.Common.MvvmCross.Droid.Controls.ViewPager
 
         public override int Count
         {
-            // Throws while ItemsSource is null.
-            get { return _itemsSource.Count(); }
+            // Zero while ItemsSource is null.
+            get { return _itemsSource?.Count() ?? 0; }
         }
 
         public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
