@@ -56,9 +56,10 @@ namespace Prinonor.Common.Sqlite.Utils.SqlLogger
         
         private static bool IsLogMethod(LogEntry entry)
         {
-            // Matches on the caller name and the file name, so any method named LogAsync in a file
-            // ending SqlLogTarget.cs is skipped.
-            return entry.Caller == nameof(LogAsync) && entry.Path.EndsWith(nameof(SqlLogTarget) + ".cs");
+            // Matches on the caller name and the file name, so any method named LogAsync or
+            // LimitQueueSize in a file ending SqlLogTarget.cs is skipped.
+            return (entry.Caller == nameof(LogAsync) || entry.Caller == nameof(LimitQueueSize))
+                   && entry.Path.EndsWith(nameof(SqlLogTarget) + ".cs");
         }
 
         private async Task DoLog(LogEntry entry)
