@@ -56,7 +56,7 @@ public partial class FallProtocolPage : TallevioContentPage
     private void OnFallsiteCommentControlled(object o, TextChangedEventArgs args)
     {
         LabelFallsiteComment.Text =
-            Regex.Unescape(
+            SafeUnescape(
                 Regex.Replace(args.NewTextValue.RemoveEmojis().Replace("|","/"),
                 "[^a-zA-Z0-9ÀàÁáÂâÃãÄäÇçÈèÉéÊêËëÌìÍíÎîÏïÒòÓóÔôÕõÖöÙùÚúÛûÜüÿłŁŸÑñ" +
                                   "ÅåßÆæŒœÐÞþÝýÞðIiIi!@#$€£%&*()_+-=[]{};':\"\\,.<>?/|^ " +
@@ -79,7 +79,7 @@ public partial class FallProtocolPage : TallevioContentPage
     private void OnFallartCommentControlled(object o, TextChangedEventArgs args)
     {
         LabelFallartComment.Text =
-            Regex.Unescape(
+            SafeUnescape(
                 Regex.Replace(args.NewTextValue.RemoveEmojis().Replace("|", "/"),
                     "[^a-zA-Z0-9ÀàÁáÂâÃãÄäÇçÈèÉéÊêËëÌìÍíÎîÏïÒòÓóÔôÕõÖöÙùÚúÛûÜüÿłŁŸÑñ" +
                                   "ÅåßÆæŒœÐÞþÝýÞðIiIi!@#$€£%&*()_+-=[]{};':\"\\,.<>?/|^ " +
@@ -95,5 +95,17 @@ public partial class FallProtocolPage : TallevioContentPage
         if ((ViewModel as FallProtocolViewModel)?.CurrentFallProtocol != null &&
             LabelFallartComment != null)
             (ViewModel as FallProtocolViewModel)!.CurrentFallProtocol!.FallartComment = LabelFallartComment.Text;
+    }
+
+    private static string SafeUnescape(string text)
+    {
+        try
+        {
+            return Regex.Unescape(text);
+        }
+        catch (ArgumentException)
+        {
+            return text;
+        }
     }
 }
