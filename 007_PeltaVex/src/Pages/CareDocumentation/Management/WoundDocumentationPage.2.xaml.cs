@@ -59,9 +59,8 @@ public partial class WoundDocumentationPage : TallevioContentPage
                 new ColumnDefinition(GridLength.Auto)
             }
         };
-        // The whole header follows CanEdit, so when editing is not allowed the back button is
-        // disabled as well.
-        headerLayout.SetBinding(IsEnabledProperty, "CanEdit", BindingMode.TwoWay);
+        // The header actions follow CanEdit, while the back button stays enabled so the page can
+        // always be left.
 
         var backButton = new Button();
         backButton.SetBinding(Button.CommandProperty, "BackPressedCommand");
@@ -77,6 +76,7 @@ public partial class WoundDocumentationPage : TallevioContentPage
         headerLayout.Add(clientLayout, 1, 0);
 
         var actionLayout = new HorizontalStackLayout();
+        actionLayout.SetBinding(IsEnabledProperty, "CanEdit", BindingMode.TwoWay);
         var addDocumentButton = new Button();
         addDocumentButton.SetBinding(Button.CommandProperty, "AddDocumentCommand");
         // Add and done are additionally hidden, not just disabled, while CanEdit is false.
