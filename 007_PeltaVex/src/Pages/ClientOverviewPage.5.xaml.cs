@@ -66,12 +66,14 @@ public partial class ClientOverviewPage : TallevioContentPage
                 dialogService.ShowTopBarNotification(new[] { "The care documentation period is closed. You are unable to edit the contents" }, Infrastructure.Enums.TopBarNotificationLevel.Information, 2 * 1000);
                 // The revert runs after the CurrentPeriod change has finished, so restoring the
                 // old values is not overwritten by the change itself.
-                x.Selector.AfterPropertyChanged(nameof(AllCareDocumentationPeriodViewModel.CurrentPeriod), x => { });
-                // Copies the old documentation, badge and type back onto the new current period,
-                // so the row shows the closed period again.
-                x.After.ClientCareDocumentation = x.Before;
-                x.After.BadgeValue = x.BeforeBadge;
-                x.After.DocumentationType = x.BeforeType;
+                x.Selector.AfterPropertyChanged(nameof(AllCareDocumentationPeriodViewModel.CurrentPeriod), _ =>
+                {
+                    // Copies the old documentation, badge and type back onto the new current period,
+                    // so the row shows the closed period again.
+                    x.After.ClientCareDocumentation = x.Before;
+                    x.After.BadgeValue = x.BeforeBadge;
+                    x.After.DocumentationType = x.BeforeType;
+                });
             });
 
         _viewModel.AllPeriods.OnItemPropertyChanged()
