@@ -49,6 +49,16 @@ public partial class ClientOverviewPage : TallevioContentPage
 
     private void MainVerticalStackLayoutOnSizeChanged(object sender, EventArgs e) { UpdateTabViewContent(); }
 
+    protected override void OnAppearing()
+    {
+        base.OnAppearing();
+
+        MainTabView.SizeChanged -= MainTabViewOnSizeChanged;
+        MainTabView.SizeChanged += MainTabViewOnSizeChanged;
+        MainVerticalStackLayout.SizeChanged -= MainVerticalStackLayoutOnSizeChanged;
+        MainVerticalStackLayout.SizeChanged += MainVerticalStackLayoutOnSizeChanged;
+    }
+
     protected override void OnDisappearing()
     {
         base.OnDisappearing();
