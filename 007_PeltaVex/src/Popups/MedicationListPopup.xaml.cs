@@ -34,10 +34,10 @@ public partial class MedicationListPopup : CommunityToolkit.Maui.Views.Popup<Med
             if (medicationBorder.StyleId == null)
                 medicationBorder.StyleId = "MedicationBorder";
 
-            // The direct Stroke value is set here. Because a local value wins over a style setter,
-            // changing or removing this line changes whether the unread trigger's SemiRed stroke
-            // can show.
-            medicationBorder.SetValue(Border.StrokeProperty, FindResource("Primary"));
+            // The Primary stroke is applied through the style setter, not as a local value. Because
+            // a local value wins over a style setter, setting Stroke directly would stop the unread
+            // trigger's SemiRed stroke from showing.
+            var primaryStroke = FindResource("Primary");
             medicationBorder.SetBinding(Border.StrokeThicknessProperty, new Binding(".", converter: (IValueConverter)FindResource("medicationReserveStrokeThicknessConverter")));
             medicationBorder.SetValue(VisualElement.BackgroundColorProperty, FindResource("ItemBackground"));
             medicationBorder.Padding = new Thickness(0);
@@ -64,7 +64,7 @@ public partial class MedicationListPopup : CommunityToolkit.Maui.Views.Popup<Med
             // trigger's 2 overrides it only on unread ones.
             var borderStyle = new Style(typeof(Border));
             borderStyle.Triggers.Add(unreadTrigger);
-            borderStyle.Setters.Add(new Setter { Property = Border.StrokeProperty, Value = FindResource("Primary") });
+            borderStyle.Setters.Add(new Setter { Property = Border.StrokeProperty, Value = primaryStroke });
             medicationBorder.Style = borderStyle;
 
             var contentStack = new VerticalStackLayout { Spacing = 0, Padding = new Thickness(0), Margin = new Thickness(0) };
