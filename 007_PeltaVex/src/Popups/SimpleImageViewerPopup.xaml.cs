@@ -41,7 +41,7 @@ public partial class SimpleImageViewerPopup : Mopups.Pages.PopupPage
         {
             if (_imageData != null)
             {
-                var imageBitmap = GetBitmap(_imageData);
+                using var imageBitmap = GetBitmap(_imageData);
                 SKImageInfo info = e.Info;
                 SKSurface surface = e.Surface;
                 SKCanvas canvas = surface.Canvas;
