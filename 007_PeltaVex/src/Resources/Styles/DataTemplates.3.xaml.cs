@@ -8,6 +8,7 @@ namespace PeltaVex.Resources.Styles
 		/// </summary>
 		public DataTemplates ()
 		{
+			InitializeComponent();
 		}
 	}
 }
