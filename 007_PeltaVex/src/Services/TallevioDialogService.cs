@@ -71,6 +71,8 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
             var signaturePadPopup = new SignaturePadPopup(options,
                 result => tcs.TrySetResult(result));
             await ShowMopup(signaturePadPopup);
+            if (!MopupService.Instance.PopupStack.Contains(signaturePadPopup))
+                tcs.TrySetException(new InvalidOperationException("Popup could not be shown."));
         }
         catch (Exception e)
         {
@@ -89,7 +91,12 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
     {
         // By default the popup on top is closed first, so a loading indicator replaces an open
         // popup instead of stacking on it.
-        if (hideCurrentPopup) await HideCurrentPopup();
+        if (hideCurrentPopup)
+        {
+            if (_currentActivityPopup != null && MopupService.Instance.PopupStack.LastOrDefault() == _currentActivityPopup)
+                _currentActivityPopup = null;
+            await HideCurrentPopup();
+        }
         await ShowMopup(new LoadingPopup(message));
     }
 
@@ -114,6 +121,8 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
         {
             _currentActivityPopup = new ActivityPopup();
             await ShowMopup(_currentActivityPopup, animate);
+            if (!MopupService.Instance.PopupStack.Contains(_currentActivityPopup))
+                _currentActivityPopup = null;
         }
     }
 
@@ -197,14 +206,16 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
         try
         {
             // SetResult, unlike TrySetResult, throws if the popup reports a result twice. If
-            // showing fails, the exception is only logged and the await below waits on a task that
-            // nothing has completed.
+            // showing fails, the exception is logged and passed on through the awaited task.
             var galleryPopup = new AttachmentsGalleryPopup(options, tcs.SetResult);
             await ShowMopup(galleryPopup);
+            if (!MopupService.Instance.PopupStack.Contains(galleryPopup))
+                tcs.TrySetException(new InvalidOperationException("Popup could not be shown."));
         }
         catch (Exception ex)
         {
             this.Log.LogException(ex);
+            tcs.TrySetException(ex);
         }
 
         var result = await tcs.Task;
@@ -311,7 +322,7 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
         {
             // result is dereferenced here, so a null result throws before the close is attempted
             // and outside the try block.
-            Log.LogMessage($"dialog_service_show_mopup_async :  {result.GetType().Name}");
+            Log.LogMessage($"dialog_service_show_mopup_async :  {result?.GetType().Name}");
             try
             {
                 await page.ClosePopupAsync(result);
