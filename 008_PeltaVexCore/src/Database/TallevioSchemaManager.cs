@@ -244,7 +244,7 @@ namespace PeltaVex.Core.Database
                 await Connection.DropTableAsync<Models.Settings>();
                 await Connection.CreateTableAsync<Models.Settings>();
 				// Settings are reinserted unchanged, with no flags touched.
-				processService.WriteItemsToDb(settings, false);
+				await processService.WriteItemsToDb(settings, false);
             }
 
 			if (currentVersion < 46)
@@ -257,7 +257,7 @@ namespace PeltaVex.Core.Database
                     var settings = await Connection.Table<Models.Settings>().ToListAsync();
                     await Connection.DropTableAsync<Models.Settings>();
                     await Connection.CreateTableAsync<Models.Settings>();
-                    processService.WriteItemsToDb(settings, false);
+                    await processService.WriteItemsToDb(settings, false);
                 }
                 catch(Exception) { }
             }
