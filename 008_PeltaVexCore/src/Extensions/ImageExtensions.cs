@@ -65,7 +65,7 @@ namespace PeltaVex.Core.Extensions
             {
                 path = attachment.Name;
             }
-            FileType fileType = FileType.Unknown;
+            FileType fileType = default(FileType);
             // ProgressPicture.Name takes precedence whenever ProgressPicture is set, even if that
             // name is empty.
             fileType = StringExtensions.GetFileType(attachment.ProgressPicture != null ? attachment.ProgressPicture.Name : path);
