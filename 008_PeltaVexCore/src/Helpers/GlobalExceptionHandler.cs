@@ -24,9 +24,9 @@ namespace PeltaVex.Core.Helpers
 #if ANDROID
             Android.Runtime.AndroidEnvironment.UnhandledExceptionRaiser += (sender, args) =>
             {
-                // Marking the exception handled stops the Android runtime from crashing the app,
-                // so subscribers still run.
-                args.Handled = true;
+                // Leaving the exception unhandled lets the Android runtime terminate the app,
+                // as subscribers are told, after they run.
+                args.Handled = false;
                 UnhandledException?.Invoke(sender, new UnhandledExceptionEventArgs(args.Exception, true));
             };
 
