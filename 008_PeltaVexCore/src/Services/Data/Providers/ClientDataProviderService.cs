@@ -38,8 +38,8 @@ public class ClientDataProviderService : BaseDataProviderService, IClientDataPro
     {
         return (await GetTableAsync<Client>())
             .Where(x =>
-                x.Lastname.Contains(filter) ||
-                x.Firstname.Contains(filter)
+                x.Lastname?.Contains(filter) == true ||
+                x.Firstname?.Contains(filter) == true
             )
             .OrderBy(x => x.Lastname) // Make sure we sort by last name
             .ToList();
