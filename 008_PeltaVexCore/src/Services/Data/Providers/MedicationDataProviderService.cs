@@ -22,10 +22,10 @@ public class MedicationDataProviderService : BaseDataProviderService, IMedicatio
     {
         var choosenDate = await GetChoosenDateForDataBase();
 
-        // Only medications whose stop date falls on or after the chosen day are listed, so ones
-        // stopped before that day drop out.
+        // Medications whose stop date falls on or after the chosen day are listed, and ones
+        // stopped before that day stay listed while they are unread.
         var medicationList = await GetTableQuery<Medication>()
-            .Where(x => x.PatientId == patientId && x.StopDate >= choosenDate.Date)
+            .Where(x => x.PatientId == patientId && (x.StopDate >= choosenDate.Date || !x.EntryHasBeenRead))
             .OrderBy(x => x.Drug)
             .ToListAsync();
 
@@ -39,11 +39,10 @@ public class MedicationDataProviderService : BaseDataProviderService, IMedicatio
     // New Medications
     public async Task<int> NewMedicationCount(int patientId)
     {
-        var choosenDate = await GetChoosenDateForDataBase();
-        // Uses the same stop-date rule as the list, so the count only covers medications that list
-        // would show.
+        // The list shows every unread medication whatever its stop date, so the count takes them
+        // all, stopped ones included.
         return await GetTableQuery<Medication>()
-            .Where(x => x.PatientId == patientId && x.StopDate >= choosenDate.Date && !x.EntryHasBeenRead)
+            .Where(x => x.PatientId == patientId && !x.EntryHasBeenRead)
             .CountAsync();
     }
 
