@@ -504,17 +504,16 @@ public class ServiceDataProviderService : BaseDataProviderService, IServiceDataP
     {
         Service? entry = await GetTableQuery<Service>().FirstOrDefaultAsync(x => x.KkPos == kkpos);
 
-        // Assumes a catalogue entry exists for the position; an unknown kkpos leaves entry null
-        // here.
-        return entry.MaterialUnit;
+        // An unknown kkpos leaves entry null here, and null is returned.
+        return entry?.MaterialUnit;
     }
 
     public async Task<bool> GetHasChildrenBykkpos(int kkpos)
     {
         Service? entry = await GetTableQuery<Service>().FirstOrDefaultAsync(x => x.KkPos == kkpos);
 
-        // Same assumption as above: the position must exist in the catalogue.
-        return entry.HasChildren;
+        // A position missing from the catalogue reports no children.
+        return entry?.HasChildren ?? false;
     }
 
     public async Task<Service?> GetServiceByKkPos(int kkpos)
