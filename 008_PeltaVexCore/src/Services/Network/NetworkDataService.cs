@@ -36,7 +36,7 @@ public class NetworkDataService : BaseApiService, INetworkDataService
     /// </summary>
     private const double TimeoutInSeconds = 480;
     /// <summary>
-    /// 300000 ms is five minutes. Only UploadFile uses it.
+    /// 300000 ms is five minutes. UploadFile and DownloadDataFromServer use it.
     /// </summary>
     private const int UpDownLoadTimeoutInMiliSeconds = 300000;
     private IRestClient _defaultRestClient;
@@ -496,14 +496,14 @@ result.ErrorCode = 1;
         }
         catch (HttpRequestException ex)
         {
-            // Unlike the other methods, HttpRequestException and TaskCanceledException map to 0
-            // here, which callers cannot tell apart from "user does not exist". WebException maps
+            // As in the other methods, HttpRequestException maps to -1 and TaskCanceledException
+            // to -2, so callers can tell them apart from "user does not exist". WebException maps
             // to -1.
-            result.ErrorCode = 0;
+            result.ErrorCode = -1;
         }
         catch (TaskCanceledException ex)
         {
-            result.ErrorCode = 0;
+            result.ErrorCode = -2;
         }
         catch (WebException ex)
         {
@@ -661,9 +661,8 @@ result.ErrorCode = 1;
         try
         {
             var url = address + fileName;
-            // Only 1000 ms is allowed here, so a large or slow download fails with TaskCancelled
-            // while other calls on this service get minutes.
-            var response = await GetClient(new Uri(url), 1000).DownloadDataAsync(request);
+            // The shared up/download timeout of five minutes applies here.
+            var response = await GetClient(new Uri(url), UpDownLoadTimeoutInMiliSeconds).DownloadDataAsync(request);
             // A null result from DownloadDataAsync is treated as a general exception, because no
             // status code is available to inspect.
             if (response != null)
