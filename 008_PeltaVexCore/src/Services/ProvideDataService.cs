@@ -758,6 +758,7 @@ namespace PeltaVex.Core.Services
             wounddocu.Date = wounddocu.Date.ToLocalTime();
             wounddocu.DateFrom = wounddocu.DateFrom.ToLocalTime();
             wounddocu.DateTo = wounddocu.DateTo.ToLocalTime();
+            wounddocu.WoundHealDate = wounddocu.WoundHealDate.ToLocalTime();
             wounddocu.CurrentDate = wounddocu.CurrentDate.ToLocalTime();
             wounddocu.StaffDate = wounddocu.StaffDate.ToLocalTime();
             return wounddocu;
