@@ -85,12 +85,18 @@ namespace PeltaVex.Core.Services
             if (_uploadDataService.CheckDatabaseForNewContent())
             {
                 _dialogService.ShowLoadingDialog(_upLoadDialogOptions);
-                // If the upload throws, HideLoadingDialog is skipped and the dialog stays open.
-                var result = await _uploadDataService.UploadAddedRestDataFiles();
-                _dialogService.HideLoadingDialog();
-                // A false upload result maps to Error, the same result as a missing server
-                // address.
-                return result ? SyncResult.Success : SyncResult.Error;
+                try
+                {
+                    // HideLoadingDialog also runs when the upload throws.
+                    var result = await _uploadDataService.UploadAddedRestDataFiles();
+                    // A false upload result maps to Error, the same result as a missing server
+                    // address.
+                    return result ? SyncResult.Success : SyncResult.Error;
+                }
+                finally
+                {
+                    _dialogService.HideLoadingDialog();
+                }
             }
 
             return SyncResult.NoNewData;
