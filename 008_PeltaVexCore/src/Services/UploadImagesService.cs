@@ -52,8 +52,9 @@ namespace PeltaVex.Core.Services
                 // patient id this can be true while progress is null.
                 var isSameProgress = progress?.Date == image.Date && progress?.PatientId == image.PatientId;
 
-                // Already linked to a synced note, so the upload goes ahead without relinking.
-                if (isSameProgress && progress.SyncDate != null)
+                // Linked to its own note that is not synced yet; the image stays new and is retried
+                // on a later run. Once the note is synced, the upload goes ahead without relinking.
+                if (isSameProgress && progress.SyncDate == null)
                     continue;
 
                 // The image points at a different or missing note, so it is relinked to a synced
