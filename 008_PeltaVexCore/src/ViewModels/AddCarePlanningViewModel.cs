@@ -66,6 +66,7 @@ namespace PeltaVex.Core.ViewModels
                 if (!DateTime.TryParseExact(date, DateTimeFormat, null, DateTimeStyles.None, out var parsedDateTime))
                 {
                     parsedDateTime = DateTime.Parse(date);
+                    date = parsedDateTime.ToString(DateTimeFormat, CultureInfo.InvariantCulture);
                 }
 
                 // beginning and ending of the date is important --> skip this area for future selection
@@ -142,7 +143,7 @@ namespace PeltaVex.Core.ViewModels
             try
             {
                 // Date is parsed with the invariant culture, so it must stay in DateTimeFormat;
-                // the setter ensures this only when it clamps a future value.
+                // the setter ensures this when it clamps a future value or falls back to culture parsing.
                 var result = await _processDataService.AddNewCarePlanning(CurrentClient, ProvideDataServiceInstance.CurrentStaff, DateTime.ParseExact(Date, DateTimeFormat, CultureInfo.InvariantCulture), CoreProblem1, CoreGoal, SelectedServicePlanning.Id.ToString(), InterventionPlanning1, MissionPlan, MissionBy, ClosingEvaluation);
 
                 HandleSyncResult(result);
