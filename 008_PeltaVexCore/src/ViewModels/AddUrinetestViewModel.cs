@@ -119,9 +119,9 @@ namespace PeltaVex.Core.ViewModels
                 }
                 else
                 {
-                    // The text is kept exactly as given, even when it came through the
+                    // The text is stored in the exact format, also when it came through the
                     // DateTime.Parse fallback in another format.
-                    _date = value;
+                    _date = inputTime.ToString("dd.MM.yyyy HH:mm");
                 }
 
                 RaisePropertyChanged(() => Date);
