@@ -242,6 +242,8 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
             CurrentProgress.Point = parrentWounddocuNumber.ToString();
             CurrentProgress.Ext1 = wounddocuCatchPhraseId;
             CurrentProgress.Catchphrase = wounddocuCatchPhrase;
+            // The picker shows the wound documentation category, which the save then keeps.
+            SelectedCatchphrase = CatchphraseList.FirstOrDefault(c => c.Id == wounddocuCatchPhraseId);
         }
     }
 
@@ -461,7 +463,10 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
             CurrentProgress.EntryHasBeenRead = true;
             // The server id is preferred, and the local id is used only when no server id exists
             // yet.
-            CurrentProgress.Ext1 = SelectedCatchphrase.ServerId is not null ? SelectedCatchphrase.ServerId.Value : SelectedCatchphrase.Id;
+            if (SelectedCatchphrase is not null)
+            {
+                CurrentProgress.Ext1 = SelectedCatchphrase.ServerId is not null ? SelectedCatchphrase.ServerId.Value : SelectedCatchphrase.Id;
+            }
             foreach (var progressImage in CurrentProgress.Images)
             {
                  // All attachments receive the note's date and time.
