@@ -225,7 +225,7 @@ public partial class MedicationViewModel:BaseDocumentationViewModel
     {
         // Without a drug name the reference's start page opens instead of a search. The name is
         // appended as it was typed, without URL encoding.
-        if (!string.IsNullOrEmpty(CurrentMedication.Drug))
+        if (!string.IsNullOrEmpty(CurrentMedication?.Drug))
         {
             await Browser.OpenAsync(("https://www.compendium.ch/search?q=" + CurrentMedication.Drug));
         }
@@ -237,6 +237,11 @@ public partial class MedicationViewModel:BaseDocumentationViewModel
     [RelayCommand]
     private async Task Done()
     {
+        if (CurrentMedication == null)
+        {
+            return;
+        }
+
         try
         {
             await ShowDataSavingPopup();
