@@ -86,10 +86,13 @@ public partial class UrineTestViewModel : BaseDocumentationViewModel
     public override async Task ViewAppearing()
     {
         await base.ViewAppearing();
+        PropertyChanged -= UrineTestViewModel_PropertyChanged;
+        PropertyChanged += UrineTestViewModel_PropertyChanged;
     }
 
     public override async Task ViewDisappearing()
     {
+        PropertyChanged -= UrineTestViewModel_PropertyChanged;
         await base.ViewDisappearing();
     }
 
@@ -174,7 +177,6 @@ public partial class UrineTestViewModel : BaseDocumentationViewModel
         // from SelectedStartTime.
         SelectedStartDate = DateTime.Now;
         SelectedStartTime = DateTime.Now.TimeOfDay;
-        PropertyChanged += UrineTestViewModel_PropertyChanged;
     }
 
     private async Task ConfigureForDetailsMode(int urineTestId)
