@@ -270,6 +270,10 @@ namespace PeltaVex.Core.ViewModels
             {
                 HandleUnauthorizedException();
             }
+            catch (FormatException)
+            {
+                // A date not in DateTimeFormat: nothing is uploaded and the view stays open.
+            }
         }
 
         /// <summary>
