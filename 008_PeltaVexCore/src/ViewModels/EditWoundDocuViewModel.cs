@@ -114,11 +114,12 @@ namespace PeltaVex.Core.ViewModels
                 var now = DateTime.Now;
 
                 // The typed date is tried in the fixed "dd.MM.yyyy HH:mm" form first. Only if that
-                // fails does it fall back to DateTime.Parse with the current culture, which throws
-                // FormatException on text neither form accepts.
+                // fails does it fall back to DateTime.TryParse with the current culture. Text that
+                // neither form accepts is not stored.
                 if (DateTime.TryParseExact(val, EditWoundDocuViewModel.DATE_TIME_FORMAT, null, System.Globalization.DateTimeStyles.None, out var date) == false)
                 {
-                    date = DateTime.Parse(val);
+                    if (DateTime.TryParse(val, out date) == false)
+                        return;
                 }
 
                 // A time later than now is clamped to the current minute and a toast is shown. For
@@ -959,10 +960,11 @@ namespace PeltaVex.Core.ViewModels
         {
             try
             {
-                // Date has to match DATE_TIME_FORMAT exactly here, and ParseExact throws
-                // otherwise. Only UnauthorizedException is handled in this method, so any other
-                // exception reaches the caller.
-                DateTime dateTime = DateTime.ParseExact(Date, DATE_TIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture);
+                // Date is read in DATE_TIME_FORMAT first, then with the same current-culture parse
+                // the setter accepts. Only UnauthorizedException is handled in this method, so any
+                // other exception reaches the caller.
+                if (DateTime.TryParseExact(Date, DATE_TIME_FORMAT, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime dateTime) == false)
+                    dateTime = DateTime.Parse(Date);
                 WoundDocu woundDocu = SetupWoundDocu(dateTime);
                 Progress progress = SetupProgress(dateTime);
                                 
