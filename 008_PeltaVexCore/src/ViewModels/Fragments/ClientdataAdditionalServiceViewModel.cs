@@ -91,9 +91,9 @@ namespace PeltaVex.Core.ViewModels.Fragments
 
 		private void UpdateList()
 		{
-			// Assigning a new empty list raises its change notification first; items added
-			// afterwards raise none, so the list is filled after that notification.
-			AdditionalServiceWithChildrenList = new List<ServiceWithChildrenWrap>();
+			// Assigning the list raises its change notification; items added afterwards raise
+			// none, so the list is filled before it is assigned.
+			var serviceWithChildrenList = new List<ServiceWithChildrenWrap>();
 
 			AdditionalServiceList = ProvideDataServiceInstance.GetAdditionalServiceListByClientId();
 
@@ -106,7 +106,7 @@ namespace PeltaVex.Core.ViewModels.Fragments
 				model.StartText = startText;
 				model.EndText = endText;
 				model.CountText = hoursText;
-				AdditionalServiceWithChildrenList.Add(_serviceConverter.ConvertToWrapperClass(model, this));
+				serviceWithChildrenList.Add(_serviceConverter.ConvertToWrapperClass(model, this));
 				// Child rows are added right after their parent, so the flat list keeps each
 				// parent above its children.
 				if (model.HasChildren)
@@ -116,11 +116,13 @@ namespace PeltaVex.Core.ViewModels.Fragments
 
 					foreach (var child in children)
 					{
-						AdditionalServiceWithChildrenList.Add(_raiServiceConverter.ConvertToWrapperClass(child, this));
+						serviceWithChildrenList.Add(_raiServiceConverter.ConvertToWrapperClass(child, this));
 					}
 				}
 
 			}
+
+			AdditionalServiceWithChildrenList = serviceWithChildrenList;
 		}
 		private void DoOpenAddAdditionalServices()
 		{
