@@ -236,13 +236,16 @@ public partial class ServiceTimespanPopupViewModel : BaseNavigationViewModel
 
                 if (result)
                 {
-                    // Assigning SelectedStartDate raises PropertyChanged and can rerun validation,
-                    // which rewrites _result. The times are captured first so the popup closes
+                    // After assigning SelectedStartDate, validation is run and awaited here, and it
+                    // can rewrite _result. The times are captured first so the popup closes
                     // only when they come out unchanged.
                     var startTimeBeforeChange = _result.StartTime.TimeOfDay;
                     var endTimeBeforeChange = _result.EndTime.TimeOfDay;
 
+                    _updateResultIsRunning = true;
                     SelectedStartDate = DateTime.Today.Date;
+                    await UpdateResult();
+                    _updateResultIsRunning = false;
 
                     if (startTimeBeforeChange == _result.StartTime.TimeOfDay && endTimeBeforeChange == _result.EndTime.TimeOfDay)
                     {
