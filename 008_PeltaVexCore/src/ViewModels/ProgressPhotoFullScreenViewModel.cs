@@ -59,6 +59,7 @@ namespace PeltaVex.Core.ViewModels
             CloseCommand = new MvxCommand(async () => await Close(CurrentAttachmentsInfo));
             DeleteCommand = new MvxCommand(DeleteImage);
             UpdateBarVisibilityCommand = new MvxCommand(() => { ShowImageBar = !ShowImageBar; });
+            PropertyChanged += ProgressPhotoFullScreenViewModel_PropertyChanged;
         }
 
         public override async void Prepare(AttachmentsInfo parameter)
@@ -110,6 +111,7 @@ namespace PeltaVex.Core.ViewModels
 
             // Images is replaced with a new collection rather than changed in place.
             Images = tempImages;
+            await RaisePropertyChanged(() => Images);
         }
 
         public void UpdateCurrentPosition(int position)
