@@ -193,12 +193,12 @@ namespace PeltaVex.Core.ViewModels
                 // still open.
                 WoundHealingStatus = Wounddocu.WoundHealDate >= new DateTime(1900, 01, 01);
 
-                // Converted to local time before the duration is computed; the stored date is
-                // changed on the record itself.
-                Wounddocu.WoundHealDate = Wounddocu.WoundHealDate.ToLocalTime();
+                // Converted to local time before the duration is computed; the record itself
+                // keeps its stored date.
+                var localHealDate = Wounddocu.WoundHealDate.ToLocalTime();
                 // Healed wounds measure from record date to heal date, open ones up to now; 3 days
                 // 5 hours is passed to the format as 3 and 5.
-                var timeSpan = WoundHealingStatus ? Wounddocu.WoundHealDate - Wounddocu.Date : DateTime.Now - Wounddocu.Date;
+                var timeSpan = WoundHealingStatus ? localHealDate - Wounddocu.Date : DateTime.Now - Wounddocu.Date;
                 DateDiffString = string.Format(TextSource.GetText("addwounddocu_woundduration_current_format"), timeSpan.Days, timeSpan.Hours);
 
                 // Only unread records are saved, so reopening a read record writes nothing.
