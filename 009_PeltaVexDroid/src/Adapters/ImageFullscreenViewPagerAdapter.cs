@@ -61,11 +61,11 @@ namespace PeltaVex.Droid.Adapters
 
         public void OnItemRemove(int position)
         {
-            NotifyItemRemoved(position);
-            NotifyItemRangeRemoved(position, ItemCount);
             // The position must be inside the list, or RemoveAt throws
             // ArgumentOutOfRangeException.
             _imageAttachments.RemoveAt(position);
+            NotifyItemRemoved(position);
+            NotifyItemRangeChanged(position, ItemCount - position);
         }
     }
 }
