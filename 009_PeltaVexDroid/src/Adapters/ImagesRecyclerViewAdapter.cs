@@ -55,7 +55,9 @@ namespace PeltaVex.Droid.Adapters
             return;
         }
 
-        Bitmap bitmap = BitmapFactory.DecodeByteArray(currentElement.ImageBytes, 0, currentElement.ImageBytes.Length);
+        Bitmap bitmap = currentElement.ImageBytes == null
+            ? null
+            : BitmapFactory.DecodeByteArray(currentElement.ImageBytes, 0, currentElement.ImageBytes.Length);
 
         imageview.SetImageBitmap(bitmap);
 
