@@ -59,8 +59,8 @@ namespace PeltaVex.Droid.Adapters
 
             if (imageAttachment == null) return;
 
-            // If the bytes are null, the image, date and type are left untouched. Only the delete
-            // binding below is applied.
+            // If the bytes are null, the padded type icon, date and type are shown as for bytes
+            // that cannot be decoded.
             if (imageAttachment.ImageBytes != null)
             {
                 var bitmap = BitmapFactory.DecodeByteArray(imageAttachment.ImageBytes, 0, imageAttachment.ImageBytes.Length);
@@ -85,6 +85,14 @@ namespace PeltaVex.Droid.Adapters
                 // text.
                 textViewProgressDate.Text = imageAttachment.Date?.ToString("dd.MM.yyyy HH:mm") ?? string.Empty;
                 // The progress picture's name wins over the attachment's own name.
+                textViewAttachmentType.Text = imageAttachment.ProgressPicture != null ? imageAttachment.ProgressPicture.Name : imageAttachment.Name;
+            }
+            else
+            {
+                cardViewContent.SetBackgroundResource(Resource.Color.stroke);
+                imageViewProgress.SetPadding(30, 30, 30, 30);
+                imageViewProgress.SetImageResource(imageAttachment.GetIconIdForAttachment());
+                textViewProgressDate.Text = imageAttachment.Date?.ToString("dd.MM.yyyy HH:mm") ?? string.Empty;
                 textViewAttachmentType.Text = imageAttachment.ProgressPicture != null ? imageAttachment.ProgressPicture.Name : imageAttachment.Name;
             }
 
