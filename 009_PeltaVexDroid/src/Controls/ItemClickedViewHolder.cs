@@ -27,14 +27,18 @@ public ItemClickedViewHolder(Android.Views.View itemView, ImagesRecyclerViewAdap
 
 private void ImagebuttonOnClick(object sender, System.EventArgs eventArgs)
 {
-    // AdapterPosition can be NoPosition (-1) while the layout is changing, and the adapter
-    // receives it as it is.
-    _adapter?.DeleteImageButtonClicked(AdapterPosition);
+    // AdapterPosition can be NoPosition (-1) while the layout is changing; such clicks
+    // are ignored.
+    var position = AdapterPosition;
+    if (position != RecyclerView.NoPosition)
+        _adapter?.DeleteImageButtonClicked(position);
 }
 
 public void OnClick(Android.Views.View v)
 {
-    _adapter?.ItemClicked(AdapterPosition);
+    var position = AdapterPosition;
+    if (position != RecyclerView.NoPosition)
+        _adapter?.ItemClicked(position);
 }
 }
 }
