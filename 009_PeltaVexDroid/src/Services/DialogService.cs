@@ -1154,7 +1154,7 @@ namespace PeltaVex.Droid.Services
         /// <summary>
         /// Returns true and shows a toast when a span cannot be recorded. Only spans starting today
         /// are checked for lying wholly in the future or ending before they start; an earlier start
-        /// passes unless its end, placed on the start date, lies after now.
+        /// passes unless its end, placed on the day after the start date, lies after now.
         /// </summary>
         private bool IsTimeFailure(DateTime startDateTime, DateTime endDateTime)
         {
@@ -1180,7 +1180,7 @@ namespace PeltaVex.Droid.Services
             }
 
             // backdated time span that runs past midnight into the future
-            if (startDate < now.Date && IsEndtimeBeforeStarttime(startDateTime, endDateTime) && new DateTime(startDateTime.Year, startDateTime.Month, startDateTime.Day, endDateTime.Hour, endDateTime.Minute, 0) > now)
+            if (startDate < now.Date && IsEndtimeBeforeStarttime(startDateTime, endDateTime) && new DateTime(startDateTime.Year, startDateTime.Month, startDateTime.Day, endDateTime.Hour, endDateTime.Minute, 0).AddDays(1) > now)
             {
                 ShowFutureTimeSpanFailureToast();
                 return true;
