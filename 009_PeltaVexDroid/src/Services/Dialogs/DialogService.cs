@@ -507,6 +507,7 @@ namespace PeltaVex.Droid.Services.Dialogs
 			_inputDate = _currentAlertDialog.FindViewById<TextView>(Resource.Id.timespan_dialog_input_date);
 
 			EndDate = new DateTime(options.EndTime.Year, options.EndTime.Month, options.EndTime.Day, options.EndTime.Hour, options.EndTime.Minute, 0);
+			StartDate = EndDate;
 
 			_inputDate.Text = EndDate.ToString(DateFormat);
 			_inputDate.Click += (a, e) =>
@@ -605,8 +606,9 @@ namespace PeltaVex.Droid.Services.Dialogs
 						outputList.Add(_timeChanged);
 
                         // For an end on another day, a popup offers to move the entry to today.
-                        // Either answer reports the result and closes the dialog; only "ok"
-                        // changes the date and ChoosenDate.
+                        // Either answer reports the result and closes the dialog, except when
+                        // "ok" would put the end in the future; only "ok" changes the date and
+                        // ChoosenDate.
                         if (EndDate.Date != DateTime.Today)
                         {
                             PopupOptions popupOptions = new PopupOptions(
@@ -618,6 +620,12 @@ namespace PeltaVex.Droid.Services.Dialogs
                                 {
                                     // Both times keep their clock values and move to today.
                                     DateTime newDate = DateTime.Today;
+                                    if (DateTime.Now < new DateTime(newDate.Year, newDate.Month, newDate.Day, EndDate.Hour, EndDate.Minute, EndDate.Second))
+                                    {
+                                        ShowFutureTimeSpanFailureToast();
+                                        outputList.Clear();
+                                        return;
+                                    }
                                     StartDate = new DateTime(newDate.Year, newDate.Month, newDate.Day, StartDate.Hour, StartDate.Minute, StartDate.Second);
                                     EndDate = new DateTime(newDate.Year, newDate.Month, newDate.Day, EndDate.Hour, EndDate.Minute, EndDate.Second);
                                     outputList[0] = EndDate;
@@ -1060,7 +1068,8 @@ namespace PeltaVex.Droid.Services.Dialogs
 					}
 
 					// Otherwise the user may move both times to today. Both answers submit the
-					// typed comment as it is, not the four-field form.
+					// typed comment as it is, not the four-field form, unless "ok" would put the
+					// span in the future.
 					PopupOptions popupOptions = new PopupOptions(
 																_textSource.GetText("dialog_title"),
 																_textSource.GetText("dialog_comparedatemessage"),
@@ -1069,6 +1078,12 @@ namespace PeltaVex.Droid.Services.Dialogs
 																() =>
 																{
 																	DateTime newDate = DateTime.Today;
+																	if (DateTime.Now < new DateTime(newDate.Year, newDate.Month, newDate.Day, StartDate.Hour, StartDate.Minute, StartDate.Second)
+																		|| DateTime.Now < new DateTime(newDate.Year, newDate.Month, newDate.Day, EndDate.Hour, EndDate.Minute, EndDate.Second))
+																	{
+																		ShowFutureTimeSpanFailureToast();
+																		return;
+																	}
 																	StartDate = new DateTime(newDate.Year, newDate.Month, newDate.Day, StartDate.Hour, StartDate.Minute, StartDate.Second);
 																	EndDate = new DateTime(newDate.Year, newDate.Month, newDate.Day, EndDate.Hour, EndDate.Minute, EndDate.Second);
 
