@@ -69,7 +69,7 @@ if (!dir.Mkdirs())
 
 var extension = Path.GetExtension(doc.Name);
 // CreateTempFile adds a unique suffix to the name, so documents with the same name do not collide.
-var tmpFile = File.CreateTempFile(Path.GetFileNameWithoutExtension(doc.Name), extension, dir);
+var tmpFile = File.CreateTempFile(Path.GetFileNameWithoutExtension(doc.Name).PadRight(3, '_'), extension, dir);
 new FileOutputStream(tmpFile).Write(doc.DocumentBytes);
 
 var myMime = MimeTypeMap.Singleton;
