@@ -162,7 +162,7 @@ namespace PeltaVex.Droid
             base.FillTargetFactories(registry);
         }
 
-        private async void InitializeDatabaseEnvironment()
+        private void InitializeDatabaseEnvironment()
         {
             var appInfoProvider = new PathInfoProvider(ApplicationContext, false);
             var appDataPath = appInfoProvider.ApplicationDataPath;
@@ -217,7 +217,14 @@ namespace PeltaVex.Droid
             Mvx.IoCProvider.RegisterSingleton<IDatabaseProvider>(connectionService);
             Mvx.IoCProvider.RegisterSingleton<IDatabaseConnectionService>(connectionService);
 
-            await SetupDatabase(connectionService);
+            try
+            {
+                Task.Run(() => SetupDatabase(connectionService)).GetAwaiter().GetResult();
+            }
+            catch (Exception ex)
+            {
+                PendingException = ex;
+            }
         }
 
         private async Task SetupDatabase(IDatabaseConnectionService connectionService)
@@ -290,7 +297,7 @@ namespace PeltaVex.Droid
                 catch
                 {
                     //couldn't delete DB file (locked by some service?)
-                    File.Delete(legacyDbPath);
+                    //legacy DB is kept so it can be moved on a later start
                     return false;
                 }
 
