@@ -103,6 +103,8 @@ public sealed class ClientsTests : IAsyncLifetime
     [Fact]
     public async Task The_search_narrows_the_list_to_the_matching_first_or_last_names()
     {
+        // A client without a first name is passed over, not the end of the search.
+        await _device.Get<IDatabaseService>().ExecuteNonQueryAsync("UPDATE Client SET Firstname = NULL WHERE PatientId = ?", 103);
         Assert.Contains("Brunner, Josef", _host.Render());
 
         await _host.Execute($"type {_host.Find("search")} Mei");

@@ -123,6 +123,17 @@ public sealed class MedicationCarePlanningBiographyTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task An_unread_medication_stopped_before_the_chosen_day_stays_listed_and_counted()
+    {
+        await _device.Get<IDatabaseService>().ExecuteNonQueryAsync("UPDATE Medication SET EntryHasBeenRead = 0 WHERE PatientId = ?", 102);
+        await _device.Get<ISettingsService>().SetChoosenDate(DateTime.Today.AddDays(31));
+
+        Assert.Equal(1, await _device.Get<IMedicationDataProviderService>().NewMedicationCount(102));
+        await Open<MedicationListViewModel>(102);
+        Assert.Equal("Marcoumar 3 mg", Assert.Single(((MedicationListViewModel)_host.CurrentPage.BindingContext).MedicationList).Drug);
+    }
+
+    [Fact]
     public async Task The_medication_popup_lists_the_medication_of_the_client_opened_last()
     {
         await Open<MedicationListViewModel>(102);

@@ -127,6 +127,18 @@ public sealed class ProgressTests : IAsyncLifetime
     }
 
     [Fact]
+    public async Task A_report_written_for_a_wound_is_stored_under_the_wound_documentation_category()
+    {
+        await OpenReportForm(new AddProgressInfo { Mode = AddProgressMode.Wounddocu, WounddocuNumber = 1 });
+        await _host.Execute($"type {_host.Find("editor")} Wunde gereinigt");
+        await Tap("image button", 3);
+
+        Assert.True(await TestDevice.Until(() => _host.CurrentPage is ProgressListPage), _host.Render());
+        var progress = Assert.Single(await Stored<Progress>(p => p.Text1 == "Wunde gereinigt"));
+        Assert.Equal(AppResources.wounddocu_catch_phrase, Assert.Single(await Stored<Catchphrase>(c => c.Id == progress.Ext1 || c.ServerId == progress.Ext1)).Designation);
+    }
+
+    [Fact]
     public async Task A_report_time_in_the_future_is_set_back_to_now()
     {
         await OpenReportForm(new AddProgressInfo { Mode = AddProgressMode.New });
