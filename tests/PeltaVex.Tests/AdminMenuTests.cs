@@ -12,7 +12,7 @@ using DevicePlatform = PeltaVex.Host.DevicePlatform;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 3: the admin menu on the device stand-in: the database export, the server url, and the
+/// The admin menu on the device stand-in: the database export, the server url, and the
 /// admin API and admin UI pages. The menu is opened by its route.
 /// </summary>
 public sealed class AdminMenuTests : IAsyncLifetime

@@ -8,7 +8,7 @@ using DevicePlatform = PeltaVex.Host.DevicePlatform;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 1: the program starts on the device stand-in as the host starts it (MauiProgram, App, its
+/// The program starts on the device stand-in as the host starts it (MauiProgram, App, its
 /// window, AppShell) and shows the login page.
 /// </summary>
 public sealed class AppStartTests : IAsyncLifetime

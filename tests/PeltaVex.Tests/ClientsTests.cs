@@ -15,7 +15,7 @@ using DevicePlatform = PeltaVex.Host.DevicePlatform;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Jobs 10 and 11: the clients list (search, open) and the client overview (documentation tiles
+/// The clients list (search, open) and the client overview (documentation tiles
 /// with their new-items badges, the client's documents), as a user drives them from the main page.
 /// </summary>
 public sealed class ClientsTests : IAsyncLifetime

@@ -14,7 +14,7 @@ using PeltaVex.Pages.CareDocumentation.Management;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Jobs 17 and 18: the fall protocol and the pain protocol of a client, opened by route as the
+/// The fall protocol and the pain protocol of a client, opened by route as the
 /// client overview opens them, on the device stand-in logged in against the server stand-in.
 /// </summary>
 public sealed class FallAndPainProtocolTests : IAsyncLifetime

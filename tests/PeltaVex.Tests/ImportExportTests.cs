@@ -10,7 +10,7 @@ using PeltaVex.Pages.CareDocumentation.Management;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 20: the fluid balance of a client, opened by route as the client overview opens it: the
+/// The fluid balance of a client, opened by route as the client overview opens it: the
 /// list with its balance, a new entry uploaded, and the read-only details.
 /// </summary>
 public sealed class ImportExportTests : IAsyncLifetime

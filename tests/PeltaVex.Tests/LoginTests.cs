@@ -10,7 +10,7 @@ using PeltaVex.Pages;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 2: the login as a user does it on the device stand-in, against the server stand-in on a free
+/// The login as a user does it on the device stand-in, against the server stand-in on a free
 /// port: company id and personnel number, then user id and password, then the first sync and the
 /// main page; and the login's refusals.
 /// </summary>

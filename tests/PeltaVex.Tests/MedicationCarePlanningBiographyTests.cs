@@ -17,7 +17,7 @@ using PeltaVex.Services;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Jobs 13, 14 and 21: the medication, care planning and biography of a client, opened from the
+/// The medication, care planning and biography of a client, opened from the
 /// client overview's way (the list's route with the client's PatientViewModelParameter), as 4711
 /// against the server stand-in.
 /// </summary>

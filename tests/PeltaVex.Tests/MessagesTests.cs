@@ -8,7 +8,7 @@ using PeltaVex.Pages;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 23: the messages on the device stand-in against the server stand-in: the staff list with its
+/// The messages on the device stand-in against the server stand-in: the staff list with its
 /// filter, opened by the main page's button, the chat, and sending through the server.
 /// </summary>
 public sealed class MessagesTests : IAsyncLifetime

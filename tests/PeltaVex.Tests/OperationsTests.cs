@@ -11,7 +11,7 @@ using PeltaVex.Pages;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Jobs 5–9 in the running app, logged in as 4711 against the server stand-in: the operations
+/// In the running app, logged in as 4711 against the server stand-in: the operations
 /// plan of the day (tick done with its times, open the client, add an admin service), the admin
 /// services, the done services (delete), the RAI sub-codes of a planned service and a client's
 /// additional services with their codes; each reaches the server with the next upload.

@@ -20,7 +20,7 @@ using SkiaSharp;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 12 (and 22 for its attachments): a client's progress reports in the program on the device
+/// A client's progress reports in the program on the device
 /// stand-in, logged in against the server stand-in: the list, a new report with its catchphrase,
 /// text brick and attachment, an edit, and the rules of saving.
 /// </summary>

@@ -10,7 +10,7 @@ using PeltaVex.Pages.CareDocumentation.Management;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 19: the urine tests of a client, opened by route as the client overview opens them: the
+/// The urine tests of a client, opened by route as the client overview opens them: the
 /// list, a new test uploaded, and the read-only details.
 /// </summary>
 public sealed class UrineTestTests : IAsyncLifetime

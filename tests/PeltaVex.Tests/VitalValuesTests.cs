@@ -12,7 +12,7 @@ using PeltaVex.Pages.CareDocumentation.Management;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 15: the vital values of a client, opened by route as the client overview opens them: the
+/// The vital values of a client, opened by route as the client overview opens them: the
 /// list, a new entry with its BMI and pick lists, uploaded, and the read-only details.
 /// </summary>
 public sealed class VitalValuesTests : IAsyncLifetime

@@ -15,7 +15,7 @@ using SkiaSharp;
 namespace PeltaVex.Tests;
 
 /// <summary>
-/// Job 16: the wound documentation of a client on the device stand-in against the server stand-in:
+/// The wound documentation of a client on the device stand-in against the server stand-in:
 /// a new wound with its pick lists, body map and photo; the history of one wound; the actions a
 /// wound offers (a copy edited as a new version) and the read-only details.
 /// </summary>
