@@ -13,13 +13,13 @@ public partial class BaseViewModel : ObservableObject, ITallevioViewModel, IQuer
     /// Holds 1 while busy and 0 otherwise; a long is used so Interlocked can read and swap it
     /// atomically across threads.
     /// </summary>
-    private long _meltdownIsHappening = 0;
+    private long _threadSafeBusyFlag = 0;
     public bool TreadSafeIsBusy
     {
-        get => Interlocked.Read(ref _meltdownIsHappening) == 1;
+        get => Interlocked.Read(ref _threadSafeBusyFlag) == 1;
         // Convert.ToInt64 maps true to 1 and false to 0, the only two values the getter compares
         // against.
-        set => Interlocked.Exchange(ref _meltdownIsHappening, Convert.ToInt64(value));
+        set => Interlocked.Exchange(ref _threadSafeBusyFlag, Convert.ToInt64(value));
     }
 
     [ObservableProperty]
