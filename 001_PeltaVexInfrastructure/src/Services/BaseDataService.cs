@@ -59,18 +59,18 @@ namespace PeltaVex.Infrastructure.Services {
         }
 
         public async Task InsertWithChildrenAsync<TTable>(TTable item, bool recursive) where TTable : class, new() {
-            // Despite its name, this variable holds the device's local zone; DeepConvertToUtc
+            // This variable holds the device's local zone; DeepConvertToUtc
             // receives it as the zone the item's dates are currently expressed in.
-            var utcTimeZone = TimeZoneInfo.Local;
+            var localTimeZone = TimeZoneInfo.Local;
             // Conversion happens in place, so after the call the caller's object holds UTC dates;
             // saving the same instance twice can shift its dates a second time.
-            item.DeepConvertToUtc(utcTimeZone);
+            item.DeepConvertToUtc(localTimeZone);
             await _databaseService.InsertWithChildrenAsync(item, recursive);
         }
 
         public async Task<bool> AddItemAsync<TTable>(TTable item) where TTable : class, new() {
-            var utcTimeZone = TimeZoneInfo.Local;
-            item.DeepConvertToUtc(utcTimeZone);
+            var localTimeZone = TimeZoneInfo.Local;
+            item.DeepConvertToUtc(localTimeZone);
             return await _databaseService.AddItemAsync(item);
         }
 
@@ -78,8 +78,8 @@ namespace PeltaVex.Infrastructure.Services {
             // Every item is converted before the batch is passed on, so a failure during the
             // insert still leaves all items already changed.
             foreach (var item in items) {
-                var utcTimeZone = TimeZoneInfo.Local;
-                item.DeepConvertToUtc(utcTimeZone);
+                var localTimeZone = TimeZoneInfo.Local;
+                item.DeepConvertToUtc(localTimeZone);
             }
 
             // The true flag is passed unchanged to the database service.
@@ -87,21 +87,21 @@ namespace PeltaVex.Infrastructure.Services {
         }
 
         public async Task UpdateWithChildrenAsync<TTable>(TTable item) where TTable : class, new() {
-            var utcTimeZone = TimeZoneInfo.Local;
-            item.DeepConvertToUtc(utcTimeZone);
+            var localTimeZone = TimeZoneInfo.Local;
+            item.DeepConvertToUtc(localTimeZone);
             await _databaseService.UpdateWithChildrenAsync(item);
         }
 
         public async Task<int> UpdateAsync<TTable>(TTable item) where TTable : class, new() {
-            var utcTimeZone = TimeZoneInfo.Local;
-            item.DeepConvertToUtc(utcTimeZone);
+            var localTimeZone = TimeZoneInfo.Local;
+            item.DeepConvertToUtc(localTimeZone);
             return await _databaseService.UpdateAsync(item);
         }
 
         public async Task<int> UpdateAllAsync<TTable>(List<TTable> items) where TTable : class, new() {
-            var utcTimeZone = TimeZoneInfo.Local;
+            var localTimeZone = TimeZoneInfo.Local;
             foreach (var item in items) {
-                item.DeepConvertToUtc(utcTimeZone);
+                item.DeepConvertToUtc(localTimeZone);
             }
 
             return await _databaseService.UpdateAllAsync(items);
