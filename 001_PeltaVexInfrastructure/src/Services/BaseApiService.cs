@@ -47,7 +47,7 @@ public class BaseApiService : BaseService
             BaseUrl = baseUrl
         };
         
-        var _serializerSettings = new JsonSerializerSettings
+        var serializerSettings = new JsonSerializerSettings
         {
             // Ez a beállítás gondoskodik róla, hogy a null értékeket kihagyja a JSON-ból
             NullValueHandling = NullValueHandling.Ignore,
@@ -56,7 +56,7 @@ public class BaseApiService : BaseService
         // Passing true means RestSharp takes ownership of the HttpClient, so disposing
         // the RestClient also disposes it and its handler.
         var client = new RestClient(httpClient, options, true,
-            s => s.UseNewtonsoftJson(_serializerSettings));
+            s => s.UseNewtonsoftJson(serializerSettings));
 
         return client;
     }
