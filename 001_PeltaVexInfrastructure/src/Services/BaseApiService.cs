@@ -5,6 +5,7 @@ using Microsoft.Maui.ApplicationModel;
 using Newtonsoft.Json;
 using RestSharp;
 using RestSharp.Serializers.NewtonsoftJson;
+using PeltaVex.Infrastructure.Helpers;
 using PeltaVex.Infrastructure.Interfaces;
 using PeltaVex.Infrastructure.Settings;
 
@@ -35,7 +36,7 @@ public class BaseApiService : BaseService
             ServerCertificateCustomValidationCallback = (message, certificate, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None
         });
 
-        httpClient.Timeout = TimeSpan.FromMilliseconds(timeout ?? 20000);
+        httpClient.Timeout = TimeSpan.FromMilliseconds(timeout ?? BaseConstants.REQUEST_TIMEOUT_MILISECONDS);
         AddAttributesToHeader(httpClient);
         
         
@@ -43,7 +44,7 @@ public class BaseApiService : BaseService
         // ends the request.
         RestClientOptions options = new RestClientOptions(baseUrl)
         {
-            Timeout = TimeSpan.FromMilliseconds(timeout ?? 20000),
+            Timeout = TimeSpan.FromMilliseconds(timeout ?? BaseConstants.REQUEST_TIMEOUT_MILISECONDS),
             BaseUrl = baseUrl
         };
         
@@ -71,7 +72,7 @@ public class BaseApiService : BaseService
         // HttpClient.
         client.DefaultRequestHeaders.Add("X-TALLEVIO-Device-ID", deviceId);
         client.DefaultRequestHeaders.Add("X-TALLEVIO-AppVersion", version);
-        client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+        client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue(BaseConstants.REQUEST_TYPE_JSON));
     }
 
     private async Task DownloadFileFromHttpResponseMessage(HttpResponseMessage response)
