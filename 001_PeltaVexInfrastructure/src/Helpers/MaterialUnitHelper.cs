@@ -45,7 +45,7 @@ namespace PeltaVex.Infrastructure.Helpers
 
             // Position 0 is the same character as the hour count, so any count above 0 forbids
             // past registration. For example, '3' gives false, while '0' or 'a' gives true.
-            if (!string.IsNullOrEmpty(flag) && int.TryParse(flag, out int days) && days > 0)
+            if (!string.IsNullOrEmpty(flag) && int.TryParse(flag, out int hours) && hours > 0)
             {
                 return false;
             }
