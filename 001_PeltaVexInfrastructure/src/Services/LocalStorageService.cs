@@ -31,12 +31,12 @@ public class LocalStorageService(ITallevioCrashlyticsService tallevioCrashlytics
 
     public async Task<int> GetIntAsync(string key)
     {
-        return int.TryParse(await GetValueAsync(key), out var varInt) ? varInt : 0;
+        return int.TryParse(await GetValueAsync(key), out var number) ? number : 0;
     }
 
     public async Task<bool> GetBoolAsync(string key)
     {
-        return bool.TryParse(await GetValueAsync(key), out var varBool) ? varBool : false;
+        return bool.TryParse(await GetValueAsync(key), out var flag) ? flag : false;
     }
 
     /// <summary>
