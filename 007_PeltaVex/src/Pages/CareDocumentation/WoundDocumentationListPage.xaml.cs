@@ -37,8 +37,8 @@ public partial class WoundDocumentationListPage : TallevioContentPage
     /// </summary>
     protected override bool OnBackButtonPressed()
     {
-        var base_ = base.OnBackButtonPressed();
-        if (!base_)
+        var handled = base.OnBackButtonPressed();
+        if (!handled)
         {
             if (ViewModel is BaseDocumentationViewModel baseDocumentationViewModel)
                 baseDocumentationViewModel.BackPressedCommand.Execute(null);
