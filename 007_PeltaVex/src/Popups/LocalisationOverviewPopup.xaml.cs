@@ -134,14 +134,14 @@ public partial class LocalisationOverviewPopup : PopupPage
                     Color = SKColors.Red,
                     IsAntialias = true,
                 };
-                var selectedRectangleSize = 22;
+                var selectedCircleRadius = 22;
                 // The circle centre sits half its size above the text baseline so it surrounds the
                 // digits. 22 / 2 is integer division, giving 11. The radius is in canvas pixels
                 // and is not scaled with the map.
                 canvas.DrawCircle(
                     imageX + (label.XPos * scaleFactor),
-                    imageY + (label.YPos * scaleFactor) - selectedRectangleSize / 2,
-                    selectedRectangleSize,
+                    imageY + (label.YPos * scaleFactor) - selectedCircleRadius / 2,
+                    selectedCircleRadius,
                     fillPaint);
             }
 
