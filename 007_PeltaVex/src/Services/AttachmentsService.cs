@@ -293,8 +293,8 @@ namespace PeltaVex.Services
             // Only the file name part is kept, so any folders in Name are dropped and every copy
             // lands directly in the cache folder; two attachments with the same file name
             // overwrite each other.
-            var filenameEncoded = Path.GetFileName(attachment.Name);
-            var pathToAttachment = await CreateTemporaryFile(filenameEncoded, attachment.ImageBytes);
+            var fileName = Path.GetFileName(attachment.Name);
+            var pathToAttachment = await CreateTemporaryFile(fileName, attachment.ImageBytes);
             return pathToAttachment;
         }
 
