@@ -32,7 +32,7 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 		backButtonBehavior.SetBinding(BackButtonBehavior.CommandProperty, "BackPressedCommand");
 		Shell.SetBackButtonBehavior(this, backButtonBehavior);
 
-		var grid = new Grid
+		var titleGrid = new Grid
 		{
 			ColumnDefinitions =
 			{
@@ -46,7 +46,7 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 			},
 		};
 
-		var label = new Label
+		var clientNameLabel = new Label
 		{
 			HorizontalOptions = LayoutOptions.Fill,
 			HorizontalTextAlignment = TextAlignment.Start,
@@ -57,11 +57,11 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 			VerticalOptions = LayoutOptions.Fill,
 			VerticalTextAlignment = TextAlignment.End,
 		};
-		Grid.SetRow(label, 0);
-		label.SetBinding(Label.TextProperty, "CurrentClient.Fullname");
-		grid.Children.Add(label);
+		Grid.SetRow(clientNameLabel, 0);
+		clientNameLabel.SetBinding(Label.TextProperty, "CurrentClient.Fullname");
+		titleGrid.Children.Add(clientNameLabel);
 
-		var label1 = new Label
+		var clientIdLabel = new Label
 		{
 			FontAutoScalingEnabled = true,
 			HorizontalOptions = LayoutOptions.Fill,
@@ -72,9 +72,9 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 			VerticalOptions = LayoutOptions.Fill,
 			VerticalTextAlignment = TextAlignment.Start,
 		};
-		Grid.SetRow(label1, 1);
-		label1.SetBinding(Label.TextProperty, "CurrentClient.IdString");
-		grid.Children.Add(label1);
+		Grid.SetRow(clientIdLabel, 1);
+		clientIdLabel.SetBinding(Label.TextProperty, "CurrentClient.IdString");
+		titleGrid.Children.Add(clientIdLabel);
 
 		var imageButton = new ImageButton
 		{
@@ -94,11 +94,11 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 		imageButton.SetBinding(VisualElement.IsVisibleProperty, "CanAddItems");
 		Grid.SetColumn(imageButton, 1);
 		Grid.SetRowSpan(imageButton, 2);
-		grid.Children.Add(imageButton);
+		titleGrid.Children.Add(imageButton);
 
-		Shell.SetTitleView(this, grid);
+		Shell.SetTitleView(this, titleGrid);
 
-		var grid1 = new Grid
+		var rootGrid = new Grid
 		{
 			RowDefinitions =
 			{
@@ -111,14 +111,14 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 		if (FindStaticResource("PrimaryDark") is Color primaryDark)
 			contentView.BackgroundColor = primaryDark;
 
-		var label2 = new Label
+		var titleLabel = new Label
 		{
 			FontAutoScalingEnabled = true,
 			Style = FindStaticResource("MainTitleLabelStyle") as Style,
 			Text = global::PeltaVex.Core.Localization.AppResources.vitalvalues_title,
 		};
-		contentView.Content = label2;
-		grid1.Children.Add(contentView);
+		contentView.Content = titleLabel;
+		rootGrid.Children.Add(contentView);
 
 		var delayedView = new global::Sharpnado.Tabs.DelayedView
 		{
@@ -146,7 +146,7 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 		CurrentCollectionView = collectionView;
 
 		delayedView.View = collectionView;
-		grid1.Children.Add(delayedView);
+		rootGrid.Children.Add(delayedView);
 
 		var busyOverlay = new Grid();
 		if (FindStaticResource("LightShadow") is Color lightShadow)
@@ -161,9 +161,9 @@ partial class VitalValuesListPage : global::PeltaVex.Pages.Base.TallevioContentP
 		};
 		activityIndicator.SetBinding(ActivityIndicator.IsRunningProperty, "IsBusy");
 		busyOverlay.Children.Add(activityIndicator);
-		grid1.Children.Add(busyOverlay);
+		rootGrid.Children.Add(busyOverlay);
 
-		Content = grid1;
+		Content = rootGrid;
 	}
 
 	/// <summary>
