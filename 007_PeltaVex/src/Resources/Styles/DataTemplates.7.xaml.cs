@@ -5,7 +5,7 @@ namespace PeltaVex.Resources.Styles
 
     public partial class DataTemplates : global::Microsoft.Maui.Controls.ResourceDictionary {
 
-        private sealed partial class ds {
+        private sealed partial class AdditionalServiceItemTemplate {
 
             /// <summary>
             /// Builds one catalogue card per call, so every item gets its own border, grid and

@@ -8,7 +8,7 @@ namespace PeltaVex.Resources.Styles;
 
 public partial class DataTemplates : ResourceDictionary
 {
-	private sealed partial class dt
+	private sealed partial class MyMessageTemplate
 	{
 		internal object LoadDataTemplate()
 		{

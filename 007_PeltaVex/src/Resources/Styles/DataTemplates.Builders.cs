@@ -13,17 +13,17 @@ public partial class DataTemplates
 
     private object CreateAdminServiceItemView() => new ServiceItemTemplate { root = this }.LoadDataTemplate();
 
-    private object CreateAddAdditionalServiceItemView() => new ds { root = this }.LoadDataTemplate();
+    private object CreateAddAdditionalServiceItemView() => new AdditionalServiceItemTemplate { root = this }.LoadDataTemplate();
 
     /// <summary>
     /// The user's own messages: the bubble on the right.
     /// </summary>
-    private object CreateMyMessageView() => new dt { root = this }.LoadDataTemplate();
+    private object CreateMyMessageView() => new MyMessageTemplate { root = this }.LoadDataTemplate();
 
     /// <summary>
     /// Messages of the other person: the bubble on the left.
     /// </summary>
-    private object CreateTheirMessageView() => new du { root = this }.LoadDataTemplate();
+    private object CreateTheirMessageView() => new TheirMessageTemplate { root = this }.LoadDataTemplate();
 
     /// <summary>
     /// One colleague of the messenger list: "Lastname, Firstname" and the count of unread messages.
@@ -81,17 +81,17 @@ public partial class DataTemplates
         internal DataTemplates root;
     }
 
-    private sealed partial class ds
+    private sealed partial class AdditionalServiceItemTemplate
     {
         internal DataTemplates root;
     }
 
-    private sealed partial class dt
+    private sealed partial class MyMessageTemplate
     {
         internal DataTemplates root;
     }
 
-    private sealed partial class du
+    private sealed partial class TheirMessageTemplate
     {
         internal DataTemplates root;
         internal object[] parentValues;

@@ -8,7 +8,7 @@ namespace PeltaVex.Resources.Styles {
 
     public partial class DataTemplates : global::Microsoft.Maui.Controls.ResourceDictionary {
 
-        private sealed partial class du {
+        private sealed partial class TheirMessageTemplate {
 
             internal object LoadDataTemplate() {
                 var itemGrid = new Grid();
