@@ -12,7 +12,7 @@ namespace PeltaVex.Popups;
 
 /// <summary>
 /// The popup's view: the medication list of the list view model (its MedicationList), one card
-/// per medication made by the code-built template (ed), and a close button.
+/// per medication made by the code-built template (MedicationItemTemplate), and a close button.
 /// </summary>
 public partial class MedicationListPopup
 {
@@ -27,7 +27,7 @@ public partial class MedicationListPopup
 
         MedicationCollectionView = new CollectionView
         {
-            ItemTemplate = new DataTemplate(() => new ed { root = this }.LoadDataTemplate()),
+            ItemTemplate = new DataTemplate(() => new MedicationItemTemplate { root = this }.LoadDataTemplate()),
             MaximumHeightRequest = 600,
         };
         MedicationCollectionView.SetBinding(ItemsView.ItemsSourceProperty, "MedicationList");
@@ -46,7 +46,7 @@ public partial class MedicationListPopup
 
     private CollectionView MedicationCollectionView { get; }
 
-    private sealed partial class ed
+    private sealed partial class MedicationItemTemplate
     {
         internal MedicationListPopup root;
     }

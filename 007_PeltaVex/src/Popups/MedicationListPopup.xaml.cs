@@ -17,7 +17,7 @@ namespace PeltaVex.Popups;
 
 public partial class MedicationListPopup : CommunityToolkit.Maui.Views.Popup<MedicationListPopupResult>
 {
-    private sealed partial class ed
+    private sealed partial class MedicationItemTemplate
     {
         /// <summary>
         /// Builds one medication card for the list; the returned Border is the template root, so
