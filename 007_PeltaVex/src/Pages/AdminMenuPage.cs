@@ -42,22 +42,22 @@ public class AdminMenuPage : BaseTablePage
                 new TextCell
                 {
                     Text = "Export database",
-                    Command = ((AdminMenuViewModel)(object)ViewModel).ExportDatabaseCommand,
+                    Command = ((AdminMenuViewModel)ViewModel).ExportDatabaseCommand,
                 },
                 new TextCell
                 {
                     Text = "View/Edit server url",
-                    Command = ((AdminMenuViewModel)(object)ViewModel).UpdateServerUrlCommand,
+                    Command = ((AdminMenuViewModel)ViewModel).UpdateServerUrlCommand,
                 },
                 new TextCell
                 {
                     Text = "Admin API",
-                    Command = ((AdminMenuViewModel)(object)ViewModel).ShowAdminApiPageCommand,
+                    Command = ((AdminMenuViewModel)ViewModel).ShowAdminApiPageCommand,
                 },
                 new TextCell
                 {
                     Text = "Admin UI",
-                    Command = ((AdminMenuViewModel)(object)ViewModel).ShowAdminUIPageCommand,
+                    Command = ((AdminMenuViewModel)ViewModel).ShowAdminUIPageCommand,
                 },
             }
         };
