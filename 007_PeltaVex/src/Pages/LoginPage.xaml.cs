@@ -21,7 +21,7 @@ public partial class LoginPage : TallevioContentPage
 
         Shell.SetTabBarIsVisible(this, false);
 
-        ViewModel = (LoginViewModel)loginViewModel;
+        ViewModel = loginViewModel;
         MainGrid.SizeChanged += MainGrid_SizeChanged;
     }
 

@@ -15,7 +15,7 @@ public partial class MedicationPage : TallevioContentPage
         Shell.SetPresentationMode(this, PresentationMode.NotAnimated);
         Shell.SetTabBarIsVisible(this, false);
 
-        this.ViewModel = (MedicationViewModel)medicationViewModel;
+        this.ViewModel = medicationViewModel;
     }
 
     protected override bool OnBackButtonPressed()
