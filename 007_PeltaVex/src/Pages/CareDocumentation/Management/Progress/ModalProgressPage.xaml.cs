@@ -9,7 +9,7 @@ public partial class ModalProgressPage : Base.TallevioContentPage
     {
         InitializeComponent();
         // The XAML holds the brick template; the code-built part (.2) builds the view around it.
-        _progressBrickTemplate = BindableLayout.GetItemTemplate((BindableObject)Content);
+        _progressBrickTemplate = BindableLayout.GetItemTemplate(Content);
         BuildView();
         // Shows the page without a transition animation.
         Shell.SetPresentationMode(this, PresentationMode.NotAnimated);
