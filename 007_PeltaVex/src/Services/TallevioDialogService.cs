@@ -83,8 +83,7 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
 
         // Completes only when the signature pad invokes its callback. Showing the page returns as
         // soon as it is pushed, so the user's input arrives through this task.
-        var result = await tcs.Task;
-        return result;
+        return await tcs.Task;
     }
 
     public async Task ShowLoadingPopup(string? message = null, bool hideCurrentPopup = true)
@@ -218,8 +217,7 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
             tcs.TrySetException(ex);
         }
 
-        var result = await tcs.Task;
-        return result;
+        return await tcs.Task;
     }
 
     public async Task DisplaySimpleImageViewerPopup(byte[] imageData)
@@ -253,10 +251,9 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
     /// </summary>
     public new async Task ShowToast(string message)
     {
-        ToastDuration duration = ToastDuration.Short;
         try
         {
-            await base.ShowToast(message, duration);
+            await base.ShowToast(message, ToastDuration.Short);
         }
         catch (Exception e)
         {
