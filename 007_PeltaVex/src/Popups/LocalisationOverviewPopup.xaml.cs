@@ -161,8 +161,7 @@ public partial class LocalisationOverviewPopup : PopupPage
         var assembly = typeof(App).GetTypeInfo().Assembly;
         // This returns null when no embedded resource has exactly this manifest name in the
         // assembly that contains App.
-        var stream = assembly.GetManifestResourceStream(filename);
-        return stream;
+        return assembly.GetManifestResourceStream(filename);
     }
 
 	protected override bool OnBackButtonPressed()

@@ -199,8 +199,7 @@ namespace PeltaVex.Services
                 {
                     // For images this replaces the bytes with the rotated, resized copy, so the
                     // size limit below applies to the shrunk image, not the original file.
-                    var preparedImageBytes = await PrepareImage(attachmentFile.FullPath, attachmentBytes);
-                    attachmentBytes = preparedImageBytes;
+                    attachmentBytes = await PrepareImage(attachmentFile.FullPath, attachmentBytes);
                 }
 
                 // Integer division floors the size before the compare, so the limit is 10240 KB
@@ -294,8 +293,7 @@ namespace PeltaVex.Services
             // lands directly in the cache folder; two attachments with the same file name
             // overwrite each other.
             var fileName = Path.GetFileName(attachment.Name);
-            var pathToAttachment = await CreateTemporaryFile(fileName, attachment.ImageBytes);
-            return pathToAttachment;
+            return await CreateTemporaryFile(fileName, attachment.ImageBytes);
         }
 
         private async Task<string> CreateTemporaryFile(string filename, byte[] attachmentBytes)
@@ -345,8 +343,7 @@ namespace PeltaVex.Services
         public async Task<byte[]?> GetAttachmentBytes(string path)
         {
             // A missing or unreadable path throws here; it is not turned into null.
-            var byteArray = await File.ReadAllBytesAsync(path);
-            return byteArray;
+            return await File.ReadAllBytesAsync(path);
         }
 
         public async Task ValidateAttachments(Progress progress)
