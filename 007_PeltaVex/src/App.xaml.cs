@@ -54,11 +54,11 @@ public partial class App : Application
     /// </summary>
     private void MapLifecycleEvents(Window window)
     {
-        window.Created += (s, e) => TallevioCrashlyticsService.Instance.LogMessage("app_created");
-        window.Activated += (s, e) => TallevioCrashlyticsService.Instance.LogMessage("app_activated");
-        window.Deactivated += (s, e) => TallevioCrashlyticsService.Instance.LogMessage("app_deactivated");
-        window.Stopped += (s, e) => TallevioCrashlyticsService.Instance.LogMessage("app_stopped");
-        window.Resumed += (s, e) => TallevioCrashlyticsService.Instance.LogMessage("app_resumed");
-        window.Destroying += (s, e) => TallevioCrashlyticsService.Instance.LogMessage("app_destroying");
+        window.Created += (s, e) => TallevioCrashlyticsService.Instance.LogMessage(BaseAnalyticsEvents.LifecycleEvents.LIFECYCLE_EVENTS_CREATED);
+        window.Activated += (s, e) => TallevioCrashlyticsService.Instance.LogMessage(BaseAnalyticsEvents.LifecycleEvents.LIFECYCLE_EVENTS_ACTIVATED);
+        window.Deactivated += (s, e) => TallevioCrashlyticsService.Instance.LogMessage(BaseAnalyticsEvents.LifecycleEvents.LIFECYCLE_EVENTS_DEACTIVATED);
+        window.Stopped += (s, e) => TallevioCrashlyticsService.Instance.LogMessage(BaseAnalyticsEvents.LifecycleEvents.LIFECYCLE_EVENTS_STOPPED);
+        window.Resumed += (s, e) => TallevioCrashlyticsService.Instance.LogMessage(BaseAnalyticsEvents.LifecycleEvents.LIFECYCLE_EVENTS_RESUMED);
+        window.Destroying += (s, e) => TallevioCrashlyticsService.Instance.LogMessage(BaseAnalyticsEvents.LifecycleEvents.LIFECYCLE_EVENTS_DESTROYING);
     }
 }
