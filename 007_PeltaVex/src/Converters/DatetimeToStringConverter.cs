@@ -1,4 +1,5 @@
 using System.Globalization;
+using PeltaVex.Infrastructure.Helpers;
 
 namespace PeltaVex.Converters;
 
@@ -8,7 +9,7 @@ namespace PeltaVex.Converters;
 /// </summary>
 public class DatetimeToStringConverter : BaseValueConverter
 {
-    private const string DefaultFormat = "dd.MM.yyyy HH:mm";
+    private const string DefaultFormat = DateHelper.TIME_PATTERN;
 
     public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value switch
     {

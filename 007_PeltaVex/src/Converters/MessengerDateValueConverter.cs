@@ -1,4 +1,5 @@
 using System.Globalization;
+using PeltaVex.Infrastructure.Helpers;
 
 namespace PeltaVex.Converters;
 
@@ -10,7 +11,7 @@ public class MessengerDateValueConverter : BaseValueConverter
     public override object Convert(object value, Type targetType, object parameter, CultureInfo culture) => value switch
     {
         DateTime date when date.Date == DateTime.Today => date.ToString("HH:mm", culture),
-        DateTime date => date.ToString("dd.MM.yyyy", culture),
+        DateTime date => date.ToString(DateHelper.DATE_PATTERN, culture),
         _ => string.Empty,
     };
 }

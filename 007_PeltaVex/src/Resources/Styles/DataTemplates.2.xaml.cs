@@ -3,6 +3,7 @@ using Microsoft.Maui;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Graphics;
+using PeltaVex.Core.Helpers;
 
 namespace PeltaVex.Resources.Styles
 {
@@ -112,7 +113,7 @@ namespace PeltaVex.Resources.Styles
                 FontAutoScalingEnabled = true
             };
             badgeLabel.SetValue(VisualElement.StyleProperty, GetStaticResource("NanoLabelStyle"));
-            badgeLabel.Text = "NO REA";
+            badgeLabel.Text = TallevioConstants.NO_REANIMATION_STRING;
             badgeLabel.SetValue(Label.TextColorProperty, GetStaticResource("FontWhite"));
             badge.Content = badgeLabel;
             grid.Children.Add(badge);
