@@ -142,8 +142,8 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
             SelectedDate = DateTime.Now;
             SelectedTime = DateTime.Now.TimeOfDay;
 
-            var test = await _progressDataProviderService.GetProgressBricksList();
-            ProgressBricksList = new ObservableCollection<ProgressBricks>(test);
+            var progressBricks = await _progressDataProviderService.GetProgressBricksList();
+            ProgressBricksList = new ObservableCollection<ProgressBricks>(progressBricks);
 
             var catchphraseList = await _progressDataProviderService.GetCatchpraseList();
         
@@ -168,8 +168,8 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
             // or it would be lost with the old object.
             await SetProgress(addProgressInfo.Mode, addProgressInfo.WounddocuNumber);
         
-            var test2 = await _serviceDataProviderService.GetMaterialUnit();
-            CanEditDate = !MaterialUnitHelper.BlockUserChangeDate(test2);
+            var materialUnit = await _serviceDataProviderService.GetMaterialUnit();
+            CanEditDate = !MaterialUnitHelper.BlockUserChangeDate(materialUnit);
 
             // MinSelectedDate is only set when date changes are blocked. Together with
             // MaxSelectedDate being today, the picker is then limited to today.
@@ -203,9 +203,9 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
             var filterKeywords = addProgressInfo.CategoryFilterKeywords;
             // Picks the first category whose designation contains any keyword, using a
             // case-sensitive match. If nothing matches, SelectedCatchphrase becomes null.
-            var test3 = CatchphraseList.FirstOrDefault(c =>
+            var matchedCatchphrase = CatchphraseList.FirstOrDefault(c =>
                 filterKeywords.Any(keyword => c.Designation.Contains(keyword)));
-            SelectedCatchphrase = test3;
+            SelectedCatchphrase = matchedCatchphrase;
         }
         else
         {
@@ -228,11 +228,11 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
             IsNew = true
         };
 
-        var test4 = await _staffDataProviderService.GetCurrentStaff();
-        if (test4 != null)
+        var currentStaff = await _staffDataProviderService.GetCurrentStaff();
+        if (currentStaff != null)
         {
-            CurrentProgress.Initials = test4.Nickname;
-            CurrentProgress.StaffId = test4.Id;
+            CurrentProgress.Initials = currentStaff.Nickname;
+            CurrentProgress.StaffId = currentStaff.Id;
         }
 
         if (mode == AddProgressMode.Wounddocu)
