@@ -147,7 +147,7 @@ public partial class BaseProgressViewModel : BaseDocumentationViewModel
 
             var catchphraseList = await _progressDataProviderService.GetCatchpraseList();
         
-            var archivedStatus = 3.ToString();
+            var archivedStatus = CatchphraseStatus.Archived.ToString();
         
             // Filter out catchphrases whose Ext1 is equal to "3"
             var filteredList = catchphraseList.Where(c => c.Ext1 != archivedStatus);
