@@ -175,13 +175,13 @@ namespace PeltaVex.Core.ViewModels;
             _currentOperationalplanItem.HasChildren = await _serviceDataProvider.GetHasChildrenBykkpos(operationalplanItem.KkPos);
 
             //preventing day in past
-            var tpFlag = MaterialUnitHelper.GetMaterialUnitIntFlag(_currentOperationalplanItem.MaterialUnit, dayBilling);
+            var dayBillingFlag = MaterialUnitHelper.GetMaterialUnitIntFlag(_currentOperationalplanItem.MaterialUnit, dayBilling);
             // A flag of N allows only today and the N-1 days before it; a flag of 0 or less means
             // no limit. Example: flag 3 blocks any start date before two days ago.
-            if (tpFlag > 0)
+            if (dayBillingFlag > 0)
             {
-                var x = tpFlag - 1;
-                if (startTime.Date < DateTime.Today.AddDays(-x))
+                var allowedPastDays = dayBillingFlag - 1;
+                if (startTime.Date < DateTime.Today.AddDays(-allowedPastDays))
                 {
                     //refuse and toast
                     await ShowDayTimeBlockedToast();
