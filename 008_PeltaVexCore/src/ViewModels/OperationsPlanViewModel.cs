@@ -56,8 +56,7 @@ namespace PeltaVex.Core.ViewModels;
 
         async Task UpdateOperationalPlan()
         {
-            var tmpOperationalPlanList = await _serviceDataProvider.GetOperationalplanList();
-            OperationalPlanList = new ObservableCollection<Service>(tmpOperationalPlanList);
+            OperationalPlanList = new ObservableCollection<Service>(await _serviceDataProvider.GetOperationalplanList());
         }
 
         [RelayCommand]
