@@ -172,7 +172,7 @@ public partial class ServiceTimespanPopupViewModel : BaseNavigationViewModel
     async Task Done()
     {
         var materialFlag = 0;
-        bool materialUnitBoolOP;
+        bool hasMaterialUnitRule;
 
         try
         {
@@ -181,7 +181,7 @@ public partial class ServiceTimespanPopupViewModel : BaseNavigationViewModel
             // The regex matches if any single character is Z or 1–9.
             if (!string.IsNullOrEmpty(materialUnit) && MaterialUnitRegex().IsMatch(materialUnit))
             {
-                materialUnitBoolOP = true;
+                hasMaterialUnitRule = true;
                 var flag = MaterialUnitHelper.GetMaterialUnitFlag(materialUnit, 0);
                 // "Z" counts as 1 hour. Any other flag is parsed as an hour count. A parse failure
                 // falls to the catch and disables the material-unit checks.
@@ -189,25 +189,25 @@ public partial class ServiceTimespanPopupViewModel : BaseNavigationViewModel
             }
             else
             {
-                materialUnitBoolOP = false;
+                hasMaterialUnitRule = false;
             }
         }
         catch (Exception)
         {
-            materialUnitBoolOP = false;
+            hasMaterialUnitRule = false;
         }
 
         // Only hours and minutes of the time of day are compared; the dates are ignored.
         if (IsEndTimeBeforeStartTime(SelectedStartTime, SelectedEndTime))
         {
-            var resultBool = await DialogService.DisplayConfirm(
+            var midnightConfirmed = await DialogService.DisplayConfirm(
                 AppResources.dialog_midnighttitle,
                 AppResources.dialog_midnightmessage,
                 AppResources.dialog_yes,
                 AppResources.dialog_cancel
             );
 
-            if (resultBool)
+            if (midnightConfirmed)
             {
                 // Confirming the midnight crossing stores the day after the start as the chosen
                 // date.
@@ -218,7 +218,7 @@ public partial class ServiceTimespanPopupViewModel : BaseNavigationViewModel
         else if (SelectedStartDate.Date != DateTime.Today && _shouldDateSetToNow)
         {
             // With a material unit, backdating is refused and the popup stays open.
-            if (materialUnitBoolOP == true)
+            if (hasMaterialUnitRule == true)
             {
                 await DialogService.DisplaySimpleAlert(
                     AppResources.dialog_backdatedtitle,
@@ -261,7 +261,7 @@ public partial class ServiceTimespanPopupViewModel : BaseNavigationViewModel
         }
         else
         {
-            if (materialUnitBoolOP == true && IsBackdated(SelectedEndTime, materialFlag))
+            if (hasMaterialUnitRule == true && IsBackdated(SelectedEndTime, materialFlag))
             {
                 await ShowBackdatedAllowedPopup(materialFlag);
             }
@@ -279,8 +279,8 @@ public partial class ServiceTimespanPopupViewModel : BaseNavigationViewModel
                 {
                     if (comment.Contains(delimeter))
                     {
-                        var arr = comment.Split('|');
-                        comment = arr[0] + delimeter + arr[1] + delimeter + "0" + delimeter + Comment;
+                        var commentParts = comment.Split('|');
+                        comment = commentParts[0] + delimeter + commentParts[1] + delimeter + "0" + delimeter + Comment;
                     }
                     else
                     {
