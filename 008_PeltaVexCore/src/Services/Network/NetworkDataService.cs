@@ -95,7 +95,7 @@ public class NetworkDataService : BaseApiService, INetworkDataService
                     // A 401 is read a second time as raw JSON, because the typed Data may not be
                     // filled for an error status. Only the backend code license_exceeded changes
                     // the result to -4; every other 401 stays 0.
-                    if (!string.IsNullOrEmpty(response.Content) && response.Content.TryParseJson<AuthResponse>(out var response1) && response1.BackendErrorCode == "license_exceeded")
+                    if (!string.IsNullOrEmpty(response.Content) && response.Content.TryParseJson<AuthResponse>(out var authError) && authError.BackendErrorCode == "license_exceeded")
                         result.ErrorCode = -4;
                     break;
                 case HttpStatusCode.NotFound:
