@@ -7,6 +7,7 @@ using PeltaVex.Core.Helpers;
 using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Models.Api.Import;
 using PeltaVex.Infrastructure.Exceptions;
+using PeltaVex.Infrastructure.Helpers;
 using PeltaVex.Infrastructure.Models.Api;
 using PeltaVex.Infrastructure.Models.Api.Response;
 using PeltaVex.Infrastructure.Services;
@@ -95,7 +96,7 @@ public class NetworkDataService : BaseApiService, INetworkDataService
                     // A 401 is read a second time as raw JSON, because the typed Data may not be
                     // filled for an error status. Only the backend code license_exceeded changes
                     // the result to -4; every other 401 stays 0.
-                    if (!string.IsNullOrEmpty(response.Content) && response.Content.TryParseJson<AuthResponse>(out var authError) && authError.BackendErrorCode == "license_exceeded")
+                    if (!string.IsNullOrEmpty(response.Content) && response.Content.TryParseJson<AuthResponse>(out var authError) && authError.BackendErrorCode == BaseConstants.LICENSE_EXCEEDED_ERROR_CODE)
                         result.ErrorCode = -4;
                     break;
                 case HttpStatusCode.NotFound:
@@ -780,7 +781,7 @@ result.ErrorCode = 1;
         try
         {
             var serverUrl = await _settingsService.GetServerUrl();
-            var response = await GetClient(new Uri(serverUrl!), 3600000).ExecuteGetAsync<ServerData>(request);
+            var response = await GetClient(new Uri(serverUrl!), BaseConstants.REQUEST_TIMEOUT_FOR_DB_LOADING_MILISECONDS).ExecuteGetAsync<ServerData>(request);
             switch (response.StatusCode)
             {
                 case HttpStatusCode.OK:
