@@ -271,7 +271,7 @@ public class ServiceDataProviderService : BaseDataProviderService, IServiceDataP
             result.AddRange(services);
 
             // Get additional services (without patient)
-            var service2 = addedServices
+            var servicesWithoutPatient = addedServices
                 .Where(a => a.PatientId == 0)
                 .Join(
                     planningServices,
@@ -299,7 +299,7 @@ public class ServiceDataProviderService : BaseDataProviderService, IServiceDataP
                 })
                 .ToList();
 
-            result.AddRange(service2);
+            result.AddRange(servicesWithoutPatient);
 
             // Each Service is converted independently, so the parallel conversion touches no
             // shared state; the list is sorted afterwards because the order is rebuilt anyway.
