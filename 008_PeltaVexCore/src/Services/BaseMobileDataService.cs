@@ -34,12 +34,12 @@ namespace PeltaVex.Core.Services
 
         public async Task<DateTime> GetChoosenDateForDataBase()
 		{
-			var res = await CurrentSettingsService.GetChoosenDate();
+			var chosenDate = await CurrentSettingsService.GetChoosenDate();
 
 			// Takes the chosen day's midnight as local time and converts it to UTC, so the stored
 			// value is the UTC instant that day begins. For example, with a local offset of
 			// +02:00, a chosen day of 5 March becomes 4 March 22:00 UTC.
-			return DateTime.SpecifyKind(res.Date, DateTimeKind.Local).ToUniversalTime();
+			return DateTime.SpecifyKind(chosenDate.Date, DateTimeKind.Local).ToUniversalTime();
 		}
 
 		public async Task<bool> GetGapless()
