@@ -111,14 +111,14 @@ namespace PeltaVex.Core.ViewModels;
                     return;
 
                 // SelectedService must be set before any code is checked, or this line throws.
-                var a = new AddedRaiServiceCode
+                var addedCode = new AddedRaiServiceCode
                 {
                     RefServiceId = SelectedService.Id,
                     RefRaiId = item.Id,
                     IsNew = true
                 };
 
-                AddedRaiServiceCodeList.Add(a);
+                AddedRaiServiceCodeList.Add(addedCode);
             }
             else
             {
