@@ -90,8 +90,8 @@ public partial class MedicationListViewModel : BaseDocumentationViewModel
     public async Task UpdateAllValuesAsRead()
     {
         await ShowDataSavingPopup();
-        var _unreadList = MedicationList.Where(item => item.EntryHasBeenRead == false);
-        foreach (var medication in _unreadList)
+        var unreadMedications = MedicationList.Where(item => item.EntryHasBeenRead == false);
+        foreach (var medication in unreadMedications)
         {
             medication.EntryHasBeenRead = true;
             await DataManager.UpdateMedication(medication);
@@ -107,21 +107,21 @@ public partial class MedicationListViewModel : BaseDocumentationViewModel
     {
         if (CanEditMedication)
         {
-            var castedItem = item as Medication;
-            if (castedItem != null)
+            var medication = item as Medication;
+            if (medication != null)
             {
                 var multipleOptions = new string[] { AppResources.medication_modify, AppResources.medication_copyentry, AppResources.medication_stopentry };
                 var i = Array.IndexOf(multipleOptions, await DialogService.DisplayActionSheet(string.Empty, AppResources.dialog_cancel, null, multipleOptions));
                 switch (i)
                 {
                     case 0:
-                        await OpenMedication(castedItem.Id, true);
+                        await OpenMedication(medication.Id, true);
                         break;
                     case 1:
-                        await CopyAndStopMedication(castedItem, e => OpenMedication(e.Id, true));
+                        await CopyAndStopMedication(medication, e => OpenMedication(e.Id, true));
                         break;
                     case 2:
-                        await StopMedication(castedItem);
+                        await StopMedication(medication);
                         break;
                 }
             }
@@ -159,13 +159,13 @@ public partial class MedicationListViewModel : BaseDocumentationViewModel
             item.ServerId = null;
             item.IsNew = true;
             item.IsChanged = false;
-            var retVal = await _medicationDataProviderService.SaveCopyOfMedication(item);
+            var copy = await _medicationDataProviderService.SaveCopyOfMedication(item);
             //Stop current
             var original = await _medicationDataProviderService.GetMedicationById(originalId);
             original.StopDate = DateTime.Now;
             original.IsChanged = true;
             original.Ext1 = "DELETE";
-            await Save(() => DataManager.UpdateMedicationAsync(original), () => onAccepted(retVal));
+            await Save(() => DataManager.UpdateMedicationAsync(original), () => onAccepted(copy));
         }
     }
 
