@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using PeltaVex.Core.Interfaces;
+using PeltaVex.Core.Helpers;
 using PeltaVex.Core.Localization;
 using PeltaVex.Core.Models.DataBase;
 using PeltaVex.Core.Models.Parameters;
@@ -138,7 +139,7 @@ public partial class MedicationListViewModel : BaseDocumentationViewModel
         {
             item.StopDate = DateTime.Now;
             item.IsChanged = true;
-            item.Ext1 = "DELETE";
+            item.Ext1 = TallevioConstants.STOP_MEDICATION_LABEL;
             await Save(() => DataManager.UpdateMedicationAsync(item));
         }
     }
@@ -164,7 +165,7 @@ public partial class MedicationListViewModel : BaseDocumentationViewModel
             var original = await _medicationDataProviderService.GetMedicationById(originalId);
             original.StopDate = DateTime.Now;
             original.IsChanged = true;
-            original.Ext1 = "DELETE";
+            original.Ext1 = TallevioConstants.STOP_MEDICATION_LABEL;
             await Save(() => DataManager.UpdateMedicationAsync(original), () => onAccepted(copy));
         }
     }
