@@ -266,7 +266,7 @@ public partial class VitalValuesViewModel : BaseDocumentationViewModel
         }
 
         // The time is flagged as local so it is read in the device's time zone.
-        var result = DateTime.SpecifyKind(GetSelectedDateTime(), DateTimeKind.Local);
+        var date = DateTime.SpecifyKind(GetSelectedDateTime(), DateTimeKind.Local);
 
         try
         {
@@ -275,7 +275,7 @@ public partial class VitalValuesViewModel : BaseDocumentationViewModel
             // Positional arguments must follow AddNewVitalValues' parameter order; Height is
             // sent as entered and Bmi is not sent.
             var syncResult = await DataManager.AddNewVitalValues(CurrentClient, currentStaff,
-                    result, CurrentVitalValues.Pulse, CurrentVitalValues.PulseBem, CurrentVitalValues.Temperature, CurrentVitalValues.TemperatureBem,
+                    date, CurrentVitalValues.Pulse, CurrentVitalValues.PulseBem, CurrentVitalValues.Temperature, CurrentVitalValues.TemperatureBem,
                     CurrentVitalValues.BloodpressureSys, CurrentVitalValues.BloodpressureDia, CurrentVitalValues.BloodpressureBem,
                     CurrentVitalValues.Bloodsugar, CurrentVitalValues.BloodsugarBem, Weight, CurrentVitalValues.WeightBem, Height,
                     SelectedBowelMovement?.Id ?? 0, SelectedVitalReserve1?.Id ?? 0, SelectedVitalReserve2?.Id ?? 0, SelectedVitalReserve3?.Id ?? 0,
