@@ -239,7 +239,7 @@ public partial class PainProtocolViewModel : BaseDocumentationViewModel
 
             // SpecifyKind only tags the value as local time and does not shift it. This lets
             // serialization treat the wall-clock time the user picked as local.
-            var out_date = DateTime.SpecifyKind(SelectedStartDate.Date + SelectedStartTime, DateTimeKind.Local);
+            var date = DateTime.SpecifyKind(SelectedStartDate.Date + SelectedStartTime, DateTimeKind.Local);
 
             try
             {
@@ -250,7 +250,7 @@ public partial class PainProtocolViewModel : BaseDocumentationViewModel
                 var syncResult = await DataManager.AddNewPainprotocol(
                     CurrentClient,
                     await _staffDataProviderService.GetCurrentStaff(),
-                    out_date,
+                    date,
                     SelectedItem1?.Id ?? 0,
                     SelectedItem2?.Id ?? 0,
                     SelectedItem3?.Id ?? 0,
