@@ -136,46 +136,46 @@ public partial class PainProtocolViewModel : BaseDocumentationViewModel
         /// <summary>
         /// Every selection starts as a placeholder with a blank Designation and the default Id.
         /// </summary>
-        private SpinnerModel _selectedSelectedItem1 = new SpinnerModel { Designation = "" };
+        private SpinnerModel _selectedItem1 = new SpinnerModel { Designation = "" };
         public SpinnerModel SelectedItem1
         {
             get
             {
-                return _selectedSelectedItem1;
+                return _selectedItem1;
             }
             set
             {
-                _selectedSelectedItem1 = value;
+                _selectedItem1 = value;
                 OnPropertyChanged();
             }
         }
 
-        private SpinnerModel _selectedSelectedItem2 = new SpinnerModel { Designation = "" };
+        private SpinnerModel _selectedItem2 = new SpinnerModel { Designation = "" };
 
         public SpinnerModel SelectedItem2
         {
             get
             {
-                return _selectedSelectedItem2;
+                return _selectedItem2;
             }
             set
             {
-                _selectedSelectedItem2 = value;
+                _selectedItem2 = value;
                 OnPropertyChanged();
             }
         }
 
-        private SpinnerModel _selectedSelectedItem3 = new SpinnerModel { Designation = "" };
+        private SpinnerModel _selectedItem3 = new SpinnerModel { Designation = "" };
 
         public SpinnerModel SelectedItem3
         {
             get
             {
-                return _selectedSelectedItem3;
+                return _selectedItem3;
             }
             set
             {
-                _selectedSelectedItem3 = value;
+                _selectedItem3 = value;
                 OnPropertyChanged();
             }
         }
