@@ -126,13 +126,13 @@ public partial class PlannedServiceTimespanPopupViewModel : BaseNavigationViewMo
     {
         // Subscribing here means property assignments made before the view appears, such as those
         // in Init, do not trigger validation.
-        PropertyChanged += ServiceTimespanPopupViewModel_PropertyChanged;
+        PropertyChanged += PlannedServiceTimespanPopupViewModel_PropertyChanged;
         return base.ViewAppearing();
     }
 
     public override Task ViewDisappearing()
     {
-        PropertyChanged -= ServiceTimespanPopupViewModel_PropertyChanged;
+        PropertyChanged -= PlannedServiceTimespanPopupViewModel_PropertyChanged;
         return base.ViewDisappearing();
     }
 
@@ -141,7 +141,7 @@ public partial class PlannedServiceTimespanPopupViewModel : BaseNavigationViewMo
     /// again. The flag makes those nested notifications return early, so a single user edit runs
     /// UpdateResult only once. Changes to SelectedEndDate are not listened to.
     /// </summary>
-    private async void ServiceTimespanPopupViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
+    private async void PlannedServiceTimespanPopupViewModel_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
         if (e.PropertyName == nameof(SelectedDate) || e.PropertyName == nameof(SelectedStartTime) || e.PropertyName == nameof(SelectedEndTime))
         {
