@@ -149,12 +149,12 @@ public partial class ChatViewModel : BaseNavigationViewModel
     [RelayCommand]
     private async Task SendMessage()
     {
-        var messageTextFiltered = MessageText;
+        var messageText = MessageText;
         // The input is cleared at once, even for whitespace-only text, and the text is kept in
         // a local copy for the send.
         MessageText = string.Empty;
 
-        if (!string.IsNullOrWhiteSpace(messageTextFiltered))
+        if (!string.IsNullOrWhiteSpace(messageText))
         {
             // Shown right away with id "0". It is written to the database only after the
             // server answers, on either path.
@@ -164,7 +164,7 @@ public partial class ChatViewModel : BaseNavigationViewModel
                 StaffId = _myStaffId,
                 EID = _currentComStaff,
                 Date = GetDate(),
-                Message = messageTextFiltered,
+                Message = messageText,
                 IsViewed = true,
             };
 
@@ -177,7 +177,7 @@ public partial class ChatViewModel : BaseNavigationViewModel
                 Password = _myPassword,
                 PushTo = _currentComStaff.ToString(),
                 Visibility = "1",
-                Message = messageTextFiltered,
+                Message = messageText,
                 Command = "0"
             };
             var response = await _networkDataService.AuthenticateAndSendPush(authSetPush);
