@@ -662,7 +662,7 @@ public partial class WoundDocumentationViewModel : BaseDocumentationViewModel
 		/// </summary>
 		private bool ValidateHealingDate()
 		{
-			return string.IsNullOrEmpty(HealingDate) || DateTime.TryParseExact(HealingDate, DATE_TIME_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out var nn);
+			return string.IsNullOrEmpty(HealingDate) || DateTime.TryParseExact(HealingDate, DATE_TIME_FORMAT, CultureInfo.InvariantCulture, DateTimeStyles.None, out _);
 		}
 
 		/// <summary>
