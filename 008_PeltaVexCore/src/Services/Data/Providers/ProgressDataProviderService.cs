@@ -6,7 +6,6 @@ using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Models.DataBase;
 using PeltaVex.Infrastructure.Extensions;
 using PeltaVex.Infrastructure.Interfaces;
-using PeltaVex.Infrastructure.Models.Base;
 
 namespace PeltaVex.Core.Services.Data.Providers;
 
@@ -46,7 +45,7 @@ public class ProgressDataProviderService : BaseDataProviderService, IProgressDat
             if (imagesTable != null)
             {
                 progress.Images =
-                    imagesTable.Where(x => x.ProgressId == ((BaseItem)progress).Id).ToList();
+                    imagesTable.Where(x => x.ProgressId == progress.Id).ToList();
             }
 
             // Because the pictures list is copied with ToList on every pass, the extra work grows
@@ -67,7 +66,7 @@ public class ProgressDataProviderService : BaseDataProviderService, IProgressDat
 
     public async Task<List<ImageDocument>> GetImagesforProgess(Progress progress)
     {
-        return await GetImagesforProgress(((BaseItem)progress).Id);
+        return await GetImagesforProgress(progress.Id);
     }
 
     public async Task<List<ImageDocument>> GetImagesforProgress(int progressId)
@@ -81,8 +80,8 @@ public class ProgressDataProviderService : BaseDataProviderService, IProgressDat
         var progressList = await GetAllWithChildrenAsync<Progress>();
 
         return
-            progressList.FirstOrDefault(x => ((BaseItem)x).ServerId == progressId) ??
-            progressList.FirstOrDefault(x => ((BaseItem)x).Id == progressId);
+            progressList.FirstOrDefault(x => x.ServerId == progressId) ??
+            progressList.FirstOrDefault(x => x.Id == progressId);
     }
 
     private async Task<int> GetImageCountForProgress(Progress progress, List<ProgressPicture> progressPictures)
@@ -92,7 +91,7 @@ public class ProgressDataProviderService : BaseDataProviderService, IProgressDat
 
         // Pictures for this note are matched by its ServerId, while local images are matched by
         // Id. A picture is counted only if it is not downloaded and no local image has its name.
-        var count = progressPictures.Count(x => x.ProgressId == ((BaseItem)progress).ServerId &&
+        var count = progressPictures.Count(x => x.ProgressId == progress.ServerId &&
                                                 !x.IsDownloaded && !imagesNames.Contains(x.Name));
 
         // Example: 2 local images plus 3 pictures that are neither downloaded nor local gives 5.
