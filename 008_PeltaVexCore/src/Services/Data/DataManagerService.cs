@@ -27,7 +27,7 @@ public partial class DataManagerService(
 	public async Task CreateSpinnerTable(string codeTrans, int id, string designation, SpinnerTableType spinnerTableType)
 	{
 		// 2025-07-29: If codeTrans = 3 delete the entry, else insert or replace with id, designation, codeTrans and type
-		if (!string.IsNullOrEmpty(codeTrans) && codeTrans.Equals("3"))
+		if (!string.IsNullOrEmpty(codeTrans) && codeTrans.Equals(TransferCode.Delete))
 		{
 			await DeleteItemByKeyAsync<SpinnerModel>(SpinnerModel.CreateKey(spinnerTableType, id));
 		}
