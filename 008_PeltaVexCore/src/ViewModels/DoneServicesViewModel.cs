@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using PeltaVex.Core.Helpers;
 using PeltaVex.Core.Interfaces;
 using PeltaVex.Core.Localization;
 using PeltaVex.Core.Messages;
@@ -119,7 +120,7 @@ namespace PeltaVex.Core.ViewModels;
         /// </summary>
         private async Task DeleteService(AddedService service)
         {
-            if (service.ServiceType == 1 || service.ServiceType == 2)
+            if (service.ServiceType == TallevioConstants.ServiceType.PlannedNormalTime || service.ServiceType == TallevioConstants.ServiceType.PlannedChangedTime)
             {
                 // Formatted as hours and minutes; for example 08:15 to 09:45 gives "01:30". Days
                 // in spans of 24 hours or more are not shown.
