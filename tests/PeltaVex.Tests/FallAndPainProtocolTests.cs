@@ -100,7 +100,7 @@ public sealed class FallAndPainProtocolTests : IAsyncLifetime
         await _host.Execute($"pick {_host.Find("picker", 1)} Bewegungsschmerz");
         await _host.Execute($"pick {_host.Find("picker", 2)} dumpf");
         await _host.Execute($"pick {_host.Find("picker", 3)} Rücken");
-        // The page's buttons are back and done (PainProtocolPage.2).
+        // The page's buttons are back and done (PainProtocolPage.ProtocolLayout.cs).
         await _host.Execute($"tap {_host.Find("button:", 2)}");
 
         var list = Assert.IsType<PainProtocolListPage>(_host.CurrentPage);

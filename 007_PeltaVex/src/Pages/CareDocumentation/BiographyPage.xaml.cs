@@ -29,8 +29,8 @@ namespace PeltaVex.Pages.CareDocumentation
         }
 
         /// <summary>
-        /// The page's view, built in code from the bindings of part .2 and the section of part
-        /// .3: the client, the save button (EditBiographyCommand, enabled by CanEditBiography),
+        /// The page's view, built in code from the bindings of BiographyPage.Bindings.cs and the section of
+        /// BiographyPage.ChildrenAndLifeStorySection.cs: the client, the save button (EditBiographyCommand, enabled by CanEditBiography),
         /// the biography's date, parents, siblings and first child, then the children and life
         /// story. The fields can be changed only with the edit right.
         /// </summary>
@@ -85,7 +85,7 @@ namespace PeltaVex.Pages.CareDocumentation
         }
 
         /// <summary>
-        /// The limit is bound before the date, as in part .3, so an incoming date is checked
+        /// The limit is bound before the date, as in BiographyPage.ChildrenAndLifeStorySection.cs, so an incoming date is checked
         /// against the view model's limit.
         /// </summary>
         private static DatePicker DateField(BindingBase date, BindingBase maximumDate)

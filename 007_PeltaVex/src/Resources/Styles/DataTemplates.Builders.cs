@@ -4,7 +4,8 @@ namespace PeltaVex.Resources.Styles;
 
 /// <summary>
 /// The builders that InitializeComponent names: each list item is made by one of the code-built
-/// template parts (client: DataTemplates.2, services: .5 and .7, messages: .8 and .g); the staff
+/// template parts (client: DataTemplates.ClientItemTemplate.cs, services: .ServiceItemTemplate.cs and
+/// .AdditionalServiceItemTemplate.cs, messages: .MyMessageTemplate.cs and .g.cs); the staff
 /// item of the messenger has no part and is built here.
 /// </summary>
 public partial class DataTemplates

@@ -22,7 +22,7 @@ public partial class CarePlanningPage : TallevioContentPage
     {
         base.OnAppearing();
 
-        // The form is in the delayed view of the code-built part (.2), loaded as the list pages load theirs.
+        // The form is in the delayed view of the code-built part (CarePlanningPage.Layout.cs), loaded as the list pages load theirs.
         MainThread.BeginInvokeOnMainThread(() => CurrentDelayedContentView.LoadView());
     }
 

@@ -19,7 +19,7 @@ public partial class ImportExportPage : TallevioContentPage
     protected override void OnAppearing()
     {
         base.OnAppearing();
-        // The form is in a delayed view (ImportExportPage.2), loaded once the page appears, as
+        // The form is in a delayed view (ImportExportPage.Layout.cs), loaded once the page appears, as
         // on the other documentation pages.
         MainThread.BeginInvokeOnMainThread(() => CurrentDelayedContentView.LoadView());
     }

@@ -8,7 +8,7 @@ public partial class ModalProgressPage : Base.TallevioContentPage
     public ModalProgressPage(ModalProgressViewModel modalProgressViewModel)
     {
         InitializeComponent();
-        // The XAML holds the brick template; the code-built part (.2) builds the view around it.
+        // The XAML holds the brick template; the code-built part (ModalProgressPage.Layout.cs) builds the view around it.
         _progressBrickTemplate = BindableLayout.GetItemTemplate(Content);
         BuildView();
         // Shows the page without a transition animation.

@@ -8,7 +8,7 @@ namespace PeltaVex.Pages.CareDocumentation.Management.Progress;
 public partial class ProgressPage : TallevioContentPage
 {
     /// <summary>
-    /// The brick template that InitializeComponent (ProgressPage.2) gives the bricks list.
+    /// The brick template that InitializeComponent (ProgressPage.Layout.cs) gives the bricks list.
     /// </summary>
     private object LoadProgressBrickTemplate() => CreateProgressBrickItem();
 
