@@ -538,7 +538,7 @@ namespace PeltaVex.Host
         {
             if (createApp == null)
             {
-                Console.Error.WriteLine("No app to run: enable the ProjectReference to 007_PeltaVex in PeltaVex.Host.csproj and set createApp in Program.cs.");
+                Console.Error.WriteLine("No app to run: enable the ProjectReference to PeltaVex in PeltaVex.Host.csproj and set createApp in Program.cs.");
                 return 2;
             }
             var dataDirectory = args.Length > 0 ? args[0] : Path.Combine(AppContext.BaseDirectory, "device-data");

@@ -1,7 +1,7 @@
 // Stand-in for Firebase Cloud Messaging's service base and message (the Xamarin.Firebase.Messaging
 // binding is not served here), written from the app's needs: AppShell keeps
 // PeltaVex.Platforms.Android.TallevioFirebaseMessagingService (the app's push service, which
-// 009's TallevioFirebaseIIDService preceded: a new token is stored, a message is passed on), and
+// PeltaVex.Droid's TallevioFirebaseIIDService preceded: a new token is stored, a message is passed on), and
 // that service overrides OnMessageReceived(RemoteMessage) with the message's Data and
 // GetNotification(), and OnNewToken(string). Whoever plays the device builds a RemoteMessage and
 // calls DeliverMessage / DeliverNewToken.

@@ -1,6 +1,0 @@
-namespace PeltaVex.Core.Resources;
-
-// App.xaml.cs and AppShell.xaml.cs (007) imports this namespace but uses nothing from it; this class only makes it exist.
-internal static class ResourcesNamespace
-{
-}
