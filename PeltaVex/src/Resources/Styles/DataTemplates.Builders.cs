@@ -4,9 +4,9 @@ namespace PeltaVex.Resources.Styles;
 
 /// <summary>
 /// The builders that InitializeComponent names: each list item is made by one of the code-built
-/// template parts (client: DataTemplates.ClientItemTemplate.cs, services: .ServiceItemTemplate.cs and
-/// .AdditionalServiceItemTemplate.cs, messages: .MyMessageTemplate.cs and .g.cs); the staff
-/// item of the messenger has no part and is built here.
+/// template parts (client: DataTemplates.ClientItemTemplate.cs, services: .ServiceItemTemplate.cs
+/// and .AdditionalServiceItemTemplate.cs, messages: .MyMessageTemplate.cs and
+/// .TheirMessageTemplate.cs); the staff item of the messenger has no part and is built here.
 /// </summary>
 public partial class DataTemplates
 {
