@@ -70,8 +70,7 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
         {
             var signaturePadPopup = new SignaturePadPopup(options,
                 result => tcs.TrySetResult(result));
-            await ShowMopup(signaturePadPopup);
-            if (!MopupService.Instance.PopupStack.Contains(signaturePadPopup))
+            if (!await ShowMopup(signaturePadPopup))
                 tcs.TrySetException(new InvalidOperationException("Popup could not be shown."));
         }
         catch (Exception e)
@@ -119,8 +118,7 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
         if (_currentActivityPopup == null)
         {
             _currentActivityPopup = new ActivityPopup();
-            await ShowMopup(_currentActivityPopup, animate);
-            if (!MopupService.Instance.PopupStack.Contains(_currentActivityPopup))
+            if (!await ShowMopup(_currentActivityPopup, animate))
                 _currentActivityPopup = null;
         }
     }
@@ -207,8 +205,7 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
             // SetResult, unlike TrySetResult, throws if the popup reports a result twice. If
             // showing fails, the exception is logged and passed on through the awaited task.
             var galleryPopup = new AttachmentsGalleryPopup(options, tcs.SetResult);
-            await ShowMopup(galleryPopup);
-            if (!MopupService.Instance.PopupStack.Contains(galleryPopup))
+            if (!await ShowMopup(galleryPopup))
                 tcs.TrySetException(new InvalidOperationException("Popup could not be shown."));
         }
         catch (Exception ex)
@@ -331,7 +328,11 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
         }
     }
 
-    private async Task ShowMopup(PopupPage page, bool animate = true)
+    /// <summary>
+    /// True when the page is on the Mopups stack afterwards, false when the push was skipped or
+    /// failed.
+    /// </summary>
+    private async Task<bool> ShowMopup(PopupPage page, bool animate = true)
     {
         // Skips the push when a page of the same runtime type is already on the Mopups stack, so a
         // second call for the same kind of popup does nothing and leaves the first one in place.
@@ -348,6 +349,8 @@ public class TallevioDialogService : BaseDialogService, ITallevioDialogService
                 Console.WriteLine(e);
             }
         }
+
+        return MopupService.Instance.PopupStack.Contains(page);
     }
 
     #endregion
