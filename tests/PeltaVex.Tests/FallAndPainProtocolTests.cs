@@ -97,6 +97,8 @@ public sealed class FallAndPainProtocolTests : IAsyncLifetime
 
         await _host.Execute($"tap {_host.Find("image button")}");
         Assert.IsType<PainProtocolPage>(_host.CurrentPage);
+        // Like its sibling lists, the list and the form it opens are pushed in the Shell, not modally.
+        Assert.DoesNotContain(", modal)", _host.Render());
         await _host.Execute($"pick {_host.Find("picker", 1)} Bewegungsschmerz");
         await _host.Execute($"pick {_host.Find("picker", 2)} dumpf");
         await _host.Execute($"pick {_host.Find("picker", 3)} Rücken");

@@ -1,5 +1,6 @@
 using CommunityToolkit.Maui.Views;
 using Microsoft.Maui.Controls;
+using PeltaVex.Converters;
 using PeltaVex.Core.Models.Parameters;
 
 namespace PeltaVex.Popups;
@@ -44,9 +45,10 @@ public partial class WoundDocumentationPopup : Popup<WoundDocumentationPopupResu
 
 		var woundTypePicker = new Picker();
 		// WoundType is stored as an index into WoundArtList, so its meaning depends on that list's
-		// order, and -1 means no selection.
-		woundTypePicker.SetBinding(Picker.SelectedIndexProperty, "CurrentWoundDocumentation.WoundType");
+		// order, and -1 means no selection. The list is bound first: an index bound while the picker
+		// has no items is clamped to -1, and the two-way binding would write that back.
 		woundTypePicker.SetBinding(Picker.ItemsSourceProperty, "WoundArtList");
+		woundTypePicker.SetBinding(Picker.SelectedIndexProperty, "CurrentWoundDocumentation.WoundType");
 
 		var woundArtEntry = new Entry();
 		woundArtEntry.SetBinding(Entry.TextProperty, "CurrentWoundDocumentation.WoundArt");
@@ -57,8 +59,10 @@ public partial class WoundDocumentationPopup : Popup<WoundDocumentationPopupResu
 		var durationEntry = new Entry();
 		durationEntry.SetBinding(Entry.TextProperty, "CurrentWoundDocumentation.Duration");
 
+		// The stadium is stored by its designation, as on the wound documentation page.
 		var stadiumPicker = new Picker();
-		stadiumPicker.SetBinding(Picker.ItemsSourceProperty, "StadiumList");
+		stadiumPicker.SetBinding(Picker.ItemsSourceProperty, new Binding("StadiumList", converter: new SpinnerDesignationsConverter()));
+		stadiumPicker.SetBinding(Picker.SelectedItemProperty, "CurrentWoundDocumentation.WoundStadium");
 
 		var woundStadiumEntry = new Entry();
 		woundStadiumEntry.SetBinding(Entry.TextProperty, "CurrentWoundDocumentation.WoundStadium");

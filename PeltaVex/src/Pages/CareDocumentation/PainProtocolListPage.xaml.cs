@@ -14,7 +14,7 @@ public partial class PainProtocolListPage
     public PainProtocolListPage(PainProtocolListViewModel painProtocolListViewModel)
     {
         InitializeComponent();
-        Shell.SetPresentationMode(this, PresentationMode.ModalNotAnimated);
+        Shell.SetPresentationMode(this, PresentationMode.NotAnimated);
         Shell.SetTabBarIsVisible(this, false);
         ViewModel = painProtocolListViewModel;
     }
